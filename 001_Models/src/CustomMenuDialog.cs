@@ -1,0 +1,20 @@
+using UnityEngine;
+using Fungus;
+
+/// <summary>
+/// Has no behaviour of its own.
+/// </summary>
+public class CustomMenuDialog : MonoBehaviour
+{
+    // Start is called before the first frame update
+    void Start()
+    {
+        
+    }
+
+    // Update is called once per frame
+    void Update()
+    {
+        
+    }
+}
