@@ -1,0 +1,35 @@
+// Stand-in for UnityEngine.Ray: an origin and a unit direction.
+using System;
+using System.Globalization;
+
+namespace UnityEngine
+{
+    public partial struct Ray
+    {
+        Vector3 _origin;
+        Vector3 _direction;
+
+        public Ray(Vector3 origin, Vector3 direction)
+        {
+            _origin = origin;
+            _direction = direction.normalized;
+        }
+
+        public Vector3 origin
+        {
+            get => _origin;
+            set => _origin = value;
+        }
+
+        public Vector3 direction
+        {
+            get => _direction;
+            set => _direction = value.normalized;
+        }
+
+        public Vector3 GetPoint(float distance) => _origin + _direction * distance;
+
+        public override string ToString() =>
+            string.Format(CultureInfo.InvariantCulture, "Origin: {0}, Dir: {1}", _origin, _direction);
+    }
+}
