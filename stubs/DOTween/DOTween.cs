@@ -54,13 +54,16 @@ namespace DG.Tweening
 
         internal static void Register(Tween t)
         {
-            running.Add(t);
             if (runner == null)
             {
+                // A runner that was destroyed took its world with it (Engine.Reset): drop its tweens.
+                foreach (var old in running) old.KillNow();
+                running.Clear();
                 var go = new GameObject("[DOTween]");
                 UnityEngine.Object.DontDestroyOnLoad(go);
                 runner = go.AddComponent<DOTweenRunner>();
             }
+            running.Add(t);
         }
 
         internal static void Unregister(Tween t)
