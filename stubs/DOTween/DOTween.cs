@@ -54,7 +54,7 @@ namespace DG.Tweening
 
         internal static void Register(Tween t)
         {
-            if (runner == null)
+            if (runner == null || runner.gameObject == null)
             {
                 // A runner that was destroyed took its world with it (Engine.Reset): drop its tweens.
                 foreach (var old in running) old.KillNow();
