@@ -1,0 +1,18 @@
+// The host's scene builders: each makes the objects and wiring that the scene's jobs need, as Unity's scene file would.
+using UnityEngine.SceneManagement;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        public static void Register()
+        {
+            SceneManager.builders.Clear();
+        }
+
+        // The objects that Title makes and keeps across scenes, for a run started in another scene.
+        public static void BuildPersistent()
+        {
+        }
+    }
+}
