@@ -3,42 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// ワールド難易度の列挙型
-/// </summary>
-public enum WorldDifficulty
-{
-      /// <summary>
-      /// Values encode the world in the tens digit and the stage in the ones digit, e.g.
-      /// World3Stage2 = 32. Each ParamRange list is matched against these values.
-      /// </summary>
-      World1Stage1 = 11,
-      World1Stage2 = 12,
-      World1Stage3 = 13,
-      World1Stage4 = 14,
-      World1Stage5 = 15,
-      World2Stage1 = 21,
-      World2Stage2 = 22,
-      World2Stage3 = 23,
-      World2Stage4 = 24,
-      World2Stage5 = 25,
-      World3Stage1 = 31,
-      World3Stage2 = 32,
-      World3Stage3 = 33,
-      World3Stage4 = 34,
-      World3Stage5 = 35,
-      World4Stage1 = 41,
-      World4Stage2 = 42,
-      World4Stage3 = 43,
-      World4Stage4 = 44,
-      World4Stage5 = 45,
-      World5Stage1 = 51,
-      World5Stage2 = 52,
-      World5Stage3 = 53,
-      World5Stage4 = 54,
-      World5Stage5 = 55
-}
-
-/// <summary>
 /// 難易度の拡張メソッドを定義するクラス
 /// </summary>
 public static class DifficultyLevelExtensions

@@ -8,5 +8,6 @@ namespace Enums
         Correct,
         Incorrect,
         Finished,
+        None,
     }
 }

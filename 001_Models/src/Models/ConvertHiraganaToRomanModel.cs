@@ -790,7 +790,7 @@ namespace Models
                             case 'ふ':
                             case 'へ':
                             case 'ほ':
-                                listHiragana.Add('h');
+                                listHiragana.Add(hiraganaNext == 'ふ' && indexHiragana + 2 < hiragana.Count && "ぁぃぇぉ".IndexOf(hiragana[indexHiragana + 2]) >= 0 ? 'f' : 'h');
                                 break;
                             case 'ま':
                             case 'み':

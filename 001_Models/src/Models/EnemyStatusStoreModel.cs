@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ActorData;
+using static ActorData;
 using Structs;
 using UnityEngine;
 using Enums;
@@ -22,7 +22,7 @@ namespace Models
         public event Action<EnemyStatus> OnEnemyStatusChanged;
         public event Action<int, DifficultyLevel> OnEnemyDefeated; // 敵が倒された時のイベントを追加
 
-        public EnemyStatusStoreModel(ActorData.ActorData actorData)
+        public EnemyStatusStoreModel(ActorData actorData)
         {
             _enemyDataList = actorData.enemy;
         }

@@ -1,5 +1,5 @@
 using System;
-using ActorData;
+using static ActorData;
 using UniRx;
 using UnityEngine;
 
@@ -10,7 +10,7 @@ namespace Models
     /// </summary>
     public class PlayerStatusModel
     {
-        private ActorData.ActorData _actorData;
+        private ActorData _actorData;
         private PlayerStatusData _playerStatusData;
         private int _maxLevel;
         private int temporaryShieldCount = 0; // 回避できる回数を保持する変数
@@ -36,7 +36,7 @@ namespace Models
         /// HP comes from the saved data, not the level table. Every later change to Xp or Hp is
         /// written back to the saved data.
         /// </summary>
-        public PlayerStatusModel(ActorData.ActorData actorData, PlayerStatusData playerStatusData)
+        public PlayerStatusModel(ActorData actorData, PlayerStatusData playerStatusData)
         {
             _actorData = actorData;
             _playerStatusData = playerStatusData;
