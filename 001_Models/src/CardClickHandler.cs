@@ -77,7 +77,7 @@ public class CardClickHandler : MonoBehaviour, IPointerClickHandler, IPointerEnt
                 // ゲーム内で使用したカードの処理
                 handUI.OnUsedCardClicked();
             }
-            else if (handUI.CurrentPhase == HandUI.Phase.DrawCard && !isListCard)
+            else if (handUI.CurrentPhase == HandUI.Phase.UseCard && !isListCard)
             {
                 // カード引きフェーズでメインのカードをクリックした場合は消す
                 handUI.RemoveCardWithAnimation(cardIndex, true);

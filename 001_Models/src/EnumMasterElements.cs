@@ -19,10 +19,3 @@ public enum CardEffectType
     IncreaseAttackPower,
     IncreaseDropCount,
 }
-
-public enum MstItemCategory
-{
-    Red,
-    Green,
-    Blue,
-}

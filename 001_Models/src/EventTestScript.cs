@@ -1,6 +1,5 @@
 using DG.Tweening;
 using Fungus;
-using Room.Script.Movie;
 using UnityEngine;
 
 public class EventTestScript : MonoBehaviour

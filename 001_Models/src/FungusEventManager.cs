@@ -6,7 +6,7 @@ public class FungusEventManager : MonoBehaviour
     public FadeInOut fadeInOut;
     public RoomPlayerMovement roomPlayerMovement;
     public Flowchart flowchart; // Flowchartコンポーネントの参照
-    public EventFlags eventFlags;
+    public EventManager eventFlags;
     public AffinityData affinityData;
 
     private void Start()

@@ -1,7 +1,7 @@
 using UnityEngine;
 
 /// <summary>
-/// Bobs the object above its starting local position while the player state is Normal.
+/// Bobs the object above its starting local position while the player state is Idle.
 /// </summary>
 public class ObjectFloater : MonoBehaviour
 {
@@ -28,7 +28,7 @@ public class ObjectFloater : MonoBehaviour
 
     void Update()
     {
-        if (tileMover != null && tileMover.playerState == HexEditor.TileMover.PlayerState.Normal)
+        if (tileMover != null && tileMover.playerState == HexEditor.PlayerState.Idle)
         {
             // The sine is shifted into the range 0 to 1, so the offset stays between 0 and
             // floatAmplitude and never dips below the start point.

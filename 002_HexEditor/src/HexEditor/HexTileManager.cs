@@ -588,7 +588,8 @@ namespace HexEditor
             if (File.Exists(fullPath))
             {
                 string json = File.ReadAllText(fullPath);
-                return JsonUtility.FromJson<HexTileMapData>(json);
+                JsonUtility.FromJsonOverwrite(json, progressData);
+                return progressData;
             }
             else
             {
