@@ -31,24 +31,7 @@ public class WorldProgressManager : MonoBehaviour
     // 盧땡世륜똑경굶밟썩驕렀-밟눼쉔
     public void CompleteStage(string worldStage)
     {
-        // A string that cannot be parsed gives -1, -1, which the range check below rejects.
-        var (worldIndex, stageIndex) = ParseWorldStage(worldStage);
-        if (worldIndex >= 0 && worldIndex < worldProgressData.worlds.Length)
-        {
-            if (stageIndex >= 0 && stageIndex < worldProgressData.worlds[worldIndex].stages.Length)
-            {
-                worldProgressData.worlds[worldIndex].stages[stageIndex].isCompleted = true;
-                Debug.Log($"Stage {worldStage} completed.");
-            }
-            else
-            {
-                Debug.LogError("Invalid stage index specified.");
-            }
-        }
-        else
-        {
-            Debug.LogError("Invalid world index specified.");
-        }
+        worldProgressData.CompleteCurrentStage(worldStage);
     }
 
     // 삿혤돨품蕨錦똑寧픽景구슥꼇 Follow3DObjectUI 돨눈燎斡橄
@@ -78,24 +61,5 @@ public class WorldProgressManager : MonoBehaviour
         }
 
         return (currentWorldUnlock, currentStageCopleted);
-    }
-
-    private (int worldIndex, int stageIndex) ParseWorldStage(string worldStage)
-    {
-        // 썩驕"w-s"목駕돨렀-밟俚륜눔긋
-        var parts = worldStage.Split('-');
-        // Strips the first letter of each part, so "w2-s03" gives 2 and 3 and then 0-based 1 and
-        // 2; it throws on null, and an empty part fails Substring.
-        if (parts.Length == 2 &&
-            int.TryParse(parts[0].Substring(1), out int worldIndex) &&
-            int.TryParse(parts[1].Substring(1), out int stageIndex))
-        {
-            return (worldIndex - 1, stageIndex - 1); // 乞多우貫零
-        }
-        else
-        {
-            Debug.LogError("Invalid world-stage format. Expected format is 'w-s'.");
-            return (-1, -1); // 렷랬橙鮫令
-        }
     }
 }
