@@ -62,7 +62,7 @@ namespace UnityEngine
             a %= 360f;
             if (a < 0f) a += 360f;
             if (a >= 360f) a -= 360f;
-            return a;
+            return a == 0f ? 0f : a; // no negative zero
         }
 
         /// Rotation whose forward (+z) is along forward and whose up is as close to upwards as possible.
