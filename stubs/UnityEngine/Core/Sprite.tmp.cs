@@ -1,1 +1,0 @@
-namespace UnityEngine { public partial class Sprite : Object { } }
