@@ -1,9 +1,11 @@
-// Stand-in for UniRx.Triggers.ObservableTriggerExtensions: UpdateAsObservable on a Component, one Unit per frame from a trigger on its GameObject.
+// Stand-in for UniRx's ObservableTriggerExtensions: UpdateAsObservable on a Component, one Unit per frame from a trigger on its GameObject.
 using System;
 using System.Reactive.Linq;
+using UniRx.Triggers;
 using UnityEngine;
 
-namespace UniRx.Triggers
+// In namespace UniRx: the game calls this.UpdateAsObservable() in files that import only UniRx.
+namespace UniRx
 {
     public static partial class ObservableTriggerExtensions
     {
