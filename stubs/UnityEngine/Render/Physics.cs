@@ -21,6 +21,15 @@ namespace UnityEngine
             }
             return found;
         }
+
+        /// The GameObject whose collider is under the mouse as Camera.main sees it (for OnMouseOver), or null.
+        public static GameObject PickUnderMouse()
+        {
+            Camera cam = Camera.main;
+            if (cam == null) return null;
+            Ray ray = cam.ScreenPointToRay(Input.mousePosition);
+            return Raycast(ray, out RaycastHit hit, cam.farClipPlane - cam.nearClipPlane) ? hit.collider.gameObject : null;
+        }
     }
 
     /// Stand-in for UnityEngine.RaycastHit: where a ray met a collider.
