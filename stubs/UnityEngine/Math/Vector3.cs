@@ -95,6 +95,9 @@ namespace UnityEngine
 
         /// Critically damped spring towards target (the usual game-programming smoothing
         /// formula), with an explicit time step; the overload without one uses Time.deltaTime.
+        public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity, float smoothTime) =>
+            SmoothDamp(current, target, ref currentVelocity, smoothTime, float.PositiveInfinity, Time.deltaTime);
+
         public static Vector3 SmoothDamp(Vector3 current, Vector3 target, ref Vector3 currentVelocity,
             float smoothTime, float maxSpeed, float deltaTime)
         {
