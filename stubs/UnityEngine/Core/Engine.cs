@@ -18,7 +18,7 @@ namespace UnityEngine
         private static int buildDepth;
 
         // Set by the physics stand-in: the GameObject whose collider is under the mouse, for OnMouseOver.
-        public static Func<GameObject> MousePick;
+        public static Func<GameObject> MousePick = Physics.PickUnderMouse;
 
         // Runs after each frame's LateUpdate; other stand-ins (EventSystem, tweens) hook in here.
         public static event Action AfterLateUpdate;
@@ -250,7 +250,7 @@ namespace UnityEngine
             buildDepth = 0;
             FrameCount = 0;
             AfterLateUpdate = null;
-            MousePick = null;
+            MousePick = Physics.PickUnderMouse;
             Time.Reset();
             Input.Reset();
             SceneManagement.SceneManager.Reset();

@@ -27,7 +27,9 @@ namespace UnityEngine
             }
             else if (File.Exists(basePath + ".png") && !typeof(ScriptableObject).IsAssignableFrom(type) && !typeof(Component).IsAssignableFrom(type))
             {
-                result = (Object)Activator.CreateInstance(type == typeof(Object) ? typeof(Sprite) : type, true);
+                var texture = Texture2D.FromPngFile(basePath + ".png");
+                result = type == typeof(Texture2D) || type == typeof(Texture) ? texture
+                    : (Object)Sprite.Create(texture, new Rect(0, 0, texture.width, texture.height), new Vector2(0.5f, 0.5f), 100f);
             }
             if (result == null) return null;
             result.name = Path.GetFileName(path);
