@@ -14,8 +14,6 @@ namespace UnityEngine.UI
         public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
 
         public RectTransform rectTransform => (RectTransform)transform;
-
-        public Canvas canvas => GetComponentInParent<Canvas>();
     }
 
     public abstract partial class MaskableGraphic : Graphic

@@ -1,6 +1,5 @@
-// Stand-in for UnityEngine.RectTransformUtility: screen points to rect-local points for screen space overlay
-// canvases (null camera), where world units are screen pixels.
-using System;
+// Stand-in for UnityEngine.RectTransformUtility: screen points to rect-local points. With a null camera (screen
+// space overlay) world units are screen pixels; with a camera the point is the ray's hit on the rect's plane.
 
 namespace UnityEngine
 {
@@ -8,8 +7,15 @@ namespace UnityEngine
     {
         public static bool ScreenPointToLocalPointInRectangle(RectTransform rect, Vector2 screenPoint, Camera cam, out Vector2 localPoint)
         {
-            if (cam != null) throw new NotSupportedException("Only screen space overlay canvases (null camera) are handled.");
-            var p = rect.InverseTransformPoint(new Vector3(screenPoint.x, screenPoint.y, rect.position.z));
+            Vector3 world = new Vector3(screenPoint.x, screenPoint.y, rect.position.z);
+            if (cam != null)
+            {
+                var ray = cam.ScreenPointToRay(screenPoint);
+                localPoint = Vector2.zero;
+                if (!new Plane(rect.rotation * Vector3.back, rect.position).Raycast(ray, out float enter)) return false;
+                world = ray.GetPoint(enter);
+            }
+            var p = rect.InverseTransformPoint(world);
             localPoint = new Vector2(p.x, p.y);
             return true;
         }
