@@ -20,6 +20,8 @@ namespace UnityEngine.UI
 
         private int Count => rectChildren.Count;
 
+        internal override int Settings() => HashCode.Combine(base.Settings(), m_CellSize, m_Spacing, m_Constraint, m_ConstraintCount);
+
         // Columns for a given width of the rect.
         private int Columns(float width)
         {

@@ -51,6 +51,9 @@ namespace UnityEngine.UI
 
         public virtual void SetLayoutVertical() => SetAxis(1);
 
+        // The group's own settings, so that changing one lays the children out again.
+        internal virtual int Settings() => HashCode.Combine(m_Padding.left, m_Padding.right, m_Padding.top, m_Padding.bottom, m_ChildAlignment);
+
         protected abstract void CalculateAxis(int axis);
 
         protected abstract void SetAxis(int axis);
@@ -91,7 +94,9 @@ namespace UnityEngine.UI
             child.anchoredPosition = With(child.anchoredPosition, axis, axis == 0 ? pos + s * child.pivot.x : -(pos + s * (1f - child.pivot.y)));
         }
 
-        protected virtual void LateUpdate() => LayoutRebuilder.RebuildIfRoot(this);
+        private int lastInputs;
+
+        protected virtual void LateUpdate() => LayoutRebuilder.RebuildIfRoot(this, ref lastInputs);
     }
 
     public abstract partial class HorizontalOrVerticalLayoutGroup : LayoutGroup
@@ -109,6 +114,8 @@ namespace UnityEngine.UI
         public bool childControlHeight { get => m_ChildControlHeight; set => m_ChildControlHeight = value; }
 
         protected abstract bool IsVertical { get; }
+
+        internal override int Settings() => HashCode.Combine(base.Settings(), m_Spacing, m_ChildForceExpandWidth, m_ChildForceExpandHeight, m_ChildControlWidth, m_ChildControlHeight);
 
         private bool Controls(int axis) => axis == 0 ? m_ChildControlWidth : m_ChildControlHeight;
 
@@ -236,6 +243,8 @@ namespace UnityEngine.UI
             rt.SetSizeWithCurrentAnchors(axis == 0 ? RectTransform.Axis.Horizontal : RectTransform.Axis.Vertical, size);
         }
 
-        protected virtual void LateUpdate() => LayoutRebuilder.RebuildIfRoot(this);
+        private int lastInputs;
+
+        protected virtual void LateUpdate() => LayoutRebuilder.RebuildIfRoot(this, ref lastInputs);
     }
 }

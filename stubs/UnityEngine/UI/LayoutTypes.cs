@@ -126,9 +126,11 @@ namespace UnityEngine.UI
             foreach (var c in ActiveChildren(rt)) SetLayouts(c, axis);
         }
 
-        // A layout component rebuilds each frame (as Unity's canvas update does) when it is the first on
-        // its object and no layout group above it lays it out.
-        internal static void RebuildIfRoot(Behaviour layoutComponent)
+        // Once a frame, a layout component that is the first on its object, with no layout group above it,
+        // rebuilds its subtree when the layout inputs there changed since its last rebuild (children added,
+        // removed, shown, hidden or resized, texts changed), as Unity rebuilds layouts marked dirty. Moving a
+        // child (a tween) does not count, so it is not snapped back.
+        internal static void RebuildIfRoot(Behaviour layoutComponent, ref int lastInputs)
         {
             var rt = layoutComponent.transform as RectTransform;
             if (rt == null) return;
@@ -138,7 +140,29 @@ namespace UnityEngine.UI
             if (parent != null)
                 foreach (var g in parent.GetComponents<ILayoutGroup>())
                     if (!(g is Behaviour b) || b.isActiveAndEnabled) return;
+            int inputs = Inputs(rt);
+            if (inputs == lastInputs) return;
             ForceRebuildLayoutImmediate(rt);
+            lastInputs = Inputs(rt);
+        }
+
+        private static int Inputs(RectTransform rt)
+        {
+            var h = new HashCode();
+            h.Add(rt.GetInstanceID());
+            h.Add(rt.sizeDelta); h.Add(rt.anchorMin); h.Add(rt.anchorMax); h.Add(rt.pivot);
+            if (rt.parent is RectTransform p) h.Add(p.rect.size);
+            foreach (var e in rt.GetComponents<ILayoutElement>())
+            {
+                if (e is LayoutGroup || (e is Behaviour b && !b.isActiveAndEnabled)) continue;
+                h.Add(e.minWidth); h.Add(e.preferredWidth); h.Add(e.flexibleWidth);
+                h.Add(e.minHeight); h.Add(e.preferredHeight); h.Add(e.flexibleHeight);
+            }
+            foreach (var c in rt.GetComponents<Behaviour>()) if (c is ILayoutElement || c is ILayoutController) h.Add(c.enabled);
+            foreach (var g in rt.GetComponents<LayoutGroup>()) h.Add(g.Settings());
+            foreach (var f in rt.GetComponents<ContentSizeFitter>()) h.Add(((int)f.horizontalFit, (int)f.verticalFit));
+            foreach (var c in ActiveChildren(rt)) h.Add(Inputs(c));
+            return h.ToHashCode();
         }
     }
 }
