@@ -245,7 +245,7 @@ namespace UnityEngine
         // Forgets everything: a fresh player, for tests.
         public static void Reset()
         {
-            foreach (var go in all.ToArray()) go.destroyed = true;
+            foreach (var go in all.ToArray()) { go.destroyed = true; foreach (var c in go.components) c.destroyed = true; }
             all.Clear(); coroutines.Clear(); destroyQueue.Clear(); invokes.Clear();
             buildDepth = 0;
             FrameCount = 0;
