@@ -10,9 +10,5 @@ namespace Host
             SceneManager.builders.Clear();
         }
 
-        // The objects that Title makes and keeps across scenes, for a run started in another scene.
-        public static void BuildPersistent()
-        {
-        }
     }
 }
