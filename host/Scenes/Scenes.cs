@@ -1,4 +1,5 @@
 // The host's scene builders: each makes the objects and wiring that the scene's jobs need, as Unity's scene file would.
+using UnityEngine;
 using UnityEngine.SceneManagement;
 
 namespace Host
@@ -10,5 +11,9 @@ namespace Host
             SceneManager.builders.Clear();
         }
 
+        // Parts that other files add to a scene: the pause menu (Room and Open) and the room's shop, sale and bag.
+        static partial void BuildPauseMenu(Transform canvas);
+
+        static partial void BuildShopMenus(Transform canvas);
     }
 }
