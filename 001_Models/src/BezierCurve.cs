@@ -19,6 +19,7 @@ public class BezierCurve : MonoBehaviour
     void Start()
     {
         DrawBezierCurves();
+        FadeIn();
     }
 
     void DrawBezierCurves()

@@ -410,7 +410,7 @@ public class WorldMapCameraController : MonoBehaviour
         // focused.
         if (isFocused)
         {
-            returnToOriginalPosition = true; // 離빨覩迦貢攣끽
+            RestoreOriginalZoomAndPosition(); // 離빨覩迦貢攣끽
         }
         else
         {
@@ -598,8 +598,10 @@ public class WorldMapCameraController : MonoBehaviour
 
     private void RestoreOriginalZoomAndPosition()
     {
-        // Only raises a flag; it changes neither the zoom nor the target position.
+        // Eases back to the view saved before the focus or the overview.
         returnToOriginalPosition = true;
+        targetPosition = originalPosition;
+        virtualCamera.m_Lens.OrthographicSize = originalZoom;
     }
 
     private void SetInitialDistantFocus()
