@@ -404,6 +404,7 @@ public class WorldMapCameraController : MonoBehaviour
             isDistantFocused = false;
             distantButton.interactable = true;
             MoveDragPanelOnScreen(true); // 뻔쓰苟땡뺏膠맣
+            OnTargetPlaneChanged?.Invoke(); // listeners show this plane's markers again
         }
 
         // Each press of a focus button toggles: it focuses when unfocused and returns when
