@@ -11,7 +11,7 @@ namespace Host
     public static partial class Scenes
     {
         // Stages per world, as WorldProgressData holds them; world w's map is centred at x = 60(w-1) on the ground (y 0).
-        public static readonly int[] OpenStages = { 5, 3 };
+        static readonly int[] OpenStages = { 5, 3 };
         const float OpenCameraHeight = 20f, OpenWorldSpacing = 60f;
 
         static void BuildOpen()
