@@ -41,6 +41,7 @@ public class AudioManager : MonoBehaviour
         {
             Instance = this;
             DontDestroyOnLoad(gameObject);
+            SceneManager.sceneLoaded += (scene, mode) => PlaySceneBGM(scene.name);
         }
         else
         {

@@ -66,11 +66,12 @@ public class LoadingScreenManager : MonoBehaviour
 
         var textInfo = loadingText.textInfo;
 
-        initialPositions = new Vector3[textInfo.characterCount];
+        initialPositions = new Vector3[textInfo.characterCount * 4];
         for (int i = 0; i < textInfo.characterCount; i++)
         {
-            // Each character's bottom-left corner is stored as the base position for the wave.
-            initialPositions[i] = textInfo.characterInfo[i].bottomLeft;
+            // Each visible character's four corners are stored as the base positions for the wave.
+            var c = textInfo.characterInfo[i];
+            for (int j = 0; j < 4 && c.isVisible; j++) initialPositions[i * 4 + j] = textInfo.meshInfo[c.materialReferenceIndex].vertices[c.vertexIndex + j];
         }
 
         while (true)
@@ -88,12 +89,11 @@ public class LoadingScreenManager : MonoBehaviour
                 int vertexIndex = charInfo.vertexIndex;
                 var vertices = textInfo.meshInfo[charInfo.materialReferenceIndex].vertices;
 
-                // All four vertices are set to the same point, so the animated characters are
-                // drawn as degenerate quads.
-                vertices[vertexIndex] = initialPositions[i] + offset;          
-                vertices[vertexIndex + 1] = initialPositions[i] + offset;      
-                vertices[vertexIndex + 2] = initialPositions[i] + offset;      
-                vertices[vertexIndex + 3] = initialPositions[i] + offset;     
+                // Each of the four corners moves by the same offset from where it was laid out.
+                vertices[vertexIndex] = initialPositions[i * 4] + offset;
+                vertices[vertexIndex + 1] = initialPositions[i * 4 + 1] + offset;
+                vertices[vertexIndex + 2] = initialPositions[i * 4 + 2] + offset;
+                vertices[vertexIndex + 3] = initialPositions[i * 4 + 3] + offset;
             }
 
             for (int i = 0; i < textInfo.meshInfo.Length; i++)

@@ -56,10 +56,9 @@ public class PaginatedGridController : MonoBehaviour
     void Update()
     {
         // Handle Esc key press to toggle the menu visibility
-        if (isControlEnabled && Input.GetKeyDown(KeyCode.Escape))
+        if ((isControlEnabled || isMenuActive) && Input.GetKeyDown(KeyCode.Escape))
         {
-            // Esc is checked only while control is enabled. Opening the menu disables control, so
-            // Esc cannot close it again; the No button does.
+            // Opening the menu disables control, so Esc also works while the menu is open to close it.
             ToggleMenu();
         }
 

@@ -104,8 +104,8 @@ public class UIPanelSwitcher : MonoBehaviour
                 .SetEase(Ease.OutCubic)
                 .OnComplete(() => {
                     // The old panel is switched off only after the slide, so both are visible
-                    // while it runs.
-                    uiObjects[fromIndex].SetActive(false);
+                    // while it runs, unless it has been brought back meanwhile.
+                    if (currentActiveIndex != fromIndex) uiObjects[fromIndex].SetActive(false);
                 });
 
         // Activated before the tween plays so the incoming panel is seen sliding in.

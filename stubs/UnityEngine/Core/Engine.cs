@@ -253,6 +253,7 @@ namespace UnityEngine
             MousePick = Physics.PickUnderMouse;
             Time.Reset();
             Input.Reset();
+            Application.ResetQuit();
             SceneManagement.SceneManager.Reset();
         }
 
