@@ -99,11 +99,22 @@ namespace Host
             var sb = new StringBuilder();
             sb.AppendLine($"scene: {SceneManager.GetActiveScene().name}");
             foreach (var t in UnityEngine.Object.FindObjectsOfType<TMP_Text>())
-                if (t.enabled && !string.IsNullOrEmpty(t.text)) sb.AppendLine($"  {Engine.PathOf(t.gameObject)}: {t.text.Replace("\n", "\\n")}");
+                if (t.enabled && !string.IsNullOrEmpty(t.text) && OnScreen(t.gameObject)) sb.AppendLine($"  {Engine.PathOf(t.gameObject)}: {t.text.Replace("\n", "\\n")}");
             var panels = Engine.RootObjects().Where(r => r.activeInHierarchy && r.GetComponent<Canvas>() != null)
-                .SelectMany(r => r.transform.Cast<Transform>()).Where(t => t.gameObject.activeInHierarchy).Select(t => Engine.PathOf(t.gameObject));
+                .SelectMany(r => r.transform.Cast<Transform>()).Where(t => t.gameObject.activeInHierarchy && OnScreen(t.gameObject)).Select(t => Engine.PathOf(t.gameObject));
             sb.AppendLine("panels: " + string.Join(", ", panels));
             return sb.ToString();
+        }
+
+        // False for a UI object slid wholly outside its root canvas (a hidden slide-in panel).
+        private static bool OnScreen(GameObject go)
+        {
+            if (!(go.transform is RectTransform rt) || !(go.transform.root is RectTransform root) || root.GetComponent<Canvas>() == null) return true;
+            var a = new Vector3[4];
+            var b = new Vector3[4];
+            rt.GetWorldCorners(a);
+            root.GetWorldCorners(b);
+            return a[2].x > b[0].x && a[0].x < b[2].x && a[2].y > b[0].y && a[0].y < b[2].y;
         }
 
         // A path from the root ("Canvas/Panel/Button") or the unique name of an active object.
