@@ -8,11 +8,11 @@ namespace Host
 {
     public static partial class Scenes
     {
-        // The gallery's books: name, entries (the animation names the story completes), entries per page.
+        // The gallery's books: name, entries (the animation names the story and the room complete), entries per page.
         public static readonly (string name, string[] entries, int perPage)[] GalleryBooks =
         {
-            ("メインストーリー", new[] { "出会い", "買い物", "雨の日", "お祭り", "告白" }, 4),
-            ("おまけ", new[] { "寝顔", "料理" }, 4),
+            ("ストーリー", new[] { "w1-s01", "w1-s02", "w1-s03" }, 2),
+            ("ルーム", new[] { "Talk", "Sleep" }, 2),
         };
 
         static void BuildGallery()

@@ -11,8 +11,8 @@ namespace Host
 {
     public static partial class Scenes
     {
-        // The event that must be completed before the menu shows its gallery button.
-        public const string GalleryEvent = "ギャラリー解放";
+        // The event that must be completed before the menu shows its gallery button: the first story event.
+        public const string GalleryEvent = "w1-s01";
 
         static readonly Vector2 ScreenSize = new Vector2(1920, 1080);
 

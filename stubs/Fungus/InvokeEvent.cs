@@ -1,4 +1,4 @@
-// Stand-in for Fungus's Invoke Event command (static kind): runs its UnityEvent, then the block goes on.
+// Stand-in for Fungus's Invoke Event command: invokes a UnityEvent (the methods wired in the scene), then continues.
 using UnityEngine;
 using UnityEngine.Events;
 
