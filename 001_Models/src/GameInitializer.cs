@@ -360,6 +360,7 @@ public class GameInitializer : IInitializable, IDisposable
         }
 
         _scoreRecordData.clearedTexts++;
+        _gameOverView.AddCorrectCount();
     }
 
     private void OnLimitExceeded() // モデルのイベントにサブスクライブ

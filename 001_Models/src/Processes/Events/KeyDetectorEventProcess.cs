@@ -83,6 +83,7 @@ namespace Processes.Events
                             // The character index must be reset after the new characters are set.
                             // Otherwise typing would resume at the old phrase's position.
                             _currentTypingTextModel.ResetCharactersIndex();//文字列表示インデックスを初期化
+                            _typingTextStoreModel.SetCurrentTypingText(nextTypingText);
 
                             // Misses are reset per phrase, so the miss limit applies to each
                             // phrase separately.
