@@ -16,11 +16,11 @@ namespace Tests
         static TypingTests() => Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
 
         // A fresh player in the Typing scene; a level other than the asset's reloads the scene with it.
-        private void Boot(Enums.DifficultyLevel? level = null, string os = "Windows")
+        private void Boot(Enums.DifficultyLevel? level = null, string os = "Windows", string dataPath = null)
         {
             Debug.echo = false;
             exceptions.Clear();
-            data = Path.Combine(Path.GetTempPath(), "typing-" + Path.GetRandomFileName());
+            data = dataPath ?? Path.Combine(Path.GetTempPath(), "typing-" + Path.GetRandomFileName());
             Player.Boot("Typing", os, data);
             if (level == null) return;
             Assets.Get<DifficultyData>().selectedDifficulty = level.Value;
@@ -42,6 +42,13 @@ namespace Tests
         private static void Type(object keys) { Player.Do("type " + keys); Player.Frames(1); }
 
         private static void TypeRest() => Type(Romaji().rest);
+
+        // Types the rest of the text; the next text shown is never the one now typed.
+        private static void Finish()
+        {
+            TypeRest();
+            Assert.NotEqual(Text("Canvas/Typing/Title"), Text("Canvas/Typing/NextTitle"));
+        }
 
         private static char WrongKey() => Romaji().rest[0] == 'q' ? 'x' : 'q';
 
@@ -88,27 +95,27 @@ namespace Tests
             Player.Wait(3.2f);
             var next = Text("Canvas/Typing/NextTitle");
             Player.Wait(0.5f);
-            TypeRest();
+            Finish();
             Assert.Equal("HP: 20/30", Text("Canvas/Enemy/EnemyHp"));
             Assert.Matches(@"^タイピング速度：\d+\.\d\d keys/sec$", Text("Canvas/Typing/SpeedText"));
             Assert.DoesNotContain("：0.00", Text("Canvas/Typing/SpeedText"));
             Assert.Equal(next, Text("Canvas/Typing/Title"));
 
-            TypeRest();
-            TypeRest();
+            Finish();
+            Finish();
             Assert.Equal("XP: 8/10", Text("Canvas/Player/Exp"));
             Player.Wait(4f);
             Assert.Equal("F：2/3", Text("Canvas/Enemy/Floor"));
             Assert.Equal("HP: 30/30", Text("Canvas/Enemy/EnemyHp"));
 
-            for (int i = 0; i < 3; i++) TypeRest();
+            for (int i = 0; i < 3; i++) Finish();
             Assert.Equal("Lv: 2\nHP: 120/120", Text("Canvas/Player/Status"));
             Assert.Equal("XP: 6/20", Text("Canvas/Player/Exp"));
             Player.Wait(6f);
             Assert.Equal("F：3/3", Text("Canvas/Enemy/Floor"));
             Assert.NotNull(GameObject.Find("Boss(Clone)"));
 
-            for (int i = 0; i < 3; i++) TypeRest();
+            for (int i = 0; i < 3; i++) Finish();
             Player.Wait(10f);
             Assert.Matches(@"^Time: <size=150%>\d+\.\d\d</size>秒$", Text("Canvas/Result/TimeText"));
             Assert.Matches(@"^Speed: <size=150%>\d+\.\d\d</size> keys/sec$", Text("Canvas/Result/SpeedAverageText"));
@@ -228,6 +235,64 @@ namespace Tests
             Player.Do("click BackButton");
             Player.Wait(1.2f);
             Assert.Equal("Open", SceneManager.GetActiveScene().name);
+            Assert.Empty(exceptions);
+        }
+
+        [Fact]
+        public void OnlyWindowsAndMacStartTheTyping()
+        {
+            Boot(os: "Linux");
+            Player.Wait(3.2f);
+            Type("a");
+            Player.Wait(25f);
+            Assert.Equal("", Text("Canvas/Typing/Title"));
+            Assert.Equal("", Text("Canvas/Typing/Timer/TimerText"));
+            Assert.Equal("Lv: 1\nHP: 100/100", Text("Canvas/Player/Status"));
+        }
+
+        [Fact]
+        public void MissesCountPerTextAndAShieldCardTakesOneAttack()
+        {
+            Boot();
+            var shield = ScriptableObject.CreateInstance<CardEffect>();
+            shield.EffectType = CardEffectType.NullifyDamage;
+            shield.Value = 1;
+            Assets.Get<CardData>().SwapCardEffect(shield);
+            Player.Do("scene Typing");
+            Player.Wait(3.2f);
+            Assert.Equal("1", Text("Canvas/Player/ShieldCount"));
+
+            for (int i = 0; i < 4; i++) Type(WrongKey());
+            TypeRest();
+            Assert.Equal("Miss：<size=200%>0/5</size>", Text("Canvas/Typing/MissText"));
+            for (int i = 0; i < 4; i++) Type(WrongKey());
+            Assert.Equal("Lv: 1\nHP: 100/100", Text("Canvas/Player/Status"));
+
+            Type(WrongKey());
+            Player.Wait(1f);
+            Assert.Equal("Lv: 1\nHP: 100/100", Text("Canvas/Player/Status"));
+            Assert.False(Active("Canvas/Player/ShieldIcon"));
+            for (int i = 0; i < 5; i++) Type(WrongKey());
+            Assert.Equal("Lv: 1\nHP: 70/100", Text("Canvas/Player/Status"));
+        }
+
+        [Fact]
+        public void ASavedMapDoesNotBreakTheBattleAndGameOverResetsIt()
+        {
+            var dir = Path.Combine(Path.GetTempPath(), "typing-" + Path.GetRandomFileName());
+            var file = Path.Combine(dir, "SavedMaps", "ProgressData.json");
+            Directory.CreateDirectory(Path.GetDirectoryName(file));
+            File.WriteAllText(file, "{\"mapWidth\":1,\"mapHeight\":1,\"tileSize\":1,\"displayScale\":1,\"yScale\":1,\"hexTileDataList\":[{\"size\":1,\"displayScale\":1}]}");
+            Boot(dataPath: dir);
+            Assets.Get<PlayerStatusData>().hp = 30;
+            Player.Do("scene Typing");
+            Player.Wait(3.2f);
+            Assert.NotEqual("", Romaji().rest);
+
+            for (int i = 0; i < 5; i++) Type(WrongKey());
+            Player.Wait(3.5f);
+            Player.Do("click BackButton");
+            Assert.Empty(JsonUtility.FromJson<HexEditor.HexTileManagerData>(File.ReadAllText(file)).hexTileDataList);
             Assert.Empty(exceptions);
         }
     }
