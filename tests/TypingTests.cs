@@ -261,6 +261,8 @@ namespace Tests
             Player.Do("scene Typing");
             Player.Wait(3.2f);
             Assert.Equal("1", Text("Canvas/Player/ShieldCount"));
+            Assert.True(Active("Canvas/Card/CardIcon"));
+            Assert.Equal("1", Text("Canvas/Card/CardValue"));
 
             for (int i = 0; i < 4; i++) Type(WrongKey());
             TypeRest();
