@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Text.RegularExpressions;
 using Host;
@@ -10,18 +11,16 @@ namespace Tests
 {
     public class TypingTests
     {
-        private string data;
-        private static readonly System.Collections.Generic.List<string> exceptions = new System.Collections.Generic.List<string>();
+        private static readonly List<string> exceptions = new List<string>();
 
         static TypingTests() => Application.logMessageReceived += (text, stack, type) => { if (type == LogType.Exception) exceptions.Add(text + stack); };
 
         // A fresh player in the Typing scene; a level other than the asset's reloads the scene with it.
-        private void Boot(Enums.DifficultyLevel? level = null, string os = "Windows", string dataPath = null)
+        private static void Boot(Enums.DifficultyLevel? level = null, string os = "Windows", string dataPath = null)
         {
             Debug.echo = false;
             exceptions.Clear();
-            data = dataPath ?? Path.Combine(Path.GetTempPath(), "typing-" + Path.GetRandomFileName());
-            Player.Boot("Typing", os, data);
+            Player.Boot("Typing", os, dataPath ?? Path.Combine(Path.GetTempPath(), "typing-" + Path.GetRandomFileName()));
             if (level == null) return;
             Assets.Get<DifficultyData>().selectedDifficulty = level.Value;
             Player.Do("scene Typing");
@@ -205,7 +204,7 @@ namespace Tests
         }
 
         // Clears a one-floor stage of the level: its enemy falls to one text.
-        private void ClearOneFloor(Enums.DifficultyLevel level)
+        private static void ClearOneFloor(Enums.DifficultyLevel level)
         {
             Boot(level);
             var row = Assets.Get<ActorData>().enemy.Find(e => e.id == level);
