@@ -11,6 +11,7 @@ namespace Host
             SceneManager.builders.Clear();
             SceneManager.builders["Title"] = BuildTitle;
             SceneManager.builders["Gallery"] = BuildGallery;
+            SceneManager.builders["Typing"] = BuildTyping;
         }
 
         // Parts that other files add to a scene: the pause menu (Room and Open) and the room's shop, sale and bag.
