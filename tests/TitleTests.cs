@@ -77,22 +77,22 @@ namespace Tests
             Assert.Contains("Menu/MapButton/Label: マップへ", Player.Show());
 
             Player.Do("click InventoryButton");
-            Assert.Contains("Confirm/Message: 所持品を確認します", Player.Show());
+            Assert.Contains("ConfirmDialog/Message: 所持品を確認します", Player.Show());
             Player.Do("click CancelButton");
-            Assert.DoesNotContain("Confirm/Message", Player.Show());
+            Assert.DoesNotContain("ConfirmDialog/Message", Player.Show());
 
             Do("click InventoryButton", "click ConfirmButton", "wait 0.6");
-            Assert.Contains("Inventory/Items/Title", Player.Show());
+            Assert.Contains("InventoryPanel/Items/Title", Player.Show());
             Do("click TabGoods", "wait 0.6");
-            Assert.Contains("Inventory/Goods/Title", Player.Show());
-            Assert.DoesNotContain("Inventory/Items/Title", Player.Show());
+            Assert.Contains("InventoryPanel/Goods/Title", Player.Show());
+            Assert.DoesNotContain("InventoryPanel/Items/Title", Player.Show());
 
             // Escape closes the menu with its open panel; the next Escape opens the menu alone.
             Do("key Escape", "wait 0.6");
-            Assert.DoesNotContain("Inventory/", Player.Show());
+            Assert.DoesNotContain("InventoryPanel/", Player.Show());
             Assert.DoesNotContain("Menu/", Player.Show());
             Do("key Escape", "wait 0.6", "click MapButton");
-            Assert.Contains("Confirm/Message: ワールドマップを\\n開きます", Player.Show());
+            Assert.Contains("ConfirmDialog/Message: ワールドマップを\\n開きます", Player.Show());
             Do("click ConfirmButton", "wait 1.2");
             Assert.Equal("Open", Scene);
         }
@@ -212,8 +212,8 @@ namespace Tests
             Player.Frames(2);
             OpenMenuPanel("OptionButton");
             Do("click TabOther", "frames 5", "click TabSound", "wait 0.6");
-            Assert.Contains("Options/Sound/Title", Player.Show());
-            Assert.DoesNotContain("Options/Other/", Player.Show());
+            Assert.Contains("OptionPanel/Sound/Title", Player.Show());
+            Assert.DoesNotContain("OptionPanel/Other/", Player.Show());
         }
 
         [Fact]
@@ -233,7 +233,7 @@ namespace Tests
         {
             Boot("Open");
             Do("frames 2", "key Escape", "wait 0.6", "click HomeButton");
-            Assert.Contains("Confirm/Message: 自宅へ戻ります", Player.Show());
+            Assert.Contains("ConfirmDialog/Message: 自宅へ戻ります", Player.Show());
             Do("click ConfirmButton", "wait 1.2");
             Assert.Equal("Room", Scene);
         }

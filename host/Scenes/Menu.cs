@@ -34,10 +34,10 @@ namespace Host
                 ("eventManager", Assets.Get<EventManager>()), ("requiredEventName", GalleryEvent));
 
             // The slide-in panels, each with its tabbed pages.
-            var record = TabPanel("Records", canvas, "Scores", "History");
-            var inventory = TabPanel("Inventory", canvas, "Items", "Goods");
-            var shop = TabPanel("Shop", canvas, "Buy", "Sell");
-            var option = TabPanel("Options", canvas, "Sound", "Other");
+            var record = TabPanel("RecordPanel", canvas, "Scores", "History");
+            var inventory = TabPanel("InventoryPanel", canvas, "Items", "Goods");
+            var shop = TabPanel("ShopPanel", canvas, "Buy", "Sell");
+            var option = TabPanel("OptionPanel", canvas, "Sound", "Other");
 
             // Options: the volume sliders, the link, the help panel (EscPanelActive) and the credits (CanvasToggle).
             var sound = option.pages[0].transform;
@@ -57,7 +57,7 @@ namespace Host
                 ("toggleButton", Btn("CreditsButton", other, "クレジット", new Vector2(0, -100))));
 
             // The confirm dialog, and the controller with its flowchart's ToMap and ToRoom blocks.
-            var confirm = Panel("Confirm", canvas, new Vector2(800, 400), Vector2.zero);
+            var confirm = Panel("ConfirmDialog", canvas, new Vector2(800, 400), Vector2.zero);
             var message = Text("Message", confirm.transform, "", new Vector2(0, 80));
             var ok = Btn("ConfirmButton", confirm.transform, "確認", new Vector2(-160, -100));
             var cancel = Btn("CancelButton", confirm.transform, "キャンセル", new Vector2(160, -100));
