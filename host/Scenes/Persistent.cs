@@ -21,7 +21,6 @@ namespace Host
 
         public static void BuildPersistent()
         {
-            Engine.BeginBuild();
             var audio = Build.Go("AudioManager");
             var clip = new System.Func<string, AudioClip>(n => AudioClip.Create(n, 44100 * 2, 2, 44100, false));
             var bgm = ScriptableObject.CreateInstance<SceneBGMData>();
@@ -53,7 +52,6 @@ namespace Host
             var states = new List<ScriptableObject>();
             foreach (var n in StateAssets) states.Add(Asset(n));
             Build.Add<ScriptableObjectManager>(Build.Go("ScriptableObjectManager"), ("scriptableObjects", states));
-            Engine.EndBuild();
         }
 
         private static TMP_FontAsset Font(string name)
