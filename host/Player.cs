@@ -31,7 +31,12 @@ namespace Host
             };
             Application.persistentDataPath = dataPath ?? Path.Combine(Path.GetDirectoryName(Application.dataPath), ".save");
             Scenes.Register();
-            if (scene != "Title") Scenes.BuildPersistent();
+            if (scene != "Title")
+            {
+                Engine.BeginBuild(); // Awake after the fields are set, as in the Title scene that makes these
+                Scenes.BuildPersistent();
+                Engine.EndBuild();
+            }
             SceneManager.LoadNow(scene);
             Console.WriteLine($"[scene] {scene}");
         }

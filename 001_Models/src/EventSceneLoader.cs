@@ -91,6 +91,7 @@ public class EventSceneLoader : MonoBehaviour
         }
         if (shopInventoryManager != null)
         {
+            shopInventoryManager.OnBuyEventItem -= OnBuyEventItemHandler;
             shopInventoryManager.OnBuyEventItem += OnBuyEventItemHandler; 
         }
         else
