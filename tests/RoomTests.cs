@@ -64,7 +64,7 @@ namespace Tests
             Assert.Contains("Prompts/ToBedroom/Text: E: 寝室へ", Player.Show());
             Player.Do("key E");
             Assert.Equal(1, rpm.groundPlaneIndex);
-            Assert.Equal(new[] { false, true, false, false }, rpm.roomObjects.Select(r => r.activeSelf));
+            Assert.Equal(new[] { false, true, false, false, false }, rpm.roomObjects.Select(r => r.activeSelf));
             Assert.Equal(new Vector3(27f, 0f, 0f), P.position);
             Assert.Equal(P.position, Player.Find("Heroine").transform.position);
             Assert.InRange((float)Build.Get(ecm, "lastRandomTime"), 60f, 70f);
@@ -106,7 +106,7 @@ namespace Tests
             Player.Wait(2.5f);
             Assert.Equal(3, rpm.groundPlaneIndex);
             Assert.Equal(new Vector3(87f, 0f, 0f), P.position);
-            Assert.Contains("Rooms/Room3/Label: 広い部屋", Player.Show());
+            Assert.Contains("Rooms/Room3/Label: 二号室", Player.Show());
             Assert.Equal(0f, rpm.fadeInOut.GetComponent<CanvasGroup>().alpha);
         }
 
@@ -121,7 +121,7 @@ namespace Tests
             Assert.Contains("HeroinePage/Level: Lv2", show);
             Assert.Contains("HeroinePage/SituationTitles: おしゃべり\\n添い寝\\n", show);
             Assert.Contains("HeroinePage/SituationCounts: 2回\\n1回\\n", show);
-            Assert.Contains("Goods4001/Name: プレゼント", show);
+            Assert.Contains("Goods4001/Name: お守り", show);
             Assert.Contains("Goods4001/Quantity: 0", show);
             Assert.Contains("HeroinePage/IsNLock/Text: ロック中", show);
             Assert.DoesNotContain("IsGLock", show);

@@ -12,8 +12,8 @@ namespace Host
 {
     public static partial class Scenes
     {
-        // Story events: set waiting by a stage clear (map name) or a shop item; those listed here play in the room.
-        public static readonly List<string> StoryEvents = new List<string> { "w1-s01", "w1-s02", "w1-s03" };
+        // Story events a stage clear sets waiting (by map name); the shop's key sets "Event_Key". Those listed last play in the room.
+        public static readonly List<string> StageEvents = new List<string> { "w1-s01", "w1-s02", "w1-s03" };
         public static readonly List<string> RoomStoryEvents = new List<string> { "w1-s03" };
 
         static void BuildRoom()
@@ -32,8 +32,8 @@ namespace Host
             Build.Go("Model", player.transform).AddComponent<SpriteRenderer>();
             var rpm = player.AddComponent<RoomPlayerMovement>();
 
-            // Rooms 0 living room, 1 bedroom, 2 event stage, 3 large room (the sofa's layout); room i lies at x = 30 i.
-            string[] names = { "居間", "寝室", "イベント", "広い部屋" };
+            // Rooms 0 living room, 1 bedroom, 2 event stage, 3 and 4 the rooms the keys 4002 and 4003 open; room i lies at x = 30 i.
+            string[] names = { "居間", "寝室", "イベント", "二号室", "三号室" };
             var rooms = Build.Go("Rooms");
             var floors = Build.Go("Floors");
             var gens = new List<PolygonMeshColliderGenerator>();
@@ -104,13 +104,16 @@ namespace Host
             {
                 new Info.EventColliderInfo { collider = Area("Sofa0", 0, -1f, 2.2f, 2f, 1.2f), targetIndex = 2, canvas = talk, relatedGroupedObjectIndex = 0, eventname = "Talk" },
                 new Info.EventColliderInfo { collider = Area("Bed1", 1, 3f, 2.2f, 2f, 1.2f), targetIndex = 2, canvas = bed, isBed = true, relatedGroupedObjectIndex = 3, eventname = "Sleep" },
-                new Info.EventColliderInfo { collider = Area("Sofa3", 3, -1f, 2.2f, 2f, 1.2f), targetIndex = 2, canvas = talk, eventname = "Talk" },
-                new Info.EventColliderInfo { collider = Area("Bed3", 3, 3f, 2.2f, 2f, 1.2f), targetIndex = 2, canvas = bed, isBed = true, eventname = "Sleep" },
             };
             // The entrance sends the heroine out or calls her back.
             rpm.specialColliderInfos = new List<Info.SpecialColliderInfo>();
-            foreach (int room in new[] { 0, 3 })
+            foreach (int room in new[] { 0, 3, 4 })
             {
+                if (room > 0)
+                {
+                    rpm.eventColliderInfos.Add(new Info.EventColliderInfo { collider = Area("Sofa" + room, room, -1f, 2.2f, 2f, 1.2f), targetIndex = 2, canvas = talk, eventname = "Talk" });
+                    rpm.eventColliderInfos.Add(new Info.EventColliderInfo { collider = Area("Bed" + room, room, 3f, 2.2f, 2f, 1.2f), targetIndex = 2, canvas = bed, isBed = true, eventname = "Sleep" });
+                }
                 var info = new Info.SpecialColliderInfo { collider = Area("Entrance" + room, room, -4.5f, 0f, 1f, 2f), canvas = entrance, onInteract = new UnityEvent() };
                 info.onInteract.AddListener(() => follower.isVisible = !follower.isVisible);
                 rpm.specialColliderInfos.Add(info);
@@ -185,7 +188,10 @@ namespace Host
             rpm.meshGenerators = gens;
             rpm.startPositions = starts;
             rpm.roomObjects = roomObjects;
-            rpm.itemGroundPlaneMappings = new List<Info.ItemGroundPlaneMapping> { new Info.ItemGroundPlaneMapping { itemId = 4002, groundPlaneIndex = 3 } };
+            rpm.itemGroundPlaneMappings = new List<Info.ItemGroundPlaneMapping>
+            {
+                new Info.ItemGroundPlaneMapping { itemId = 4002, groundPlaneIndex = 3 }, new Info.ItemGroundPlaneMapping { itemId = 4003, groundPlaneIndex = 4 },
+            };
             rpm.mainCamera = cam;
             rpm.cameraOffset = new Vector3(0f, 0f, -30f);
             rpm.animator = playerAnim;
@@ -200,7 +206,7 @@ namespace Host
 
             // Waiting story events: the loader (kept across scenes), the checker a stage clear calls, the debug T key, the N/G keys.
             Build.Add<EventSceneLoader>(Build.Go("EventSceneLoader"), ("eventManager", events), ("storySceneExceptionList", new List<string>(RoomStoryEvents)));
-            Build.Add<EventStringChecker>(Build.Go("EventStringChecker"), ("eventManager", events), ("predefinedEventNames", new List<string>(StoryEvents)));
+            Build.Add<EventStringChecker>(Build.Go("EventStringChecker"), ("eventManager", events), ("predefinedEventNames", new List<string>(StageEvents)));
             Build.Add<EventTestScript>(Build.Go("EventTestScript"), ("roomPlayerMovement", rpm));
             Build.Add<AnimatorToggleController>(Build.Go("AnimatorToggleController"), ("animators", animators));
             Build.Add<EventSystem>(Build.Go("EventSystem"));
@@ -210,8 +216,7 @@ namespace Host
         static List<EventProgressDisplay.EventText> EventTexts()
         {
             var list = new List<EventProgressDisplay.EventText>();
-            string[] titles = { "第1話 はじめての夜", "第2話 ふたりの約束", "第3話 小さなお祝い" };
-            for (int i = 0; i < StoryEvents.Count; i++) list.Add(new EventProgressDisplay.EventText { eventName = StoryEvents[i], eventTextContent = titles[i] });
+            foreach (var story in Stories) list.Add(new EventProgressDisplay.EventText { eventName = story.name, eventTextContent = story.title });
             return list;
         }
     }
@@ -323,7 +328,7 @@ namespace Host
         public static void StoryBlock(GameObject flowchart, Character heroine, string name)
         {
             var commands = new List<Command>();
-            foreach (var line in Scenes.StoryLines[name]) commands.Add(Say(flowchart, heroine, line));
+            foreach (var line in System.Array.Find(Scenes.Stories, s => s.name == name).lines) commands.Add(Say(flowchart, heroine, line));
             commands.Add(Build.Add<HideSayDialogCommand>(flowchart, ("autoProceed", true), ("waitTime", 0.5f)));
             Block(flowchart, name, commands.ToArray());
         }

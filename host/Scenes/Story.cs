@@ -1,5 +1,4 @@
 // The story scene: a Fungus flowchart with a message block per story event, and the way back to the room.
-using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.EventSystems;
 
@@ -7,12 +6,13 @@ namespace Host
 {
     public static partial class Scenes
     {
-        // The lines of each story event (EventSceneLoader broadcasts the event's name).
-        public static readonly Dictionary<string, string[]> StoryLines = new Dictionary<string, string[]>
+        // Each story event (EventSceneLoader broadcasts its name): the title the room shows once it is done, and its lines.
+        public static readonly (string name, string title, string[] lines)[] Stories =
         {
-            ["w1-s01"] = new[] { "はじめまして。今日からよろしくね。", "ここがあなたの部屋？ちょっと散らかってるね。" },
-            ["w1-s02"] = new[] { "ねえ、約束して。次の冒険も無事に帰ってくるって。" },
-            ["w1-s03"] = new[] { "ステージクリアおめでとう！ささやかだけどお祝いしよう。" },
+            ("w1-s01", "第1話 はじめての夜", new[] { "はじめまして。今日からよろしくね。", "ここがあなたの部屋？ちょっと散らかってるね。" }),
+            ("w1-s02", "第2話 ふたりの約束", new[] { "ねえ、約束して。次の冒険も無事に帰ってくるって。" }),
+            ("Event_Key", "番外編 新しい鍵", new[] { "二号室の鍵？ふたりで見に行こうよ！" }),
+            ("w1-s03", "第3話 小さなお祝い", new[] { "ステージクリアおめでとう！ささやかだけどお祝いしよう。" }),
         };
 
         static void BuildStory()
@@ -22,7 +22,7 @@ namespace Host
             var heroine = RoomKit.Dialog();
             var flowchart = Build.Go("Flowchart");
             flowchart.AddComponent<Fungus.Flowchart>();
-            foreach (var name in StoryEvents) if (!RoomStoryEvents.Contains(name)) RoomKit.StoryBlock(flowchart, heroine, name);
+            foreach (var story in Stories) if (!RoomStoryEvents.Contains(story.name)) RoomKit.StoryBlock(flowchart, heroine, story.name);
             var canvas = RoomKit.Canvas("StoryCanvas");
             var back = RoomKit.Button("Back", canvas.transform, "部屋に戻る");
             Build.Add<FadeOutAndSwitchScene>(canvas, ("fadeOutButton", back), ("fadeInOutComponent", fade), ("targetSceneName", "Room"));
