@@ -9,6 +9,7 @@ namespace Host
         public static void Register()
         {
             SceneManager.builders.Clear();
+            SceneManager.builders["Typing"] = BuildTyping;
             SceneManager.builders["Room"] = BuildRoom;
             SceneManager.builders["Story"] = BuildStory;
         }
