@@ -72,9 +72,9 @@ namespace Tests
         {
             Boot("Room");
             Player.Frames(2);
-            Assert.DoesNotContain("Menu/MapButton", Player.Show());
+            Assert.DoesNotContain("MainMenu/MapButton", Player.Show());
             Do("key Escape", "wait 0.6");
-            Assert.Contains("Menu/MapButton/Label: マップへ", Player.Show());
+            Assert.Contains("MainMenu/MapButton/Label: マップへ", Player.Show());
 
             Player.Do("click InventoryButton");
             Assert.Contains("ConfirmDialog/Message: 所持品を確認します", Player.Show());
@@ -90,7 +90,7 @@ namespace Tests
             // Escape closes the menu with its open panel; the next Escape opens the menu alone.
             Do("key Escape", "wait 0.6");
             Assert.DoesNotContain("InventoryPanel/", Player.Show());
-            Assert.DoesNotContain("Menu/", Player.Show());
+            Assert.DoesNotContain("MainMenu/", Player.Show());
             Do("key Escape", "wait 0.6", "click MapButton");
             Assert.Contains("ConfirmDialog/Message: ワールドマップを\\n開きます", Player.Show());
             Do("click ConfirmButton", "wait 1.2");

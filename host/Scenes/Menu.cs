@@ -23,7 +23,7 @@ namespace Host
             var fade = Object.FindObjectOfType<FadeInOut>(true) ?? FadeOverlay(canvas);
 
             // The menu: its buttons in the order DynamicCanvasController numbers its actions.
-            var menu = Panel("Menu", canvas, new Vector2(480, 1080), new Vector2(-720, 0));
+            var menu = Panel("MainMenu", canvas, new Vector2(480, 1080), new Vector2(-720, 0));
             var menuToggle = Build.Add<CanvasToggleController>(menu, ("canvasPanel", menu.transform), ("isCanvasVisible", false));
             string[] labels = { open ? "自宅へ" : "マップへ", "ショップ", "所持品", "ギャラリー", "スコアボード", "終了", "オプション" };
             string[] names = { open ? "HomeButton" : "MapButton", "ShopButton", "InventoryButton", "GalleryButton", "RecordButton", "QuitButton", "OptionButton" };
