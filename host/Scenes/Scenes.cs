@@ -9,6 +9,11 @@ namespace Host
         public static void Register()
         {
             SceneManager.builders.Clear();
+            SceneManager.builders["Title"] = BuildTitle;
+            SceneManager.builders["Gallery"] = BuildGallery;
+            SceneManager.builders["Typing"] = BuildTyping;
+            SceneManager.builders["Room"] = BuildRoom;
+            SceneManager.builders["Story"] = BuildStory;
             SceneManager.builders["Open"] = BuildOpen;
         }
 
