@@ -74,7 +74,7 @@ namespace Host
                 // The world's stages on the ground, its route through them and its region highlight.
                 var world = Build.Go($"World{w}");
                 world.transform.position = new Vector3(cx, 0f, 0f);
-                if (w == 1) { home = Build.Go("Castle", world.transform).transform; home.localPosition = new Vector3(5f, 0f, 3f); }
+                if (w == 1) { home = Build.Go("Castle", world.transform).transform; home.localPosition = new Vector3(-10f, 0f, 0f); }
                 int n = OpenStages[w - 1];
                 var targets = new Transform[n];
                 for (int j = 0; j < n; j++)
