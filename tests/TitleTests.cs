@@ -239,16 +239,6 @@ namespace Tests
         }
 
         [Fact]
-        public void EscapeClosesTheGalleryQuestionAndGivesTheKeysBack()
-        {
-            Boot("Gallery");
-            Do("frames 2", "key Escape", "key Escape");
-            Assert.DoesNotContain("BackMenu", Player.Show());
-            Player.Do("key RightArrow");
-            Assert.Contains("PageText: 2 / 2", Player.Show());
-        }
-
-        [Fact]
         public void TheLoadingLabelWavesWithoutLosingItsLetters()
         {
             Boot("Title");

@@ -56,9 +56,10 @@ public class PaginatedGridController : MonoBehaviour
     void Update()
     {
         // Handle Esc key press to toggle the menu visibility
-        if ((isControlEnabled || isMenuActive) && Input.GetKeyDown(KeyCode.Escape))
+        if (isControlEnabled && Input.GetKeyDown(KeyCode.Escape))
         {
-            // Opening the menu disables control, so Esc also works while the menu is open to close it.
+            // Esc is checked only while control is enabled. Opening the menu disables control, so
+            // Esc cannot close it again; the No button does.
             ToggleMenu();
         }
 
