@@ -106,11 +106,14 @@ namespace Host
             return sb.ToString();
         }
 
-        // A path from the root ("Canvas/Panel/Button") or the unique name of an active object.
+        // A path from the root ("Canvas/Panel/Button") or the unique name of an active object; "Name#2" is the second of several.
         public static GameObject Find(string path)
         {
+            int hash = path.LastIndexOf('#'), nth = 0;
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out nth)) path = path.Substring(0, hash);
             var all = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).ToList();
             var byPath = all.Where(g => Engine.PathOf(g) == path || Engine.PathOf(g).EndsWith("/" + path)).ToList();
+            if (nth > 0 && nth <= byPath.Count) return byPath[nth - 1];
             if (byPath.Count == 1) return byPath[0];
             if (byPath.Count > 1) return byPath.FirstOrDefault(g => Engine.PathOf(g) == path) ?? throw new ArgumentException($"'{path}' names {byPath.Count} objects");
             throw new ArgumentException($"no active object '{path}'");

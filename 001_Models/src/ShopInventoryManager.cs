@@ -44,6 +44,7 @@ public class ShopInventoryManager : MonoBehaviour
 
     public GoodsInventory goodsInventory;
     public PlayerInventory playerInventory;
+    public PurchaseItemDisplay purchaseItemDisplay;
 
     [Header("Detail Scroll View Elements")]
     public ScrollRect detailScrollView;
@@ -102,6 +103,7 @@ public class ShopInventoryManager : MonoBehaviour
             {
                 SetShopLevel(shopLevelIndex);
                 PopulateShop();
+                UpdateShopButtons();
             }
         };
 
@@ -411,6 +413,7 @@ public class ShopInventoryManager : MonoBehaviour
             AudioManager.Instance.PlaySFX("レジ");
 
             goodsInventory.AddGoods(selectedGoods.id, selectedQuantity, playerItemData);
+            purchaseItemDisplay?.ShowPurchasedItems(new List<GoodsInventory.InventoryGoodsData> { new GoodsInventory.InventoryGoodsData { id = selectedGoods.id, name = selectedGoods.name, sprite = selectedGoods.sprite, quantity = selectedQuantity } });
 
             Debug.Log($"Purchased {selectedQuantity} of {selectedGoods.name} for {totalPrice} money.");
 

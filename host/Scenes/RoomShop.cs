@@ -1,0 +1,185 @@
+// The room menu's shop (buying goods), sale of exchange items, goods bag, purchase drop and the inventory checks.
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        static partial void BuildShopMenus(Transform canvas)
+        {
+            var items = Assets.Get<PlayerItemData>();
+            var goods = Assets.Get<GoodsInventory>();
+            var player = Assets.Get<PlayerInventory>();
+
+            // Shop: goods list, confirmation panel (details, owned count, quantity), purchase panel.
+            var shop = Rect("Shop", canvas, 900, 1000, -450, 0);
+            var (shopList, shopContent) = Scroll("List", shop, 800, 600, 0, 150, true);
+            var confirm = Rect("Confirm", shop, 800, 500, 0, -200);
+            var detail = Detail(confirm);
+            var qty = Rect("Quantity", confirm, 400, 80, 0, -100);
+            var counter = Build.Add<IncrementDecrementController>(qty.gameObject, ("numberText", Text("Number", qty, "1")),
+                ("incrementButton", Btn("Plus", qty, "+")), ("decrementButton", Btn("Minus", qty, "-")), ("resetButton", Btn("Reset", qty, "1")));
+            var purchase = Rect("Purchase", shop, 800, 300, 0, -200);
+            var drop = Rect("Drop", canvas, 400, 600, 700, 0);
+            var bagIcon = Rect("BagIcon", drop, 80, 80, 0, -250);
+            bagIcon.gameObject.AddComponent<Image>();
+            bagIcon.gameObject.SetActive(false);
+            var dropRow = Prefab("PurchaseDrop", 300, 60);
+            Text("ItemText", dropRow);
+            Rect("ItemIcon", dropRow, 60, 60).gameObject.AddComponent<Image>();
+            var display = Build.Add<PurchaseItemDisplay>(drop.gameObject, ("slideRangePanel", drop), ("purchaseItemPrefab", dropRow.gameObject), ("bagIcon", bagIcon.gameObject));
+            Build.Add<ShopInventoryManager>(shop.gameObject,
+                ("eventManager", Assets.Get<EventManager>()), ("worldProgressData", Assets.Get<WorldProgressData>()), ("playerItemData", items),
+                ("worldStageShopLevels", new List<ShopInventoryManager.WorldStageShopLevel>
+                {
+                    new ShopInventoryManager.WorldStageShopLevel { worldStage = "w1-s01", shopLevel = 1 },
+                    new ShopInventoryManager.WorldStageShopLevel { worldStage = "w1-s02", shopLevel = 2, itemId = 4003 },
+                }),
+                ("itemEvents", new List<ShopInventoryManager.ItemEvent> { new ShopInventoryManager.ItemEvent { itemId = 4002, eventName = "Event_Key" } }),
+                ("buttonPrefab", ShopButton()), ("contentPanel", shopContent), ("scrollRect", shopList),
+                ("confirmationPanel", confirm.gameObject), ("messageText", Text("Message", confirm)), ("itemQuantityText", Text("Owned", confirm)),
+                ("confirmButton", Btn("OK", confirm, "購入")), ("cancelButton", Btn("Cancel", confirm, "やめる")), ("incrementDecrementController", counter),
+                ("purchasePanel", purchase.gameObject), ("purchaseMessageText", Text("Message", purchase)),
+                ("purchaseConfirmButton", Btn("OK", purchase, "はい")), ("purchaseCancelButton", Btn("Cancel", purchase, "いいえ")),
+                ("goodsInventory", goods), ("playerInventory", player), ("detailScrollView", detail.scroll), ("detailText", detail.text),
+                ("purchaseItemDisplay", display));
+
+            // Sale: the sell button and exchange-item list in the shop, the dialog, and the same list in the bag.
+            var bag = Rect("Bag", canvas, 900, 1000, 450, 0);
+            var dialog = Rect("SaleDialog", canvas, 600, 300);
+            Build.Add<ShopSale>(Rect("Sale", shop, 800, 120, 0, 450).gameObject,
+                ("canvasObject", dialog.gameObject), ("messageText", Text("Message", dialog)),
+                ("confirmButton", Btn("OK", dialog, "")), ("cancelButton", Btn("Cancel", dialog, "やめる")),
+                ("initialButtons", new List<Button> { Btn("SellButton", shop, "売却") }), ("inventory", player),
+                ("shopscrollViewHandler", ExchangeList(shop, player)), ("invscrollViewHandler", ExchangeList(bag, player)));
+
+            // Bag: usable goods list, HP text and gauge, the special item slots, the use panel.
+            var (bagList, bagContent) = Scroll("List", bag, 800, 400, 0, 250, true);
+            var gauge = Rect("Gauge", bag, 300, 20, 0, 420);
+            var use = Rect("Confirm", bag, 800, 400, 0, -300);
+            var useDetail = Detail(use);
+            var slots = new List<(string, object)>();
+            for (int id = 4001; id <= 4004; id++) slots.Add(("canvas" + id, GoodsSlot("Canvas" + id, bag, -300 + (id - 4001) * 200, 0).gameObject));
+            var fields = new List<(string, object)>
+            {
+                ("goodsInventory", goods), ("buttonPrefab", BagButton()), ("contentPanel", bagContent), ("scrollRect", bagList),
+                ("confirmationPanel", use.gameObject), ("messageText", Text("Message", use)),
+                ("confirmButton", Btn("OK", use, "使う")), ("cancelButton", Btn("Cancel", use, "やめる")),
+                ("hpDisplayText", Text("HP", bag)), ("playerStatusData", Assets.Get<PlayerStatusData>()),
+                ("gaugeController", Build.Add<GaugeController>(gauge.gameObject, ("_backgroundGauge", Rect("Background", gauge, 300, 20).gameObject),
+                    ("_graceGauge", Rect("Grace", gauge, 300, 20).gameObject), ("_gauge", Rect("Fill", gauge, 300, 20).gameObject))),
+                ("detailScrollView", useDetail.scroll), ("detailText", useDetail.text),
+            };
+            fields.AddRange(slots);
+            Build.Add<GoodsInventoryManager>(bag.gameObject, fields.ToArray());
+
+            // What owned goods switch on: gallery entries, item flags, the room number.
+            var checks = Build.Go("ItemChecks", canvas);
+            Build.Add<InventoryAnimationInitializer>(checks, ("goodsInventory", goods), ("completedAnimationsData", Assets.Get<CompletedAnimationsData>()),
+                ("itemAnimationMappings", new List<InventoryAnimationInitializer.ItemAnimationMapping>
+                {
+                    new InventoryAnimationInitializer.ItemAnimationMapping { goodsId = 4001, animationsToAdd = new List<string> { "Omamori" } },
+                    new InventoryAnimationInitializer.ItemAnimationMapping { goodsId = 4003, animationsToAdd = new List<string> { "Room3_1", "Room3_2" } },
+                }));
+            Build.Add<MultiFlagItemChecker>(checks, ("goodsInventory", goods), ("itemFlags", new List<MultiFlagItemChecker.ItemFlag>
+            {
+                new MultiFlagItemChecker.ItemFlag { flagName = "Charm", associatedItemIds = new List<int> { 4001 } },
+                new MultiFlagItemChecker.ItemFlag { flagName = "Key", associatedItemIds = new List<int> { 4002, 4003, 4004 } },
+            }));
+            Build.Add<RoomNumberSetter>(checks, ("goodsInventory", goods), ("targetItemIds", new List<int> { 4002, 4003, 4004 }));
+        }
+
+        // A UI rect of the given size at a position in its parent.
+        private static RectTransform Rect(string name, Transform parent, float w, float h, float x = 0, float y = 0)
+        {
+            var rt = (RectTransform)Build.Ui(name, parent).transform;
+            rt.sizeDelta = new Vector2(w, h);
+            rt.anchoredPosition = new Vector2(x, y);
+            return rt;
+        }
+
+        private static RectTransform Prefab(string name, float w, float h)
+        {
+            var rt = GameObject.CreatePrefab(name).AddComponent<RectTransform>();
+            rt.sizeDelta = new Vector2(w, h);
+            return rt;
+        }
+
+        private static TMP_Text Text(string name, Transform parent, string text = "")
+        {
+            var t = Rect(name, parent, 300, 50).gameObject.AddComponent<TextMeshProUGUI>();
+            t.text = text;
+            return t;
+        }
+
+        private static Button Btn(string name, Transform parent, string label)
+        {
+            var go = Rect(name, parent, 160, 60).gameObject;
+            go.AddComponent<Image>();
+            Text("Label", go.transform, label);
+            return go.AddComponent<Button>();
+        }
+
+        // A scroll view: viewport and content (stacked rows sized to fit when vertical).
+        private static (ScrollRect, RectTransform) Scroll(string name, Transform parent, float w, float h, float x, float y, bool rows)
+        {
+            var view = Rect(name, parent, w, h, x, y);
+            var viewport = Rect("Viewport", view, w, h);
+            var content = Rect("Content", viewport, rows ? 0 : w, h);
+            content.anchorMin = new Vector2(0, 1);
+            content.anchorMax = new Vector2(rows ? 1 : 0, 1);
+            content.pivot = new Vector2(0, 1);
+            if (rows)
+            {
+                Build.Add<VerticalLayoutGroup>(content.gameObject, ("m_ChildControlHeight", false), ("m_ChildForceExpandHeight", false));
+                Build.Add<ContentSizeFitter>(content.gameObject, ("verticalFit", ContentSizeFitter.FitMode.PreferredSize));
+            }
+            var scroll = Build.Add<ScrollRect>(view.gameObject, ("m_Viewport", viewport), ("m_Content", content));
+            return (scroll, content);
+        }
+
+        // The sideways-scrolling detail line of a confirmation panel.
+        private static (ScrollRect scroll, TMP_Text text) Detail(Transform panel)
+        {
+            var (scroll, content) = Scroll("Detail", panel, 600, 50, 0, 0, false);
+            var text = Text("Text", content);
+            text.enableWordWrapping = false;
+            return (scroll, text);
+        }
+
+        private static GameObject ShopButton()
+        {
+            var p = Prefab("ShopButton", 800, 80);
+            Build.Add<ShopButtonController>(p.gameObject, ("itemNameText", Text("Name", p)), ("itemPriceText", Text("Price", p)),
+                ("value1Text", Text("Value", p)), ("itemImage", Icon(p)), ("itemButton", p.gameObject.AddComponent<Button>()));
+            return p.gameObject;
+        }
+
+        private static GameObject BagButton() => GoodsSlot("BagButton", null, 0, 0).gameObject;
+
+        // A goods entry (bag row or special slot): name, icon, quantity and value.
+        private static RectTransform GoodsSlot(string name, Transform parent, float x, float y)
+        {
+            var p = parent == null ? Prefab(name, 800, 80) : Rect(name, parent, 180, 180, x, y);
+            Build.Add<GoodsButtonController>(p.gameObject, ("itemNameText", Text("Name", p)), ("quantityText", Text("Quantity", p)),
+                ("value1Text", Text("Value", p)), ("itemImage", Icon(p)), ("itemButton", p.gameObject.AddComponent<Button>()));
+            return p;
+        }
+
+        private static Image Icon(Transform parent) => Rect("Icon", parent, 60, 60).gameObject.AddComponent<Image>();
+
+        // An exchange-item list (ScrollViewHandler) over the player's inventory.
+        private static ScrollViewHandler ExchangeList(Transform parent, PlayerInventory inventory)
+        {
+            var (scroll, content) = Scroll("ExchangeList", parent, 800, 200, 0, parent.name == "Shop" ? -450 : -50, false);
+            var line = Prefab("Line", 800, 30);
+            line.gameObject.AddComponent<Image>();
+            return Build.Add<ScrollViewHandler>(scroll.gameObject, ("scrollRect", scroll), ("titlesText", (TextMeshProUGUI)Text("Titles", content)),
+                ("content", content), ("backgroundContainer", Rect("Lines", scroll.viewport, 800, 200)), ("linePrefab", line.gameObject),
+                ("worldListBank", Assets.Get<WorldListBank>()), ("playerInventory", inventory));
+        }
+    }
+}
