@@ -1,0 +1,216 @@
+using System;
+using System.IO;
+using System.Linq;
+using Host;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+namespace Tests
+{
+    public class ShopTests
+    {
+        private static GoodsInventory Goods => Assets.Get<GoodsInventory>();
+        private static PlayerInventory Wallet => Assets.Get<PlayerInventory>();
+        private static PlayerItemData Items => Assets.Get<PlayerItemData>();
+        private static string dataPath;
+
+        // Boots Room; a setup changes the state assets, then Room loads again with them, as after a scene change.
+        private static void Room(Action setup = null)
+        {
+            Debug.echo = false;
+            dataPath = Path.Combine(Path.GetTempPath(), "shop-" + Guid.NewGuid().ToString("N"));
+            Player.Boot("Room", dataPath: dataPath);
+            if (setup != null) { setup(); Player.Do("scene Room"); }
+            Player.Frames(1);
+        }
+
+        private static string Text(string path) => Player.Find(path).GetComponent<TMP_Text>().text;
+
+        // A part of the nth row of a list ("ShopButton(Clone)", 2, "Price").
+        private static GameObject Row(string row, int n, string part) => Player.Find($"{row}#{n}").transform.Find(part).gameObject;
+
+        private static string RowText(string row, int n, string part) => Row(row, n, part).GetComponent<TMP_Text>().text;
+
+        private static string[] ShopNames() => UnityEngine.Object.FindObjectsOfType<ShopButtonController>().Select(b => b.itemNameText.text).ToArray();
+
+        private static int Owned(int id) => Goods.goodsInventory.Find(g => g.id == id)?.quantity ?? 0;
+
+        private static string LastSfx => Player.Find("AudioManager/SFX").GetComponent<AudioSource>().lastPlayed?.name;
+
+        private static void Click(params string[] paths) { foreach (var p in paths) Player.Do("click " + p); }
+
+        // Job 1: stock of the level reached (w1-s01 cleared gives level 1), name, price, value; owned one-off goods hidden.
+        [Fact]
+        public void ShopListsTheGoodsOfTheLevelReachedWithoutOwnedOneOffGoods()
+        {
+            Room(() => Goods.AddGoods(4002, 1, Items));
+            Assert.Equal(new[] { "おにぎり", "お弁当", "栄養ドリンク", "お守り", "三号室の鍵" }, ShopNames());
+            Assert.Equal("50 円", RowText("ShopButton(Clone)", 1, "Price"));
+            Assert.Equal("30", RowText("ShopButton(Clone)", 1, "Value"));
+            Assert.False(Row("ShopButton(Clone)", 4, "Value").activeSelf);
+        }
+
+        // Job 2: details and owned count, quantity, the total asked, then the purchase spends, adds, sounds and saves.
+        [Fact]
+        public void BuyingGoodsSpendsTheMoneyAddsTheGoodsAndSaves()
+        {
+            Room();
+            Click("ShopButton(Clone)#1", "Plus", "Plus");
+            Assert.Equal("所持数: 2", Text("Shop/Confirm/Owned"));
+            Assert.Equal("HPを30回復する", Text("Shop/Confirm/Detail/Viewport/Content/Text"));
+            Assert.Equal("3", Text("Quantity/Number"));
+            Click("Shop/Confirm/OK");
+            Assert.Equal("おにぎりを3個購入しますか？\n合計金額: 150 円", Text("Shop/Purchase/Message"));
+            Click("Shop/Purchase/OK");
+            Assert.Equal(1350, Wallet.money);
+            Assert.Equal(5, Owned(1001));
+            Assert.Equal("レジ", LastSfx);
+            Assert.Equal("おにぎり x3", Text("PurchaseDrop(Clone)/ItemText"));
+            Assert.Contains("\"quantity\": 5", File.ReadAllText(Path.Combine(dataPath, "GoodsInventory.json")));
+            Assert.False(Player.Find("Shop").transform.Find("Purchase").gameObject.activeSelf);
+            Assert.Equal(1, UnityEngine.Object.FindObjectOfType<ShopInventoryManager>().incrementDecrementController.GetCurrentValue());
+        }
+
+        // Job 3: the dialog names the total value; confirming adds it to the money, empties the items and refreshes both lists.
+        [Fact]
+        public void SellingAddsTheTotalValueAndEmptiesTheExchangeItems()
+        {
+            Room();
+            Assert.Contains("銅のかけら ×3", Text("Bag/ExchangeList/Viewport/Content/Titles"));
+            Click("SellButton");
+            Assert.Equal("換金アイテムを\n270円\nで売却します", Text("SaleDialog/Message"));
+            Assert.Equal("確認", Text("SaleDialog/OK/Label"));
+            Click("SaleDialog/OK");
+            Assert.Equal(1770, Wallet.money);
+            Assert.Empty(Wallet.inventory);
+            Player.Wait(0.6f);
+            Assert.Equal("レジ", LastSfx);
+            Assert.Equal("", Player.Find("Shop/ExchangeList/Viewport/Content/Titles").GetComponent<TMP_Text>().text);
+            Assert.Equal("", Player.Find("Bag/ExchangeList/Viewport/Content/Titles").GetComponent<TMP_Text>().text);
+            Assert.Throws<ArgumentException>(() => Player.Find("SaleDialog"));
+        }
+
+        // Job 4: usable goods by id with counts, HP text and gauge; using heals and removes one; at full HP no effect.
+        [Fact]
+        public void TheBagHealsWithAGoodsItemAndSaysNoEffectAtFullHp()
+        {
+            Room(() => Goods.AddGoods(1002, 1, Items));
+            Assert.Equal("おにぎり", RowText("BagButton(Clone)", 1, "Name"));
+            Assert.Equal("2", RowText("BagButton(Clone)", 1, "Quantity"));
+            Assert.Equal("お弁当", RowText("BagButton(Clone)", 2, "Name"));
+            Assert.Equal("HP: 60 / 100", Text("Bag/HP"));
+            Assert.Equal(180f, Player.Find("Bag/Gauge/Fill").GetComponent<RectTransform>().sizeDelta.x, 1);
+            Click("BagButton(Clone)#1");
+            Assert.Equal("おにぎり\nを使用しますか？", Text("Bag/Confirm/Message"));
+            Click("Bag/Confirm/OK");
+            Assert.Equal(90, Assets.Get<PlayerStatusData>().hp);
+            Assert.Equal(1, Owned(1001));
+            Assert.Equal("HP: 90 / 100", Text("Bag/HP"));
+            Assert.Equal(270f, Player.Find("Bag/Gauge/Grace").GetComponent<RectTransform>().sizeDelta.x, 1);
+
+            Assets.Get<PlayerStatusData>().hp = 100;
+            Click("BagButton(Clone)#1");
+            Assert.Equal("使用しても\n効果がありません", Text("Bag/Confirm/Message"));
+            Click("Bag/Confirm/OK");
+            Assert.Equal(1, Owned(1001));
+            Assert.False(Player.Find("Bag").transform.Find("Confirm").gameObject.activeSelf);
+        }
+
+        // Job 5: owned goods unlock gallery entries, flags and the room number; bought goods drop in merged rows.
+        [Fact]
+        public void OwnedGoodsUnlockEntriesFlagsAndRoomAndBoughtGoodsDropIn()
+        {
+            Room(() => { Goods.AddGoods(4001, 1, Items); Goods.AddGoods(4003, 1, Items); });
+            Assert.Equal(new[] { "Omamori", "Room3_1", "Room3_2" }, Assets.Get<CompletedAnimationsData>().GetCompletedAnimations());
+            var flags = UnityEngine.Object.FindObjectOfType<MultiFlagItemChecker>();
+            Assert.True(flags.GetFlagStatus("Charm") && flags.GetFlagStatus("Key"));
+            Assert.Equal(4003, UnityEngine.Object.FindObjectOfType<RoomNumberSetter>().currentRoomNumber);
+
+            var one = new GoodsInventory.InventoryGoodsData { id = 1001, name = "おにぎり", sprite = "onigiri", quantity = 1 };
+            var two = new GoodsInventory.InventoryGoodsData { id = 1001, name = "おにぎり", sprite = "onigiri", quantity = 2 };
+            var other = new GoodsInventory.InventoryGoodsData { id = 1002, name = "お弁当", sprite = "bento", quantity = 1 };
+            UnityEngine.Object.FindObjectOfType<PurchaseItemDisplay>().ShowPurchasedItems(new() { one, two, other });
+            Player.Frames(1);
+            Assert.Equal(new[] { "おにぎり x3", "お弁当" }, Player.Find("Drop").GetComponentsInChildren<TMP_Text>().Select(t => t.text).ToArray());
+            Assert.NotNull(Row("PurchaseDrop(Clone)", 1, "ItemIcon").GetComponent<Image>().sprite);
+            Assert.True(Player.Find("Drop/BagIcon").activeSelf);
+            Player.Wait(4.2f);
+            Assert.Empty(Player.Find("Drop").GetComponentsInChildren<TMP_Text>());
+            Assert.Throws<ArgumentException>(() => Player.Find("Drop/BagIcon"));
+        }
+
+        [Fact]
+        public void ShortMoneySaysSoAndTheConfirmOnlyCloses()
+        {
+            Room(() => Wallet.money = 100);
+            Click("ShopButton(Clone)#2", "Plus", "Shop/Confirm/OK");
+            Assert.Equal("所持金が足りません", Text("Shop/Purchase/Message"));
+            Click("Shop/Purchase/OK");
+            Assert.Equal(100, Wallet.money);
+            Assert.Equal(0, Owned(1002));
+            Assert.Null(LastSfx);
+        }
+
+        [Fact]
+        public void QuantityStaysBetweenOneAndNinetyNineAndKeysAreBoughtSingly()
+        {
+            Room();
+            Click("ShopButton(Clone)#1", "Minus");
+            Assert.Equal("1", Text("Quantity/Number"));
+            for (int i = 0; i < 100; i++) Click("Plus");
+            Assert.Equal("99", Text("Quantity/Number"));
+            Click("Shop/Confirm/Cancel");
+            Assert.Throws<ArgumentException>(() => Player.Find("Shop/Confirm"));
+            Click("ShopButton(Clone)#5", "Plus");
+            Assert.Equal("1", Text("Quantity/Number"));
+            Click("Shop/Confirm/OK");
+            Assert.Equal("二号室の鍵を購入しますか？\n合計金額: 1000 円", Text("Shop/Purchase/Message"));
+            Click("Shop/Purchase/Cancel");
+            Assert.Equal(1500, Wallet.money);
+            Click("ShopButton(Clone)#4", "Plus");
+            Assert.Equal("2", Text("Quantity/Number"));
+        }
+
+        [Fact]
+        public void BuyingAnEventKeySetsItsEventWaitingAndARaisedLevelKeepsOwnedKeysHidden()
+        {
+            Room(() => { Assets.Get<WorldProgressData>().worlds[0].stages[1].isCompleted = true; Wallet.money = 5000; });
+            bool bought = false;
+            UnityEngine.Object.FindObjectOfType<ShopInventoryManager>().OnBuyEventItem += () => bought = true;
+            Click("ShopButton(Clone)#5", "Shop/Confirm/OK", "Shop/Purchase/OK");
+            Assert.True(bought && Assets.Get<EventManager>().IsEventWaiting("Event_Key"));
+            Click("ShopButton(Clone)#5", "Shop/Confirm/OK", "Shop/Purchase/OK");
+            Player.Frames(1);
+            Assert.Equal(2, UnityEngine.Object.FindObjectOfType<ShopInventoryManager>().shopLevelIndex);
+            Assert.Equal(new[] { "おにぎり", "お弁当", "栄養ドリンク", "お守り", "四号室の鍵" }, ShopNames());
+        }
+
+        [Fact]
+        public void CancelOrEscapeClosesTheSaleWithoutSelling()
+        {
+            Room();
+            Click("SellButton", "SaleDialog/Cancel");
+            Assert.Throws<ArgumentException>(() => Player.Find("SaleDialog"));
+            Click("SellButton");
+            Player.Do("key Escape");
+            Assert.Throws<ArgumentException>(() => Player.Find("SaleDialog"));
+            Assert.Equal(1500, Wallet.money);
+            Assert.Equal(2, Wallet.inventory.Count);
+        }
+
+        [Fact]
+        public void HealingStopsAtTheMaximumAndSpecialGoodsShowInTheirSlots()
+        {
+            Room(() => { Assets.Get<PlayerStatusData>().hp = 90; Goods.AddGoods(4001, 2, Items); Goods.AddGoods(4002, 1, Items); });
+            Click("BagButton(Clone)", "Bag/Confirm/OK");
+            Assert.Equal(100, Assets.Get<PlayerStatusData>().hp);
+            Assert.Equal("2", Text("Canvas4001/Quantity"));
+            Assert.False(Player.Find("Canvas4001").GetComponent<Button>().interactable);
+            Assert.Equal("二号室の鍵", Text("Canvas4002/Name"));
+            Assert.Throws<ArgumentException>(() => Player.Find("Canvas4002/Quantity"));
+            Assert.Throws<ArgumentException>(() => Player.Find("Canvas4003"));
+        }
+    }
+}
