@@ -16,13 +16,20 @@ namespace Tests
         private static PlayerItemData Items => Assets.Get<PlayerItemData>();
         private static string dataPath;
 
-        // Boots Room; a setup changes the state assets, then Room loads again with them, as after a scene change.
+        // Boots Room, then loads it again, as after a scene change, with stage 1-1 cleared, 1500 yen, three herbs and
+        // an iron ore to sell, HP 60 of 100, and what the setup changes.
         private static void Room(Action setup = null)
         {
             Debug.echo = false;
             dataPath = Path.Combine(Path.GetTempPath(), "shop-" + Guid.NewGuid().ToString("N"));
             Player.Boot("Room", dataPath: dataPath);
-            if (setup != null) { setup(); Player.Do("scene Room"); }
+            Assets.Get<WorldProgressData>().worlds[0].stages[0].isCompleted = true;
+            Wallet.money = 1500;
+            Wallet.AddItem(1, 3, Items);
+            Wallet.AddItem(2, 1, Items);
+            Assets.Get<PlayerStatusData>().hp = 60;
+            setup?.Invoke();
+            Player.Do("scene Room");
             Player.Frames(1);
         }
 
@@ -78,12 +85,12 @@ namespace Tests
         public void SellingAddsTheTotalValueAndEmptiesTheExchangeItems()
         {
             Room();
-            Assert.Contains("銅のかけら ×3", Text("Bag/ExchangeList/Viewport/Content/Titles"));
+            Assert.Contains("薬草 ×3", Text("Bag/ExchangeList/Viewport/Content/Titles"));
             Click("SellButton");
-            Assert.Equal("換金アイテムを\n270円\nで売却します", Text("SaleDialog/Message"));
+            Assert.Equal("換金アイテムを\n60円\nで売却します", Text("SaleDialog/Message"));
             Assert.Equal("確認", Text("SaleDialog/OK/Label"));
             Click("SaleDialog/OK");
-            Assert.Equal(1770, Wallet.money);
+            Assert.Equal(1560, Wallet.money);
             Assert.Empty(Wallet.inventory);
             Player.Wait(0.6f);
             Assert.Equal("レジ", LastSfx);

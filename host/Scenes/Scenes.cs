@@ -10,6 +10,7 @@ namespace Host
         {
             SceneManager.builders.Clear();
             SceneManager.builders["Room"] = BuildRoom;
+            SceneManager.builders["Typing"] = BuildTyping;
         }
 
         // Parts that other files add to a scene: the pause menu (Room and Open) and the room's shop, sale and bag.
