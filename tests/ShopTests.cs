@@ -85,7 +85,7 @@ namespace Tests
         public void SellingAddsTheTotalValueAndEmptiesTheExchangeItems()
         {
             Room();
-            Assert.Contains("薬草 ×3", Text("Bag/ExchangeList/Viewport/Content/Titles"));
+            Assert.Contains("薬草 ×3", Text("ItemList/Viewport/Content/Titles"));
             Click("SellButton");
             Assert.Equal("換金アイテムを\n60円\nで売却します", Text("SaleDialog/Message"));
             Assert.Equal("確認", Text("SaleDialog/OK/Label"));
@@ -94,8 +94,8 @@ namespace Tests
             Assert.Empty(Wallet.inventory);
             Player.Wait(0.6f);
             Assert.Equal("レジ", LastSfx);
-            Assert.Equal("", Player.Find("Shop/ExchangeList/Viewport/Content/Titles").GetComponent<TMP_Text>().text);
-            Assert.Equal("", Player.Find("Bag/ExchangeList/Viewport/Content/Titles").GetComponent<TMP_Text>().text);
+            Assert.Equal("", Player.Find("SaleList/Viewport/Content/Titles").GetComponent<TMP_Text>().text);
+            Assert.Equal("", Player.Find("ItemList/Viewport/Content/Titles").GetComponent<TMP_Text>().text);
             Assert.Throws<ArgumentException>(() => Player.Find("SaleDialog"));
         }
 

@@ -14,9 +14,11 @@ namespace Host
             var items = Assets.Get<PlayerItemData>();
             var goods = Assets.Get<GoodsInventory>();
             var player = Assets.Get<PlayerInventory>();
+            // The pause menu's shop and inventory pages hold the parts when it is there.
+            Transform Page(string path) => canvas.Find(path) ?? canvas;
 
             // Shop: goods list, confirmation panel (details, owned count, quantity), purchase panel.
-            var shop = K.Rect("Shop", canvas, 900, 1000, -450, 0);
+            var shop = K.Rect("Shop", Page("ShopPanel/Buy"), 900, 1000);
             var (shopList, shopContent) = K.Scroll("List", shop, 800, 600, 0, 150, true);
             var confirm = K.Rect("Confirm", shop, 800, 500, 0, -200);
             var detail = K.Detail(confirm);
@@ -48,14 +50,16 @@ namespace Host
                 ("goodsInventory", goods), ("playerInventory", player), ("detailScrollView", detail.scroll), ("detailText", detail.text),
                 ("purchaseItemDisplay", display));
 
-            // Sale: the sell button and exchange-item list in the shop, the dialog, and the same list in the bag.
-            var bag = K.Rect("Bag", canvas, 900, 1000, 450, 0);
-            var dialog = K.Rect("SaleDialog", canvas, 600, 300);
-            Build.Add<ShopSale>(K.Rect("Sale", shop, 800, 120, 0, 450).gameObject,
+            // Sale: the sell button, the exchange items in the shop and in the inventory, the dialog.
+            var sale = K.Rect("Sale", Page("ShopPanel/Sell"), 900, 1000);
+            var dialog = K.Rect("SaleDialog", sale, 600, 300);
+            Build.Add<ShopSale>(sale.gameObject,
                 ("canvasObject", dialog.gameObject), ("messageText", K.Text("Message", dialog)),
                 ("confirmButton", K.Btn("OK", dialog, "")), ("cancelButton", K.Btn("Cancel", dialog, "やめる")),
-                ("initialButtons", new List<Button> { K.Btn("SellButton", shop, "売却") }), ("inventory", player),
-                ("shopscrollViewHandler", K.ExchangeList(shop, player)), ("invscrollViewHandler", K.ExchangeList(bag, player)));
+                ("initialButtons", new List<Button> { K.Btn("SellButton", sale, "売却") }), ("inventory", player),
+                ("shopscrollViewHandler", K.ExchangeList("SaleList", sale, player)),
+                ("invscrollViewHandler", K.ExchangeList("ItemList", Page("InventoryPanel/Items"), player)));
+            var bag = K.Rect("Bag", Page("InventoryPanel/Goods"), 900, 1000);
 
             // Bag: usable goods list, HP text and gauge, the special item slots, the use panel.
             var (bagList, bagContent) = K.Scroll("List", bag, 800, 400, 0, 250, true);
@@ -177,13 +181,13 @@ namespace Host
         public static Image Icon(Transform parent) => Rect("Icon", parent, 60, 60).gameObject.AddComponent<Image>();
 
         // An exchange-item list (ScrollViewHandler) over the player's inventory.
-        public static ScrollViewHandler ExchangeList(Transform parent, PlayerInventory inventory)
+        public static ScrollViewHandler ExchangeList(string name, Transform parent, PlayerInventory inventory)
         {
-            var (scroll, content) = Scroll("ExchangeList", parent, 800, 200, 0, parent.name == "Shop" ? -450 : -50, false);
+            var (scroll, content) = Scroll(name, parent, 800, 400, 0, -100, false);
             var line = Prefab("Line", 800, 30);
             line.gameObject.AddComponent<Image>();
             return Build.Add<ScrollViewHandler>(scroll.gameObject, ("scrollRect", scroll), ("titlesText", (TextMeshProUGUI)Text("Titles", content)),
-                ("content", content), ("backgroundContainer", Rect("Lines", scroll.viewport, 800, 200)), ("linePrefab", line.gameObject),
+                ("content", content), ("backgroundContainer", Rect("Lines", scroll.viewport, 800, 400)), ("linePrefab", line.gameObject),
                 ("worldListBank", Assets.Get<WorldListBank>()), ("playerInventory", inventory));
         }
     }
