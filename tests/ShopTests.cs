@@ -48,11 +48,25 @@ namespace Tests
 
         private static void Click(params string[] paths) { foreach (var p in paths) Player.Do("click " + p); }
 
+        // Opens a page of the pause menu's shop or inventory panel as a player does (Escape, menu button, confirm, tab).
+        private static void Open(string menuButton, string tab)
+        {
+            if (UnityEngine.Object.FindObjectOfType<DynamicCanvasController>() == null) return;
+            Player.Do("key Escape");
+            Click(menuButton, "ConfirmButton", tab);
+            Player.Wait(0.6f);
+        }
+
+        private static void Shop(string tab = "TabBuy") => Open("ShopButton", tab);
+
+        private static void Bag() => Open("InventoryButton", "TabGoods");
+
         // Job 1: stock of the level reached (w1-s01 cleared gives level 1), name, price, value; owned one-off goods hidden.
         [Fact]
         public void ShopListsTheGoodsOfTheLevelReachedWithoutOwnedOneOffGoods()
         {
             Room(() => Goods.AddGoods(4002, 1, Items));
+            Shop();
             Assert.Equal(new[] { "おにぎり", "お弁当", "栄養ドリンク", "お守り", "三号室の鍵" }, ShopNames());
             Assert.Equal("50 円", RowText("ShopButton(Clone)", 1, "Price"));
             Assert.Equal("30", RowText("ShopButton(Clone)", 1, "Value"));
@@ -64,6 +78,7 @@ namespace Tests
         public void BuyingGoodsSpendsTheMoneyAddsTheGoodsAndSaves()
         {
             Room();
+            Shop();
             Click("ShopButton(Clone)#1", "Plus", "Plus");
             Assert.Equal("所持数: 2", Text("Shop/Confirm/Owned"));
             Assert.Equal("HPを30回復する", Text("Shop/Confirm/Detail/Viewport/Content/Text"));
@@ -85,7 +100,9 @@ namespace Tests
         public void SellingAddsTheTotalValueAndEmptiesTheExchangeItems()
         {
             Room();
-            Assert.Contains("薬草 ×3", Text("ItemList/Viewport/Content/Titles"));
+            Shop("TabSell");
+            Assert.Contains("薬草 ×3", Text("SaleList/Viewport/Content/Titles"));
+            Assert.Contains("鉄鉱石", Text("ItemList/Viewport/Content/Titles"));
             Click("SellButton");
             Assert.Equal("換金アイテムを\n60円\nで売却します", Text("SaleDialog/Message"));
             Assert.Equal("確認", Text("SaleDialog/OK/Label"));
@@ -104,6 +121,7 @@ namespace Tests
         public void TheBagHealsWithAGoodsItemAndSaysNoEffectAtFullHp()
         {
             Room(() => Goods.AddGoods(1002, 1, Items));
+            Bag();
             Assert.Equal("おにぎり", RowText("BagButton(Clone)", 1, "Name"));
             Assert.Equal("2", RowText("BagButton(Clone)", 1, "Quantity"));
             Assert.Equal("お弁当", RowText("BagButton(Clone)", 2, "Name"));
@@ -152,18 +170,20 @@ namespace Tests
         public void ShortMoneySaysSoAndTheConfirmOnlyCloses()
         {
             Room(() => Wallet.money = 100);
+            Shop();
             Click("ShopButton(Clone)#2", "Plus", "Shop/Confirm/OK");
             Assert.Equal("所持金が足りません", Text("Shop/Purchase/Message"));
             Click("Shop/Purchase/OK");
             Assert.Equal(100, Wallet.money);
             Assert.Equal(0, Owned(1002));
-            Assert.Null(LastSfx);
+            Assert.NotEqual("レジ", LastSfx);
         }
 
         [Fact]
         public void QuantityStaysBetweenOneAndNinetyNineAndKeysAreBoughtSingly()
         {
             Room();
+            Shop();
             Click("ShopButton(Clone)#1", "Minus");
             Assert.Equal("1", Text("Quantity/Number"));
             for (int i = 0; i < 100; i++) Click("Plus");
@@ -181,23 +201,26 @@ namespace Tests
         }
 
         [Fact]
-        public void BuyingAnEventKeySetsItsEventWaitingAndARaisedLevelKeepsOwnedKeysHidden()
+        public void ARaisedLevelRebuildsTheListWithOwnedKeysHiddenAndAnEventKeySetsItsEventWaiting()
         {
             Room(() => { Assets.Get<WorldProgressData>().worlds[0].stages[1].isCompleted = true; Wallet.money = 5000; });
+            Shop();
+            Click("ShopButton(Clone)#6", "Shop/Confirm/OK", "Shop/Purchase/OK");
+            var shop = UnityEngine.Object.FindObjectOfType<ShopInventoryManager>();
+            Assert.Equal(2, shop.shopLevelIndex);
+            Assert.Equal(new[] { "おにぎり", "お弁当", "栄養ドリンク", "お守り", "二号室の鍵", "四号室の鍵" }, ShopNames());
             bool bought = false;
-            UnityEngine.Object.FindObjectOfType<ShopInventoryManager>().OnBuyEventItem += () => bought = true;
+            shop.OnBuyEventItem += () => bought = true;
             Click("ShopButton(Clone)#5", "Shop/Confirm/OK", "Shop/Purchase/OK");
             Assert.True(bought && Assets.Get<EventManager>().IsEventWaiting("Event_Key"));
-            Click("ShopButton(Clone)#5", "Shop/Confirm/OK", "Shop/Purchase/OK");
-            Player.Frames(1);
-            Assert.Equal(2, UnityEngine.Object.FindObjectOfType<ShopInventoryManager>().shopLevelIndex);
-            Assert.Equal(new[] { "おにぎり", "お弁当", "栄養ドリンク", "お守り", "四号室の鍵" }, ShopNames());
+            Assert.Equal(1, Owned(4002));
         }
 
         [Fact]
         public void CancelOrEscapeClosesTheSaleWithoutSelling()
         {
             Room();
+            Shop("TabSell");
             Click("SellButton", "SaleDialog/Cancel");
             Assert.Throws<ArgumentException>(() => Player.Find("SaleDialog"));
             Click("SellButton");
@@ -211,6 +234,7 @@ namespace Tests
         public void HealingStopsAtTheMaximumAndSpecialGoodsShowInTheirSlots()
         {
             Room(() => { Assets.Get<PlayerStatusData>().hp = 90; Goods.AddGoods(4001, 2, Items); Goods.AddGoods(4002, 1, Items); });
+            Bag();
             Click("BagButton(Clone)", "Bag/Confirm/OK");
             Assert.Equal(100, Assets.Get<PlayerStatusData>().hp);
             Assert.Equal("2", Text("Canvas4001/Quantity"));

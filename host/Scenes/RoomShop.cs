@@ -26,7 +26,7 @@ namespace Host
             var counter = Build.Add<IncrementDecrementController>(qty.gameObject, ("numberText", K.Text("Number", qty, "1")),
                 ("incrementButton", K.Btn("Plus", qty, "+")), ("decrementButton", K.Btn("Minus", qty, "-")), ("resetButton", K.Btn("Reset", qty, "1")));
             var purchase = K.Rect("Purchase", shop, 800, 300, 0, -200);
-            var drop = K.Rect("Drop", canvas, 400, 600, 700, 0);
+            var drop = K.Rect("Drop", shop, 400, 600, 700, 0);
             var bagIcon = K.Rect("BagIcon", drop, 80, 80, 0, -250);
             bagIcon.gameObject.AddComponent<Image>();
             bagIcon.gameObject.SetActive(false);
@@ -82,7 +82,7 @@ namespace Host
             Build.Add<GoodsInventoryManager>(bag.gameObject, fields.ToArray());
 
             // What owned goods switch on: gallery entries, item flags, the room number.
-            var checks = Build.Go("ItemChecks", canvas);
+            var checks = Build.Go("ItemChecks");
             Build.Add<InventoryAnimationInitializer>(checks, ("goodsInventory", goods), ("completedAnimationsData", Assets.Get<CompletedAnimationsData>()),
                 ("itemAnimationMappings", new List<InventoryAnimationInitializer.ItemAnimationMapping>
                 {
