@@ -9,8 +9,11 @@ namespace Host
         public static void Register()
         {
             SceneManager.builders.Clear();
-            SceneManager.builders["Room"] = BuildRoom;
+            SceneManager.builders["Title"] = BuildTitle;
+            SceneManager.builders["Gallery"] = BuildGallery;
             SceneManager.builders["Typing"] = BuildTyping;
+            SceneManager.builders["Room"] = BuildRoom;
+            SceneManager.builders["Story"] = BuildStory;
         }
 
         // Parts that other files add to a scene: the pause menu (Room and Open) and the room's shop, sale and bag.
