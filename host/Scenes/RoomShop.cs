@@ -50,10 +50,10 @@ namespace Host
                 ("goodsInventory", goods), ("playerInventory", player), ("detailScrollView", detail.scroll), ("detailText", detail.text),
                 ("purchaseItemDisplay", display));
 
-            // Sale: the sell button, the exchange items in the shop and in the inventory, the dialog.
+            // Sale: the sell button, the exchange items in the shop and in the inventory, the dialog; the seller sits at the scene root.
             var sale = K.Rect("Sale", Page("ShopPanel/Sell"), 900, 1000);
             var dialog = K.Rect("SaleDialog", sale, 600, 300);
-            Build.Add<ShopSale>(sale.gameObject,
+            Build.Add<ShopSale>(Build.Go("ShopSale"),
                 ("canvasObject", dialog.gameObject), ("messageText", K.Text("Message", dialog)),
                 ("confirmButton", K.Btn("OK", dialog, "")), ("cancelButton", K.Btn("Cancel", dialog, "やめる")),
                 ("initialButtons", new List<Button> { K.Btn("SellButton", sale, "売却") }), ("inventory", player),
