@@ -51,7 +51,6 @@ namespace Tests
         // Opens a page of the pause menu's shop or inventory panel as a player does (Escape, menu button, confirm, tab).
         private static void Open(string menuButton, string tab)
         {
-            if (UnityEngine.Object.FindObjectOfType<DynamicCanvasController>() == null) return;
             Player.Do("key Escape");
             Click(menuButton, "ConfirmButton", tab);
             Player.Wait(0.6f);
