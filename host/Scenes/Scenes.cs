@@ -9,6 +9,7 @@ namespace Host
         public static void Register()
         {
             SceneManager.builders.Clear();
+            SceneManager.builders["Nanido"] = BuildNanido;
         }
 
         // Parts that other files add to a scene: the pause menu (Room and Open) and the room's shop, sale and bag.

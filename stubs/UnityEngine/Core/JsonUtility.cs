@@ -88,7 +88,8 @@ namespace UnityEngine
             {
                 var c = base.CreateObjectContract(objectType);
                 if (c.DefaultCreator == null && !objectType.IsAbstract && !objectType.IsInterface)
-                    c.DefaultCreator = () => Activator.CreateInstance(objectType, true);
+                    c.DefaultCreator = () => objectType.GetConstructor(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null) != null
+                        ? Activator.CreateInstance(objectType, true) : System.Runtime.CompilerServices.RuntimeHelpers.GetUninitializedObject(objectType);
                 return c;
             }
         }

@@ -1,0 +1,213 @@
+// The hex map scene (Nanido): tiles from the selected map data, the walking player, tile events, map camera, fog, HP and panels.
+using Cinemachine;
+using Enums;
+using HexEditor;
+using TMPro;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+
+namespace Host
+{
+    public static partial class Scenes
+    {
+        static void BuildNanido()
+        {
+            var selected = Assets.Get<SelectedMapData>();
+            var status = Assets.Get<PlayerStatusData>();
+            var firstMapIn = Assets.Get<FirstMapIn>();
+            var actorData = Assets.Get<ActorData>();
+            Build.Add<EventSystem>(Build.Go("EventSystem"));
+
+            // The map and its tiles come first, so their Start runs before the player's.
+            Build.Add<HexTileManager>(Build.Go("HexTileManager"), ("mapData", Resources.Load<HexTileMapData>("MapData/" + selected.selectedMapDataName)),
+                ("progressData", Assets.Get<HexTileMapData>("ProgressData")), ("firstMapIn", firstMapIn), ("selectedMapData", selected));
+            var canvas = NanidoUi.Canvas("Canvas");
+            var player = Build.Go("Player");
+            player.tag = "Player";
+            var controller = player.AddComponent<PlayerController>();
+            var mover = player.AddComponent<TileMover>();
+
+            // Path line and target marker prefabs.
+            var line = GameObject.CreatePrefab("PathLine").AddComponent<LineRenderer>();
+            Build.Add<PathVisualizer>(Build.Go("PathVisualizer"), ("lineRendererPrefab", line), ("targetEffectPrefab", GameObject.CreatePrefab("TargetEffect")));
+
+            // Map camera: a top-down orthographic vcam kept on the plane named as the map, which bounds its panning.
+            var cam = Build.Go("Main Camera");
+            cam.tag = "MainCamera";
+            var camera = cam.AddComponent<Camera>();
+            camera.orthographic = true;
+            NanidoUi.Place(cam, new Vector3(0, 20, 0), Quaternion.Euler(90, 0, 0));
+            var vcamGo = Build.Go("CM vcam");
+            NanidoUi.Place(vcamGo, new Vector3(0, 20, 0), Quaternion.Euler(90, 0, 0));
+            var vcam = vcamGo.AddComponent<CinemachineVirtualCamera>();
+            vcam.m_Lens.OrthographicSize = 10;
+            Build.Add<CinemachinePlaneLimit>(vcamGo, ("_planePosition", new Vector3(0, 20, 0)));
+            var plane = Build.Go(selected.selectedMapDataName);
+            plane.transform.position = new Vector3(3, 20, 2);
+            plane.AddComponent<MeshFilter>().sharedMesh = NanidoUi.Quad(70, 50);
+            plane.AddComponent<MeshRenderer>();
+            var miniMap = NanidoUi.Rect("MiniMap", canvas, 240, 160, 820, 420);
+            var focus = NanidoUi.Button("FocusButton", canvas, "フォーカス", 820, 300);
+            Build.Add<CameraController>(Build.Go("CameraController"), ("virtualCamera", vcam), ("focusTarget", player.transform), ("focusButton", focus),
+                ("focusIndicator", NanidoUi.Rect("FocusIndicator", canvas, 40, 40, 900, 300).gameObject.AddComponent<Image>()), ("tileMover", mover),
+                ("playerController", controller), ("dragPanel", miniMap), ("cameraPositionPanel", NanidoUi.Rect("View", miniMap, 40, 30, 0, 0)),
+                ("selectedMapData", selected), ("targetPlanes", new System.Collections.Generic.List<Transform> { plane.transform }));
+            Build.Add<FogController>(Build.Go("FogController"), ("selectedMapData", selected));
+
+            // Stage cut-in, then the first-visit tutorial (three pages).
+            var bar = NanidoUi.Prefab("BlackBar", 1920, 200);
+            var box = NanidoUi.Prefab("TextBox", 800, 160);
+            NanidoUi.Text("Text", box.transform, "");
+            var cutIn = Build.Add<CutInView>(NanidoUi.Rect("CutInView", canvas, 0, 0, 0, 0).gameObject, ("blackBarPrefab", bar), ("textBoxPrefab", box),
+                ("canvasTransform", canvas), ("firstMapIn", firstMapIn));
+            var tut = NanidoUi.Rect("Tutorial", canvas, 1200, 700, 0, 0);
+            var pages = new System.Collections.Generic.List<GameObject>();
+            foreach (var (name, text) in new[] { ("Page1", "タイルをクリックして移動します"), ("Page2", "イベントのタイルに止まるとイベントが始まります"), ("Page3", "カードを使うと次の戦闘で効果が出ます") })
+                pages.Add(NanidoUi.Text(name, tut, text).gameObject);
+            var tutorial = Build.Add<TutorialView>(tut.gameObject, ("tutorialPageLists", new System.Collections.Generic.List<TutorialView.TutorialPageList>
+                { new TutorialView.TutorialPageList { listName = "Map", pagePanels = pages } }), ("nextButton", NanidoUi.Button("Next", tut, "次へ", 300, -300)),
+                ("previousButton", NanidoUi.Button("Previous", tut, "戻る", -300, -300)), ("closeButton", NanidoUi.Button("Close", tut, "閉じる", 300, -300)),
+                ("pageNumberText", NanidoUi.Text("PageNumber", tut, "")), ("cutInView", cutIn));
+            Build.Add<TutorialController>(Build.Go("TutorialController"), ("eventManager", Assets.Get<EventManager>()), ("tutorialView", tutorial), ("cutInView", cutIn),
+                ("tutorialEvents", new[] { new TutorialController.TutorialEvent { eventName = "MapTutorial", tutorialPageListIndex = 0 } }));
+
+            // HP on the map: the status gauge, and the recovery gauge with its countdown.
+            var hpPanel = NanidoUi.Rect("HPPanel", canvas, 400, 40, -700, 480);
+            Build.Add<MapPlayerStatusView>(hpPanel.gameObject, ("playerStatusData", status), ("gaugeController", NanidoUi.Gauge(hpPanel)), ("hpText", NanidoUi.Text("HPText", hpPanel, "")));
+            var recovery = NanidoUi.Rect("RecoveryPanel", canvas, 400, 40, -700, 420);
+            Build.Add<HPRecoveryManager>(recovery.gameObject, ("playerStatusData", status), ("gaugeController", NanidoUi.Gauge(recovery)),
+                ("hpDisplayText", NanidoUi.Text("HPDisplay", recovery, "")), ("recoveryTimerText", NanidoUi.Text("RecoveryTimer", recovery, "")), ("hpGaugeRect", recovery));
+            Build.Add<PlayerStatusInMap>(Build.Go("PlayerStatusInMap"), ("playerStatusData", status), ("actorData", actorData), ("firstMapIn", firstMapIn));
+
+            // Event banner, stage title list, fade and difficulty choice.
+            var banner = NanidoUi.Rect("EventBanner", canvas, 400, 100, 0, 400);
+            Build.Add<EventTypeReceiver>(Build.Go("EventTypeReceiver"), ("eventText", NanidoUi.Text("EventText", banner, "")), ("eventObject", banner.gameObject),
+                ("eventImage", NanidoUi.Rect("EventImage", banner, 80, 80, -150, 0).gameObject.AddComponent<Image>()),
+                ("TreasureText", NanidoUi.Text("TreasureText", canvas, "宝箱を開けよう", 0, 330).gameObject));
+            var titles = NanidoUi.ScrollView("TitleScroll", canvas, Assets.Get<WorldListBank>(), null);
+            var fadeGo = NanidoUi.Rect("FadePanel", canvas, 1920, 1080, 0, 0).gameObject;
+            var group = fadeGo.AddComponent<CanvasGroup>();
+            group.alpha = 0;
+            group.blocksRaycasts = false;
+            var fade = fadeGo.AddComponent<FadeInOut>();
+            var selector = Build.Add<DifficultySelector>(Build.Go("DifficultySelector"), ("difficultyData", Assets.Get<DifficultyData>()), ("fadeInOut", fade));
+            var diffText = NanidoUi.Text("DifficultyText", canvas, "", 0, 250);
+
+            // One object per tile event (found by name from the map data), each with its button.
+            void Stage<T>(string name, string label, DifficultyLevel diff, MapEventType type, string sprite) where T : Component
+            {
+                var c = Build.Add<T>(Build.Go(name), ("eventButton", NanidoUi.Button(name + "Button", canvas, label, 0, -200, false)), ("difficultySelector", selector),
+                    ("_eventSprite", Resources.Load<Sprite>("Sprites/" + sprite)), ("diff", diff), ("eventType", type), ("fadePanel", fade),
+                    ("scrollPanel", titles.gameObject), ("scrollViewHandler", titles), ("difficultyText", diffText));
+                if (c is TreasureEvent t) t.actorData = actorData;
+            }
+            Stage<SceneChangeButton>("BattleEvent1", "突入", DifficultyLevel.W1_101, MapEventType.Battle, "Battle");
+            Stage<SceneChangeButton>("BattleEvent2", "突入", DifficultyLevel.W1_102, MapEventType.Battle, "Battle");
+            Stage<TreasureEvent>("TreasureEvent", "開ける", DifficultyLevel.T_1, MapEventType.Treasure, "Treasure");
+            void Simple<T>(string name, string label, string sprite) where T : Component
+                => Build.Add<T>(Build.Go(name), ("eventButton", NanidoUi.Button(name + "Button", canvas, label, 0, -200, false)), ("_eventSprite", Resources.Load<Sprite>("Sprites/" + sprite)));
+            Simple<HealEventButton>("HealEvent", "回復する", "Heal");
+            Simple<MultiCardAcquisitionEvent>("CardEvent", "カードを引く", "Card");
+            Simple<TestEventButton>("ExtraEvent", "終了", "Extra");
+
+            // ESC panel with the inventory list, the check panel, and the hold toggle.
+            var esc = NanidoUi.Rect("EscPanel", canvas, 800, 600, 0, 0);
+            NanidoUi.Text("EscTitle", esc, "メニュー", 0, 250);
+            var inventory = NanidoUi.ScrollView("InventoryScroll", esc, null, Assets.Get<PlayerInventory>());
+            var check = NanidoUi.Rect("CheckPanel", canvas, 400, 200, 0, 0).gameObject;
+            check.SetActive(false);
+            var hand = BuildHand(canvas, controller);
+            Build.Set(controller, "mainCamera", camera);
+            Build.Set(controller, "tutorialView", tutorial);
+            Build.Set(controller, "toggleEventWaitButton", NanidoUi.Button("WaitToggle", canvas, "待機", 820, 200));
+            Build.Set(controller, "handUI", hand);
+            Build.Set(controller, "scrollViewHandler", inventory);
+            Build.Set(controller, "escPanel", esc.gameObject);
+            Build.Set(controller, "checkPanel", check);
+        }
+
+        // Small shapes the Nanido builders repeat.
+        static class NanidoUi
+        {
+            public static RectTransform Canvas(string name)
+            {
+                var go = Build.Ui(name, null);
+                go.AddComponent<Canvas>();
+                go.AddComponent<GraphicRaycaster>();
+                var rt = (RectTransform)go.transform;
+                rt.sizeDelta = new Vector2(Screen.width, Screen.height);
+                rt.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
+                return rt;
+            }
+
+            public static GameObject Prefab(string name, float w, float h)
+            {
+                var go = GameObject.CreatePrefab(name);
+                go.AddComponent<RectTransform>().sizeDelta = new Vector2(w, h);
+                return go;
+            }
+
+            public static void Place(GameObject go, Vector3 position, Quaternion rotation)
+            {
+                go.transform.position = position;
+                go.transform.rotation = rotation;
+            }
+
+            public static RectTransform Rect(string name, Transform parent, float w, float h, float x, float y)
+            {
+                var rt = (RectTransform)Build.Ui(name, parent).transform;
+                rt.sizeDelta = new Vector2(w, h);
+                rt.anchoredPosition = new Vector2(x, y);
+                return rt;
+            }
+
+            public static TextMeshProUGUI Text(string name, Transform parent, string text, float x = 0, float y = 0)
+            {
+                var t = Rect(name, parent, 300, 50, x, y).gameObject.AddComponent<TextMeshProUGUI>();
+                t.text = text;
+                return t;
+            }
+
+            public static Button Button(string name, Transform parent, string label, float x, float y, bool active = true)
+            {
+                var rt = Rect(name, parent, 160, 50, x, y);
+                rt.gameObject.AddComponent<Image>();
+                Text("Label", rt, label);
+                rt.gameObject.SetActive(active);
+                return rt.gameObject.AddComponent<Button>();
+            }
+
+            public static GaugeController Gauge(Transform parent)
+            {
+                var g = Rect("Gauge", parent, 300, 20, 0, -20);
+                return Build.Add<GaugeController>(g.gameObject, ("_backgroundGauge", Rect("Background", g, 300, 20, 0, 0).gameObject),
+                    ("_graceGauge", Rect("Grace", g, 300, 20, 0, 0).gameObject), ("_gauge", Rect("Fill", g, 300, 20, 0, 0).gameObject));
+            }
+
+            // A scroll list of lines with striped line backgrounds.
+            public static ScrollViewHandler ScrollView(string name, Transform parent, WorldListBank bank, PlayerInventory inventory)
+            {
+                var root = Rect(name, parent, 500, 300, 0, 0);
+                var viewport = Rect("Viewport", root, 500, 300, 0, 0);
+                var content = Rect("Content", viewport, 500, 600, 0, 0);
+                var scroll = root.gameObject.AddComponent<ScrollRect>();
+                scroll.content = content;
+                scroll.viewport = viewport;
+                var line = Prefab("Line", 500, 30);
+                line.AddComponent<Image>();
+                return Build.Add<ScrollViewHandler>(root.gameObject, ("scrollRect", scroll), ("titlesText", Text("Titles", content, "")), ("content", content),
+                    ("backgroundContainer", Rect("Lines", root, 500, 300, 0, 0)), ("linePrefab", line), ("worldListBank", bank), ("playerInventory", inventory));
+            }
+
+            // A flat rectangle facing up, w by h, centred on its object.
+            public static Mesh Quad(float w, float h)
+            {
+                var m = new Mesh();
+                m.vertices = new[] { new Vector3(-w / 2, 0, -h / 2), new Vector3(-w / 2, 0, h / 2), new Vector3(w / 2, 0, h / 2), new Vector3(w / 2, 0, -h / 2) };
+                m.triangles = new[] { 0, 1, 2, 0, 2, 3 };
+                return m;
+            }
+        }
+    }
+}
