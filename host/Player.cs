@@ -106,9 +106,17 @@ namespace Host
             return sb.ToString();
         }
 
-        // A path from the root ("Canvas/Panel/Button") or the unique name of an active object.
+        // A path from the root ("Canvas/Panel/Button") or the unique name of an active object; "path#n" picks the n-th of several.
         public static GameObject Find(string path)
         {
+            int hash = path.LastIndexOf('#');
+            if (hash > 0 && int.TryParse(path.Substring(hash + 1), out int nth))
+            {
+                // "path#n": the n-th (from 1) of several active objects at that path, in sibling order.
+                var same = UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => Engine.PathOf(t.gameObject).EndsWith(path.Substring(0, hash)))
+                    .OrderBy(t => t.GetSiblingIndex()).ToList();
+                return nth >= 1 && nth <= same.Count ? same[nth - 1].gameObject : throw new ArgumentException($"no active object '{path}'");
+            }
             var all = UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).ToList();
             var byPath = all.Where(g => Engine.PathOf(g) == path || Engine.PathOf(g).EndsWith("/" + path)).ToList();
             if (byPath.Count == 1) return byPath[0];

@@ -114,7 +114,7 @@ namespace Host
             // ESC panel with the inventory list, the check panel, and the hold toggle.
             var esc = NanidoUi.Rect("EscPanel", canvas, 800, 600, 0, 0);
             NanidoUi.Text("EscTitle", esc, "メニュー", 0, 250);
-            var inventory = NanidoUi.ScrollView("InventoryScroll", esc, null, Assets.Get<PlayerInventory>());
+            var inventory = NanidoUi.ScrollView("InventoryScroll", esc, Assets.Get<WorldListBank>(), Assets.Get<PlayerInventory>());
             var check = NanidoUi.Rect("CheckPanel", canvas, 400, 200, 0, 0).gameObject;
             check.SetActive(false);
             var hand = BuildHand(canvas, controller);
