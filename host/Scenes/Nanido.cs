@@ -52,7 +52,7 @@ namespace Host
             Build.Add<CameraController>(Build.Go("CameraController"), ("virtualCamera", vcam), ("focusTarget", player.transform), ("focusButton", focus),
                 ("focusIndicator", NanidoUi.Rect("FocusIndicator", canvas, 40, 40, 900, 300).gameObject.AddComponent<Image>()), ("tileMover", mover),
                 ("playerController", controller), ("dragPanel", miniMap), ("cameraPositionPanel", NanidoUi.Rect("View", miniMap, 40, 30, 0, 0)),
-                ("selectedMapData", selected), ("targetPlanes", new System.Collections.Generic.List<Transform> { plane.transform }));
+                ("selectedMapData", selected), ("eventZoom", 6f), ("targetPlanes", new System.Collections.Generic.List<Transform> { plane.transform }));
             Build.Add<FogController>(Build.Go("FogController"), ("selectedMapData", selected));
 
             // Stage cut-in, then the first-visit tutorial (three pages).
