@@ -31,7 +31,12 @@ namespace Host
             };
             Application.persistentDataPath = dataPath ?? Path.Combine(Path.GetDirectoryName(Application.dataPath), ".save");
             Scenes.Register();
-            if (scene != "Title") Scenes.BuildPersistent();
+            if (scene != "Title")
+            {
+                // Built as a scene is, so their Awake sees the fields the builder sets.
+                Engine.BeginBuild();
+                try { Scenes.BuildPersistent(); } finally { Engine.EndBuild(); }
+            }
             SceneManager.LoadNow(scene);
             Console.WriteLine($"[scene] {scene}");
         }

@@ -1339,7 +1339,7 @@ public class HandUI : MonoBehaviour
             return;
         }
 
-        discardButton.GetComponentInChildren<TMP_Text>().text = (clickedCardList.Count == 0) ? "キャンセル" : "捨てる";
+        discardButton.GetComponentInChildren<TMP_Text>(true).text = (clickedCardList.Count == 0) ? "キャンセル" : "捨てる";
 
         // In a forced discard the button appears only when exactly the required number is picked;
         // otherwise it is always shown.

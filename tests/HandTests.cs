@@ -1,0 +1,161 @@
+using System.IO;
+using System.Linq;
+using HexEditor;
+using Host;
+using UnityEngine;
+using Xunit;
+
+namespace Tests
+{
+    public class HandTests
+    {
+        private static CardHandManager Hand => Object.FindObjectOfType<CardHandManager>();
+        private static HandUI Ui => Object.FindObjectOfType<HandUI>();
+        private static string[] Names => Hand.handCards.Select(c => c.Name).ToArray();
+
+        private static void AddCards(int n)
+        {
+            for (int i = 0; i < n; i++) Player.Do("click AddCardButton");
+            Player.Wait(1);
+        }
+
+        private static int Count(string panel) => Player.Find(panel).transform.Cast<Transform>().Count(t => t.name == "Card(Clone)" && t.gameObject.activeSelf);
+
+        [Fact]
+        public void TheHandIsKeptAcrossScenesAndRestartsTrimmedToTheHandSizeAndClearedOnFirstEntry()
+        {
+            var data = Map.Boot();
+            AddCards(2);
+            var kept = Names;
+            Player.Do("scene Typing");
+            Player.Do("scene Nanido");
+            Player.Frames(2);
+            Assert.Equal(kept, Names);
+            Assert.Equal(2, Count("Hand/HandPanel"));
+            AddCards(3);
+            Assert.Equal(5, Hand.handCards.Count);
+            File.WriteAllText(Path.Combine(data, "FirstMapIn.json"), "{\"isFirstMapIn\":false}");
+            Map.Boot(data, past: false);
+            Assert.Equal(4, Hand.handCards.Count);
+            Assert.Equal("4/4", Map.Text("HandCount"));
+            File.WriteAllText(Path.Combine(data, "FirstMapIn.json"), "{\"isFirstMapIn\":true}");
+            Map.Boot(data, past: false);
+            Assert.Empty(Hand.handCards);
+        }
+
+        [Fact]
+        public void ClickingTheHandPanelRaisesAndLowersItAndHoveringACardRaisesItWithItsTooltip()
+        {
+            Map.Boot();
+            AddCards(1);
+            var panel = (RectTransform)Player.Find("Hand/HandPanel").transform;
+            Player.Do("click ClickPanel");
+            Player.Wait(1);
+            Assert.Equal(HandUI.PanelState.Up, Ui.CurrentPanelState);
+            Assert.Equal(200f, panel.anchoredPosition.y, 1);
+            Player.Do("hover HandPanel/Card(Clone)");
+            Player.Wait(0.5f);
+            Assert.Equal(50f, Player.Find("HandPanel/Card(Clone)").transform.localPosition.y, 1);
+            Assert.True(Map.Shown("Hand/Tooltip"));
+            Assert.NotEmpty(Map.Text("TooltipText"));
+            Player.Do("leave HandPanel/Card(Clone)");
+            Assert.False(Map.Shown("Hand/Tooltip"));
+            Player.Do("click ClickPanel");
+            Player.Wait(1);
+            Assert.Equal(HandUI.PanelState.Down, Ui.CurrentPanelState);
+            Assert.Equal(-300f, panel.anchoredPosition.y, 1);
+        }
+
+        [Fact]
+        public void UsingACardMakesItActiveAnotherSwapsItBackAndTheUsedCardCanBeReturned()
+        {
+            Map.Boot();
+            AddCards(2);
+            var cardData = Assets.Get<CardData>();
+            var (first, second) = (Hand.handCards[0].Name, Hand.handCards[1].Name);
+            Player.Do("click ClickPanel");
+            Player.Wait(1);
+            Player.Do("click HandPanel/Card(Clone)#1");
+            Player.Wait(1);
+            Assert.Equal(first, cardData.activeCard.Name);
+            Assert.Equal(new[] { second }, Names);
+            Assert.Equal(1, Count("Hand/UsedCardPanel"));
+            Player.Do("click HandPanel/Card(Clone)");
+            Player.Wait(1);
+            Assert.Equal(second, cardData.activeCard.Name);
+            Assert.Equal(new[] { first }, Names);
+            Player.Do("click ReturnUsedCardButton");
+            Player.Wait(1);
+            Assert.False(cardData.hasActiveCard);
+            Assert.Equal(new[] { first, second }, Names);
+            Assert.Equal(0, Count("Hand/UsedCardPanel"));
+        }
+
+        [Fact]
+        public void DiscardingPicksAndConfirmsAndAFullHandAsksForExactlyTheSurplus()
+        {
+            Map.Boot();
+            AddCards(3);
+            var keep = Names.Skip(1).ToArray();
+            Player.Do("click PhaseSwitchButton");
+            Player.Wait(1);
+            Assert.Equal(HandUI.Phase.ListCard, Ui.CurrentPhase);
+            Assert.Equal("キャンセル", Map.Text("DiscardButton/Label"));
+            Player.Do("click HandPanel/Card(Clone)#1");
+            Player.Wait(1);
+            Assert.Equal(1, Count("Hand/ListCardPanel"));
+            Player.Do("click DiscardButton");
+            Assert.Equal("1枚のカードを捨てます", Map.Text("DiscardInfoText"));
+            Player.Do("click DiscardButton");
+            Player.Wait(2);
+            Assert.Equal(keep, Names);
+            Assert.Equal(HandUI.Phase.UseCard, Ui.CurrentPhase);
+            AddCards(3);
+            Assert.Equal(HandUI.Phase.ListCard, Ui.CurrentPhase);
+            Assert.Equal("手札がいっぱいです。1枚捨ててください", Map.Text("DiscardLimitText"));
+            Assert.False(Map.Shown("Hand/DiscardButton"));
+            Player.Do("click PhaseSwitchButton");
+            Assert.Equal(HandUI.Phase.ListCard, Ui.CurrentPhase);
+            Player.Do("click HandPanel/Card(Clone)#2");
+            Player.Wait(1);
+            Assert.True(Map.Shown("Hand/DiscardButton"));
+            Player.Do("click DiscardButton");
+            Player.Do("click DiscardButton");
+            Player.Wait(2);
+            Assert.Equal(4, Hand.handCards.Count);
+            Assert.Equal(HandUI.Phase.UseCard, Ui.CurrentPhase);
+        }
+
+        [Fact]
+        public void TheCardTileOffersCardsInTheWorldsRangeConfirmAddsThemCancelDropsThemAndThePlayerWaits()
+        {
+            Map.Boot();
+            Player.Do("click MultiCardButton");
+            Player.Wait(1);
+            Assert.Equal(3, Count("Hand/MultiCardPanel"));
+            Player.Do("click CancelMultiCardButton");
+            Player.Wait(1);
+            Assert.Empty(Hand.handCards);
+            Map.Walk(2, 2);
+            Player.Do("click CardEventButton");
+            Player.Wait(1);
+            Assert.Equal(HandUI.Phase.MultiCardAcquisition, Ui.CurrentPhase);
+            int offered = Count("Hand/MultiCardPanel");
+            Assert.InRange(offered, 1, 3);
+            Assert.Equal(PlayerState.EventWait, Map.Mover.playerState);
+            Assert.True(Map.Controller.isEventActive);
+            Player.Do("click ConfirmMultiCardButton");
+            Player.Wait(1);
+            Assert.Equal(offered, Hand.handCards.Count);
+            var range = Assets.Get<WorldDifficultyRange>();
+            foreach (var card in Hand.handCards)
+            {
+                var lists = new[] { range.ExtendTimeLimit, range.HealPlayer, range.NullifyDamage, range.HealOnCorrectTyping, range.IncreaseAttackPower, range.IncreaseDropCount };
+                var row = lists[(int)card.EffectType].First(r => r.worldDifficulty == WorldDifficulty.World_0101);
+                Assert.InRange(card.Value, row.min, row.max - 1);
+            }
+            Assert.False(Map.Controller.isEventActive);
+            Assert.Equal(PlayerState.Idle, Map.Mover.playerState);
+        }
+    }
+}
