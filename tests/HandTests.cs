@@ -32,13 +32,12 @@ namespace Tests
             Player.Frames(2);
             Assert.Equal(kept, Names);
             Assert.Equal(2, Count("Hand/HandPanel"));
-            AddCards(3);
-            Assert.Equal(5, Hand.handCards.Count);
-            File.WriteAllText(Path.Combine(data, "FirstMapIn.json"), "{\"isFirstMapIn\":false}");
-            Map.Boot(data, past: false);
-            Assert.Equal(4, Hand.handCards.Count);
-            Assert.Equal("4/4", Map.Text("HandCount"));
-            File.WriteAllText(Path.Combine(data, "FirstMapIn.json"), "{\"isFirstMapIn\":true}");
+            int limit = Assets.Get<PlayerStatusData>().hand;
+            AddCards(limit - 1);
+            Assert.Equal(limit + 1, Hand.handCards.Count);
+            Map.Boot(data, past: false, first: false);
+            Assert.Equal(limit, Hand.handCards.Count);
+            Assert.Equal($"{limit}/{limit}", Map.Text("HandCount"));
             Map.Boot(data, past: false);
             Assert.Empty(Hand.handCards);
         }
@@ -110,7 +109,7 @@ namespace Tests
             Player.Wait(2);
             Assert.Equal(keep, Names);
             Assert.Equal(HandUI.Phase.UseCard, Ui.CurrentPhase);
-            AddCards(3);
+            AddCards(Assets.Get<PlayerStatusData>().hand - 1);
             Assert.Equal(HandUI.Phase.ListCard, Ui.CurrentPhase);
             Assert.Equal("手札がいっぱいです。1枚捨ててください", Map.Text("DiscardLimitText"));
             Assert.False(Map.Shown("Hand/DiscardButton"));
@@ -122,7 +121,7 @@ namespace Tests
             Player.Do("click DiscardButton");
             Player.Do("click DiscardButton");
             Player.Wait(2);
-            Assert.Equal(4, Hand.handCards.Count);
+            Assert.Equal(Assets.Get<PlayerStatusData>().hand, Hand.handCards.Count);
             Assert.Equal(HandUI.Phase.UseCard, Ui.CurrentPhase);
         }
 

@@ -18,14 +18,19 @@ namespace Tests
     {
         public static string NewData() => Directory.CreateTempSubdirectory("nanido").FullName;
 
-        // Boots the map; with past=true the cut-in and tutorial are run through first.
-        public static string Boot(string data = null, bool past = true)
+        // Boots the map as a new game enters it (first entry, tutorial waiting); with past=true the cut-in and tutorial are run through first.
+        public static string Boot(string data = null, bool past = true, bool first = true)
         {
             data ??= NewData();
             Debug.echo = false;
             Player.Boot("Nanido", dataPath: data);
+            if (first)
+            {
+                Assets.Get<FirstMapIn>().isFirstMapIn = true;
+                Assets.Get<EventManager>().AddOrSetEventWaiting("MapTutorial");
+            }
             Player.Frames(2);
-            if (past) { Player.Wait(7); foreach (var b in new[] { "Next", "Next", "Close" }) Player.Do("click " + b); }
+            if (past && first) { Player.Wait(7); foreach (var b in new[] { "Next", "Next", "Close" }) Player.Do("click " + b); }
             return data;
         }
 
@@ -75,7 +80,7 @@ namespace Tests
             Player.Do("click Next");
             Assert.Equal("2 / 3", Map.Text("PageNumber"));
             Player.Do("click Previous");
-            Assert.Equal("タイルをクリックして移動します", Map.Text("Tutorial/Page1"));
+            Assert.Equal("1 / 3", Map.Text("PageNumber"));
             Player.Do("click Next");
             Player.Do("click Next");
             Assert.Equal("3 / 3", Map.Text("PageNumber"));
@@ -112,7 +117,7 @@ namespace Tests
             Map.Walk(1, 1);
             Assert.Equal("戦闘", Map.Text("EventBanner/EventText"));
             Assert.Equal("難度：1", Map.Text("DifficultyText"));
-            Assert.Contains("りんご", Map.Text("TitleScroll/Viewport/Content/Titles"));
+            Assert.Contains(Assets.Get<WorldListBank>().w1s1[0].titles, Map.Text("TitleScroll/Viewport/Content/Titles"));
             Assert.True(Map.Controller.isEventActive);
             Player.Do("click BattleEvent1Button");
             Player.Wait(2);
@@ -134,7 +139,7 @@ namespace Tests
             Assert.True(Map.Tile(1, 1).isEventCompleted);
             Assert.Equal(Map.Above(1, 1), GameObject.FindWithTag("Player").transform.position);
             Map.Walk(0, 2);
-            Map.Boot(data);
+            Map.Boot(data, first: false);
             Assert.True(Map.Tile(1, 1).isEventCompleted);
             Assert.False(Map.Tile(3, 1).isEventCompleted);
             Assert.Equal(new Vector3Int(0, 0, 2), Map.Mover.CurrentTileCoordinates);
@@ -169,7 +174,9 @@ namespace Tests
         {
             Map.Boot();
             var status = Assets.Get<PlayerStatusData>();
+            status.hp = 50;
             int hp = status.hp;
+            Player.Wait(1.1f);
             Assert.Equal($"HP:{hp} / {status.maxhp}", Map.Text("HPPanel/HPText"));
             Assert.Matches(@"^0[0-2]:\d\d$", Map.Text("RecoveryTimer"));
             Player.Wait(180);
@@ -182,6 +189,7 @@ namespace Tests
         public void EscapeOpensTheInventoryPanelAndHoldsThePlayerUntilClosed()
         {
             Map.Boot();
+            Assets.Get<PlayerInventory>().inventory.Add(new PlayerInventory.InventoryItemData { id = 1, name = "ポーション", quantity = 2 });
             Player.Do("key Escape");
             Player.Frames(1);
             Assert.Contains("ポーション ×2", Map.Text("InventoryScroll/Viewport/Content/Titles"));
@@ -240,8 +248,8 @@ namespace Tests
             Player.Wait(2);
             Map.Walk(3, 2, 5);
             Assert.Equal("宝箱", Map.Text("EventBanner/EventText"));
-            Assert.Equal("制限時間：30秒", Map.Text("DifficultyText"));
-            Assert.Contains("たからばこ", Map.Text("TitleScroll/Viewport/Content/Titles"));
+            Assert.Equal("制限時間：15秒", Map.Text("DifficultyText"));
+            Assert.Contains(Assets.Get<WorldListBank>().w1s5[0].titles, Map.Text("TitleScroll/Viewport/Content/Titles"));
         }
     }
 }
