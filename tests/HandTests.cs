@@ -156,5 +156,35 @@ namespace Tests
             Assert.False(Map.Controller.isEventActive);
             Assert.Equal(PlayerState.Idle, Map.Mover.playerState);
         }
+        [Fact]
+        public void TheUsedCardActsInTheNextBattleAndIsUsedUpAfterTheStage()
+        {
+            Map.Boot();
+            AddCards(1);
+            Hand.handCards[0].EffectType = CardEffectType.ExtendTimeLimit;
+            Hand.handCards[0].Value = 10;
+            Player.Do("click ClickPanel");
+            Player.Wait(1);
+            Player.Do("click HandPanel/Card(Clone)");
+            Player.Wait(1);
+            Player.Do("click ClickPanel");
+            Player.Wait(1);
+            Map.Walk(1, 1);
+            var row = Assets.Get<ActorData>().enemy.Find(e => e.id == Enums.DifficultyLevel.W1_101);
+            row.stagefloor = 1;
+            row.hp = 1;
+            Player.Do("click BattleEvent1Button");
+            Player.Wait(1.5f);
+            Assert.Equal("Typing", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+            Player.Wait(3.5f);
+            Assert.Contains("(Value: 10)", Map.Text("Canvas/Card/CardText"));
+            Assert.Equal("10", Map.Text("Canvas/Card/CardValue"));
+            var left = int.Parse(System.Text.RegularExpressions.Regex.Match(Map.Text("Canvas/Typing/Timer/TimerText"), @"\d+").Value);
+            Assert.True(left > row.timelimit, $"{left}s left of a {row.timelimit}s limit");
+            var romaji = System.Text.RegularExpressions.Regex.Match(Map.Text("Canvas/Typing/Romaji"), "<font=\"Current\">(.)</font><font=\"Untyped\">(.*?)</font>");
+            Player.Do("type " + romaji.Groups[1].Value + romaji.Groups[2].Value);
+            Player.Wait(1);
+            Assert.Null(Assets.Get<CardData>().activeCard);
+        }
     }
 }
