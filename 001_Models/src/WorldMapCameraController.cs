@@ -404,13 +404,14 @@ public class WorldMapCameraController : MonoBehaviour
             isDistantFocused = false;
             distantButton.interactable = true;
             MoveDragPanelOnScreen(true); // 뻔쓰苟땡뺏膠맣
+            OnTargetPlaneChanged?.Invoke(); // listeners show this plane's markers again
         }
 
         // Each press of a focus button toggles: it focuses when unfocused and returns when
         // focused.
         if (isFocused)
         {
-            returnToOriginalPosition = true; // 離빨覩迦貢攣끽
+            RestoreOriginalZoomAndPosition(); // 離빨覩迦貢攣끽
         }
         else
         {
@@ -598,8 +599,10 @@ public class WorldMapCameraController : MonoBehaviour
 
     private void RestoreOriginalZoomAndPosition()
     {
-        // Only raises a flag; it changes neither the zoom nor the target position.
+        // Eases back to the view saved before the focus or the overview.
         returnToOriginalPosition = true;
+        targetPosition = originalPosition;
+        virtualCamera.m_Lens.OrthographicSize = originalZoom;
     }
 
     private void SetInitialDistantFocus()

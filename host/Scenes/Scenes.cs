@@ -14,6 +14,7 @@ namespace Host
             SceneManager.builders["Typing"] = BuildTyping;
             SceneManager.builders["Room"] = BuildRoom;
             SceneManager.builders["Story"] = BuildStory;
+            SceneManager.builders["Open"] = BuildOpen;
             SceneManager.builders["Nanido"] = BuildNanido;
         }
 
