@@ -15,6 +15,7 @@ namespace Host
             SceneManager.builders["Room"] = BuildRoom;
             SceneManager.builders["Story"] = BuildStory;
             SceneManager.builders["Open"] = BuildOpen;
+            SceneManager.builders["Nanido"] = BuildNanido;
         }
 
         // Parts that other files add to a scene: the pause menu (Room and Open) and the room's shop, sale and bag.
