@@ -24,11 +24,8 @@ namespace Tests
             data ??= NewData();
             Debug.echo = false;
             Player.Boot("Nanido", dataPath: data);
-            if (first)
-            {
-                Assets.Get<FirstMapIn>().isFirstMapIn = true;
-                Assets.Get<EventManager>().AddOrSetEventWaiting("MapTutorial");
-            }
+            Assets.Get<FirstMapIn>().isFirstMapIn = first;
+            if (first) Assets.Get<EventManager>().AddOrSetEventWaiting("MapTutorial");
             Player.Frames(2);
             if (past && first) { Player.Wait(7); foreach (var b in new[] { "Next", "Next", "Close" }) Player.Do("click " + b); }
             return data;

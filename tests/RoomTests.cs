@@ -151,7 +151,7 @@ namespace Tests
         [Fact]
         public void StageClearEventPlaysInStoryAndTheRoomShowsItsText()
         {
-            Boot();
+            Boot(("EventManager", Flags()));
             Object.FindObjectOfType<EventStringChecker>().CheckAndAddEvent("w1-s01"); // as GameOverView does on a stage clear
             Player.Do("scene Room");
             Player.Frames(2);

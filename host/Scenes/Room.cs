@@ -205,7 +205,7 @@ namespace Host
             rpm.shopInventoryManager = Object.FindObjectOfType<ShopInventoryManager>(true);
 
             // Waiting story events: the loader (kept across scenes), the checker a stage clear calls, the debug T key, the N/G keys.
-            Build.Add<EventSceneLoader>(Build.Go("EventSceneLoader"), ("eventManager", events), ("storySceneExceptionList", new List<string>(RoomStoryEvents)));
+            Build.Add<EventSceneLoader>(Build.Go("EventSceneLoader"), ("eventManager", events), ("storySceneExceptionList", new List<string>(RoomStoryEvents) { "MapTutorial" }));
             Build.Add<EventStringChecker>(Build.Go("EventStringChecker"), ("eventManager", events), ("predefinedEventNames", new List<string>(StageEvents)));
             Build.Add<EventTestScript>(Build.Go("EventTestScript"), ("roomPlayerMovement", rpm));
             Build.Add<AnimatorToggleController>(Build.Go("AnimatorToggleController"), ("animators", animators));
