@@ -27,10 +27,22 @@ namespace Host
             player.tag = "Player";
             var controller = player.AddComponent<PlayerController>();
             var mover = player.AddComponent<TileMover>();
+            // The marker over the player: an inverted pyramid (built in the editor) that bobs while the player rests.
+            var marker = Build.Go("Marker", player.transform);
+            marker.transform.localPosition = new Vector3(0, 1.5f, 0);
+            marker.AddComponent<MeshFilter>();
+            marker.AddComponent<MeshRenderer>();
+            Build.Editor(Build.Add<InvertedPyramid>(marker, ("height", 0.6f), ("longDiagonal", 0.5f)), "OnValidate");
+            Build.Add<ObjectFloater>(marker, ("floatAmplitude", 0.3f));
 
             // Path line and target marker prefabs.
             var line = GameObject.CreatePrefab("PathLine").AddComponent<LineRenderer>();
-            Build.Add<PathVisualizer>(Build.Go("PathVisualizer"), ("lineRendererPrefab", line), ("targetEffectPrefab", GameObject.CreatePrefab("TargetEffect")));
+            // The target marker: a pyramid built at its start.
+            var target = GameObject.CreatePrefab("TargetEffect");
+            target.AddComponent<MeshFilter>();
+            target.AddComponent<MeshRenderer>();
+            target.AddComponent<MeshGenerate>();
+            Build.Add<PathVisualizer>(Build.Go("PathVisualizer"), ("lineRendererPrefab", line), ("targetEffectPrefab", target));
 
             // Map camera: a top-down orthographic vcam kept on the plane named as the map, which bounds its panning.
             var cam = Build.Go("Main Camera");
@@ -125,6 +137,8 @@ namespace Host
             Build.Set(controller, "scrollViewHandler", inventory);
             Build.Set(controller, "escPanel", esc.gameObject);
             Build.Set(controller, "checkPanel", check);
+            // Debug: logs the UI element under each left click.
+            Build.Add<UIRaycaster>(canvas.gameObject, ("graphicRaycaster", canvas.GetComponent<GraphicRaycaster>()), ("eventSystem", Object.FindObjectOfType<EventSystem>()));
         }
 
         // Small shapes the Nanido builders repeat.

@@ -159,6 +159,7 @@ namespace Host
                 ("follow3DObjectUIs", follows), ("uiElementClickDetectors", detectors), ("bezierCurves", routes),
                 ("targetPlanes", planes), ("selectedMapData", Assets.Get<SelectedMapData>()), ("worldProgressData", progress));
             Build.Add<GameProgressManager>(manager, ("worldProgressData", progress), ("gameProgressData", Assets.Get<GameProgressData>()));
+            Build.Add<WorldProgressTest>(manager, ("worldProgressData", progress));
             fade.transform.SetAsLastSibling();
         }
 

@@ -61,7 +61,9 @@ namespace Host
             var heroine = Build.Go("Heroine");
             var heroineAnim = heroine.AddComponent<Animator>();
             heroineAnim.currentClipName = "idle_loop";
-            Build.Go("Sprite", heroine.transform).AddComponent<SpriteRenderer>();
+            var heroineSprite = Build.Go("Sprite", heroine.transform);
+            heroineSprite.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Sprites/Heroine1");
+            Build.Add<Billboard>(heroineSprite, ("mainCamera", cam));
             var follower = Build.Add<CharacterFollower>(heroine, ("player", player.transform), ("playerMovement", rpm), ("animator", heroineAnim), ("stopDistance", 1.5f));
             var grouped = new List<EventCharacterManager.GroupedObject>();
             var animators = new List<Animator> { heroineAnim };
@@ -203,6 +205,20 @@ namespace Host
             rpm.characterFollower = follower;
             rpm.goodsInventory = goods;
             rpm.shopInventoryManager = Object.FindObjectOfType<ShopInventoryManager>(true);
+
+            // The camera goes orthographic, pixel-perfect for the heroine's sprite, during an event; the event room's picture keeps 1 texel per pixel.
+            var pixel = Build.Add<PixelPerfectCameraAdjuster>(cam.gameObject, ("mainCamera", cam), ("targetObject", heroineSprite));
+            rpm.OnEventStart += pixel.HandleOnEventStart;
+            rpm.OnEventEnd += pixel.HandleOnEventEnd;
+            var picture = Build.Go("Picture", roomObjects[2].transform);
+            picture.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Sprites/Heroine2");
+            Build.Add<PixelPerfectSprite>(picture, ("mainCamera", cam));
+            // The living room's front pillar is see-through so the player behind it stays visible.
+            var pillar = Build.Go("Pillar", roomObjects[0].transform);
+            pillar.transform.localPosition = new Vector3(2f, 0f, -2f);
+            pillar.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Standard"));
+            Build.Add<TransparencyController>(pillar, ("objectsToMakeTransparent", new List<TransparencyController.ObjectTransparency>
+                { new TransparencyController.ObjectTransparency { gameObject = pillar, transparency = 0.3f } }));
 
             // Waiting story events: the loader (kept across scenes), the checker a stage clear calls, the debug T key, the N/G keys.
             Build.Add<EventSceneLoader>(Build.Go("EventSceneLoader"), ("eventManager", events), ("storySceneExceptionList", new List<string>(RoomStoryEvents) { "MapTutorial" }));

@@ -86,6 +86,18 @@ namespace Host
             var heal = Btn("HealButton", canvas, "回復");
             Build.Add<TestHeal>(heal.gameObject, ("healButton", heal));
 
+            // Debug: grant item 2, or a random item of the stage's level, to the inventory.
+            var add = Btn("AddItemButton", canvas, "アイテム");
+            var random = Btn("AddRandomItemButton", canvas, "ランダム");
+            Build.Add<ItemTestAdder>(add.gameObject, ("playerInventory", Assets.Get<PlayerInventory>()), ("playerItemData", itemData), ("itemAppearData", Assets.Get<ItemAppearData>()),
+                ("itemIdToAdd", 2), ("quantityToAdd", 1), ("stageNumberToAdd", Enums.DifficultyLevel.W1_101), ("addItemByIdButton", add), ("addRandomItemByStageButton", random));
+
+            // The backdrop: a row of buildings each side of the ground, scrolling toward the camera.
+            var ground = Build.Go("Ground");
+            ground.transform.position = new Vector3(0, -1, 20);
+            ground.transform.localScale = new Vector3(1, 1, 4);
+            Build.Add<BuildingSpawner>(Build.Go("BuildingSpawner"), ("buildingPrefab", Prefab("Building")), ("plane", ground.transform));
+
             // Cut-in bars and text box.
             var bar = Prefab("BlackBar");
             bar.AddComponent<RectTransform>().sizeDelta = new Vector2(Screen.width, 200);
