@@ -248,5 +248,21 @@ namespace Tests
             Assert.Equal("制限時間：15秒", Map.Text("DifficultyText"));
             Assert.Contains(Assets.Get<WorldListBank>().w1s5[0].titles, Map.Text("TitleScroll/Viewport/Content/Titles"));
         }
+
+        [Fact]
+        public void TheRandomTileDrawsItsEventByWeightAndKeepsItAfterARestart()
+        {
+            var data = Map.Boot();
+            var picked = Map.Tile(0, 2).eventObject.name;
+            Assert.Contains(picked, new[] { "RandomHeal", "RandomExtra" });
+            Map.Walk(4, 0, 7);
+            Map.Boot(data, first: false);
+            Assert.Equal(picked, Map.Tile(0, 2).eventObject.name);
+            var list = UnityEngine.Object.FindObjectOfType<EventProbabilityManager>().eventObjectLists[0].eventObjectList;
+            list[0].probability = 0;
+            Assert.Equal("RandomExtra", UnityEngine.Object.FindObjectOfType<EventProbabilityManager>().GetRandomEventObject("Random").name);
+            list[1].probability = 0;
+            Assert.Null(UnityEngine.Object.FindObjectOfType<EventProbabilityManager>().GetRandomEventObject("Random"));
+        }
     }
 }

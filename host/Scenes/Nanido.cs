@@ -1,4 +1,5 @@
 // The hex map scene (Nanido): tiles from the selected map data, the walking player, tile events, map camera, fog, HP and panels.
+using System.Collections.Generic;
 using Cinemachine;
 using Enums;
 using HexEditor;
@@ -20,7 +21,7 @@ namespace Host
             Build.Add<EventSystem>(Build.Go("EventSystem"));
 
             // The map and its tiles come first, so their Start runs before the player's.
-            Build.Add<HexTileManager>(Build.Go("HexTileManager"), ("mapData", Resources.Load<HexTileMapData>("MapData/" + selected.selectedMapDataName)),
+            var tileManager = Build.Add<HexTileManager>(Build.Go("HexTileManager"), ("mapData", Resources.Load<HexTileMapData>("MapData/" + selected.selectedMapDataName)),
                 ("progressData", Assets.Get<HexTileMapData>("ProgressData")), ("firstMapIn", firstMapIn), ("selectedMapData", selected));
             var canvas = NanidoUi.Canvas("Canvas");
             var player = Build.Go("Player");
@@ -122,6 +123,11 @@ namespace Host
             Simple<HealEventButton>("HealEvent", "回復する", "Heal");
             Simple<MultiCardAcquisitionEvent>("CardEvent", "カードを引く", "Card");
             Simple<TestEventButton>("ExtraEvent", "終了", "Extra");
+            // The random tile's list: one of these events, by weight.
+            Simple<HealEventButton>("RandomHeal", "回復する", "Heal");
+            Simple<TestEventButton>("RandomExtra", "終了", "Extra");
+            tileManager.eventProbabilityManager = Build.Add<EventProbabilityManager>(Build.Go("EventProbabilityManager"), ("eventObjectLists", new List<EventObjectList> { new EventObjectList { listName = "Random",
+                eventObjectList = { new EventObjectData { eventObject = GameObject.Find("RandomHeal"), probability = 1 }, new EventObjectData { eventObject = GameObject.Find("RandomExtra"), probability = 1 } } } }));
 
             // ESC panel with the inventory list, the check panel, and the hold toggle.
             var esc = NanidoUi.Rect("EscPanel", canvas, 800, 600, 0, 0);
