@@ -126,13 +126,9 @@ namespace Host
         // A root canvas laid over the screen, with a raycaster, and the scene's EventSystem.
         static Transform UiCanvas(string name)
         {
-            var go = Build.Ui(name, null);
-            Build.Add<Canvas>(go);
-            Build.Add<GraphicRaycaster>(go);
-            Size(go, ScreenSize, Vector2.zero);
-            go.transform.position = new Vector3(ScreenSize.x / 2, ScreenSize.y / 2, 0);
+            var canvas = Build.Canvas(name);
             if (Object.FindObjectOfType<EventSystem>(true) == null) Build.Add<EventSystem>(Build.Go("EventSystem"));
-            return go.transform;
+            return canvas;
         }
 
         // The full-screen black overlay that fades scene changes, clear at start.

@@ -23,7 +23,7 @@ namespace Host
             // The map and its tiles come first, so their Start runs before the player's.
             var tileManager = Build.Add<HexTileManager>(Build.Go("HexTileManager"), ("mapData", Resources.Load<HexTileMapData>("MapData/" + selected.selectedMapDataName)),
                 ("progressData", Assets.Get<HexTileMapData>("ProgressData")), ("firstMapIn", firstMapIn), ("selectedMapData", selected));
-            var canvas = NanidoUi.Canvas("Canvas");
+            var canvas = Build.Canvas("Canvas");
             var player = Build.Go("Player");
             player.tag = "Player";
             var controller = player.AddComponent<PlayerController>();
@@ -60,52 +60,52 @@ namespace Host
             plane.transform.position = new Vector3(3, 20, 2);
             plane.AddComponent<MeshFilter>().sharedMesh = NanidoUi.Quad(70, 50);
             plane.AddComponent<MeshRenderer>();
-            var miniMap = NanidoUi.Rect("MiniMap", canvas, 240, 160, 820, 420);
+            var miniMap = Build.Rect("MiniMap", canvas, 240, 160, 820, 420);
             var focus = NanidoUi.Button("FocusButton", canvas, "フォーカス", 820, 300);
             Build.Add<CameraController>(Build.Go("CameraController"), ("virtualCamera", vcam), ("focusTarget", player.transform), ("focusButton", focus),
-                ("focusIndicator", NanidoUi.Rect("FocusIndicator", canvas, 40, 40, 900, 300).gameObject.AddComponent<Image>()), ("tileMover", mover),
-                ("playerController", controller), ("dragPanel", miniMap), ("cameraPositionPanel", NanidoUi.Rect("View", miniMap, 40, 30, 0, 0)),
+                ("focusIndicator", Build.Rect("FocusIndicator", canvas, 40, 40, 900, 300).gameObject.AddComponent<Image>()), ("tileMover", mover),
+                ("playerController", controller), ("dragPanel", miniMap), ("cameraPositionPanel", Build.Rect("View", miniMap, 40, 30, 0, 0)),
                 ("selectedMapData", selected), ("eventZoom", 6f), ("targetPlanes", new System.Collections.Generic.List<Transform> { plane.transform }));
             Build.Add<FogController>(Build.Go("FogController"), ("selectedMapData", selected));
 
             // Stage cut-in, then the first-visit tutorial (three pages).
-            var bar = NanidoUi.Prefab("BlackBar", 1920, 200);
-            var box = NanidoUi.Prefab("TextBox", 800, 160);
-            NanidoUi.Text("Text", box.transform, "");
-            var cutIn = Build.Add<CutInView>(NanidoUi.Rect("CutInView", canvas, 0, 0, 0, 0).gameObject, ("blackBarPrefab", bar), ("textBoxPrefab", box),
+            var bar = Build.Prefab("BlackBar", 1920, 200).gameObject;
+            var box = Build.Prefab("TextBox", 800, 160).gameObject;
+            Build.Text("Text", box.transform, "");
+            var cutIn = Build.Add<CutInView>(Build.Rect("CutInView", canvas, 0, 0, 0, 0).gameObject, ("blackBarPrefab", bar), ("textBoxPrefab", box),
                 ("canvasTransform", canvas), ("firstMapIn", firstMapIn));
-            var tut = NanidoUi.Rect("Tutorial", canvas, 1200, 700, 0, 0);
+            var tut = Build.Rect("Tutorial", canvas, 1200, 700, 0, 0);
             var pages = new System.Collections.Generic.List<GameObject>();
             foreach (var (name, text) in new[] { ("Page1", "タイルをクリックして移動します"), ("Page2", "イベントのタイルに止まるとイベントが始まります"), ("Page3", "カードを使うと次の戦闘で効果が出ます") })
-                pages.Add(NanidoUi.Text(name, tut, text).gameObject);
+                pages.Add(Build.Text(name, tut, text).gameObject);
             var tutorial = Build.Add<TutorialView>(tut.gameObject, ("tutorialPageLists", new System.Collections.Generic.List<TutorialView.TutorialPageList>
                 { new TutorialView.TutorialPageList { listName = "Map", pagePanels = pages } }), ("nextButton", NanidoUi.Button("Next", tut, "次へ", 300, -300)),
                 ("previousButton", NanidoUi.Button("Previous", tut, "戻る", -300, -300)), ("closeButton", NanidoUi.Button("Close", tut, "閉じる", 300, -300)),
-                ("pageNumberText", NanidoUi.Text("PageNumber", tut, "")), ("cutInView", cutIn));
+                ("pageNumberText", Build.Text("PageNumber", tut, "")), ("cutInView", cutIn));
             Build.Add<TutorialController>(Build.Go("TutorialController"), ("eventManager", Assets.Get<EventManager>()), ("tutorialView", tutorial), ("cutInView", cutIn),
                 ("tutorialEvents", new[] { new TutorialController.TutorialEvent { eventName = "MapTutorial", tutorialPageListIndex = 0 } }));
 
             // HP on the map: the status gauge, and the recovery gauge with its countdown.
-            var hpPanel = NanidoUi.Rect("HPPanel", canvas, 400, 40, -700, 480);
-            Build.Add<MapPlayerStatusView>(hpPanel.gameObject, ("playerStatusData", status), ("gaugeController", NanidoUi.Gauge(hpPanel)), ("hpText", NanidoUi.Text("HPText", hpPanel, "")));
-            var recovery = NanidoUi.Rect("RecoveryPanel", canvas, 400, 40, -700, 420);
+            var hpPanel = Build.Rect("HPPanel", canvas, 400, 40, -700, 480);
+            Build.Add<MapPlayerStatusView>(hpPanel.gameObject, ("playerStatusData", status), ("gaugeController", NanidoUi.Gauge(hpPanel)), ("hpText", Build.Text("HPText", hpPanel, "")));
+            var recovery = Build.Rect("RecoveryPanel", canvas, 400, 40, -700, 420);
             Build.Add<HPRecoveryManager>(recovery.gameObject, ("playerStatusData", status), ("gaugeController", NanidoUi.Gauge(recovery)),
-                ("hpDisplayText", NanidoUi.Text("HPDisplay", recovery, "")), ("recoveryTimerText", NanidoUi.Text("RecoveryTimer", recovery, "")), ("hpGaugeRect", recovery));
+                ("hpDisplayText", Build.Text("HPDisplay", recovery, "")), ("recoveryTimerText", Build.Text("RecoveryTimer", recovery, "")), ("hpGaugeRect", recovery));
             Build.Add<PlayerStatusInMap>(Build.Go("PlayerStatusInMap"), ("playerStatusData", status), ("actorData", actorData), ("firstMapIn", firstMapIn));
 
             // Event banner, stage title list, fade and difficulty choice.
-            var banner = NanidoUi.Rect("EventBanner", canvas, 400, 100, 0, 400);
-            Build.Add<EventTypeReceiver>(Build.Go("EventTypeReceiver"), ("eventText", NanidoUi.Text("EventText", banner, "")), ("eventObject", banner.gameObject),
-                ("eventImage", NanidoUi.Rect("EventImage", banner, 80, 80, -150, 0).gameObject.AddComponent<Image>()),
-                ("TreasureText", NanidoUi.Text("TreasureText", canvas, "宝箱を開けよう", 0, 330).gameObject));
+            var banner = Build.Rect("EventBanner", canvas, 400, 100, 0, 400);
+            Build.Add<EventTypeReceiver>(Build.Go("EventTypeReceiver"), ("eventText", Build.Text("EventText", banner, "")), ("eventObject", banner.gameObject),
+                ("eventImage", Build.Rect("EventImage", banner, 80, 80, -150, 0).gameObject.AddComponent<Image>()),
+                ("TreasureText", Build.Text("TreasureText", canvas, "宝箱を開けよう", 0, 330).gameObject));
             var titles = NanidoUi.ScrollView("TitleScroll", canvas, Assets.Get<WorldListBank>(), null);
-            var fadeGo = NanidoUi.Rect("FadePanel", canvas, 1920, 1080, 0, 0).gameObject;
+            var fadeGo = Build.Rect("FadePanel", canvas, 1920, 1080, 0, 0).gameObject;
             var group = fadeGo.AddComponent<CanvasGroup>();
             group.alpha = 0;
             group.blocksRaycasts = false;
             var fade = fadeGo.AddComponent<FadeInOut>();
             var selector = Build.Add<DifficultySelector>(Build.Go("DifficultySelector"), ("difficultyData", Assets.Get<DifficultyData>()), ("fadeInOut", fade));
-            var diffText = NanidoUi.Text("DifficultyText", canvas, "", 0, 250);
+            var diffText = Build.Text("DifficultyText", canvas, "", 0, 250);
 
             // One object per tile event (found by name from the map data), each with its button.
             void Stage<T>(string name, string label, DifficultyLevel diff, MapEventType type, string sprite) where T : Component
@@ -130,10 +130,10 @@ namespace Host
                 eventObjectList = { new EventObjectData { eventObject = GameObject.Find("RandomHeal"), probability = 1 }, new EventObjectData { eventObject = GameObject.Find("RandomExtra"), probability = 1 } } } }));
 
             // ESC panel with the inventory list, the check panel, and the hold toggle.
-            var esc = NanidoUi.Rect("EscPanel", canvas, 800, 600, 0, 0);
-            NanidoUi.Text("EscTitle", esc, "メニュー", 0, 250);
+            var esc = Build.Rect("EscPanel", canvas, 800, 600, 0, 0);
+            Build.Text("EscTitle", esc, "メニュー", 0, 250);
             var inventory = NanidoUi.ScrollView("InventoryScroll", esc, Assets.Get<WorldListBank>(), Assets.Get<PlayerInventory>());
-            var check = NanidoUi.Rect("CheckPanel", canvas, 400, 200, 0, 0).gameObject;
+            var check = Build.Rect("CheckPanel", canvas, 400, 200, 0, 0).gameObject;
             check.SetActive(false);
             var hand = BuildHand(canvas, controller);
             Build.Set(controller, "mainCamera", camera);
@@ -150,74 +150,41 @@ namespace Host
         // Small shapes the Nanido builders repeat.
         static class NanidoUi
         {
-            public static RectTransform Canvas(string name)
-            {
-                var go = Build.Ui(name, null);
-                go.AddComponent<Canvas>();
-                go.AddComponent<GraphicRaycaster>();
-                var rt = (RectTransform)go.transform;
-                rt.sizeDelta = new Vector2(Screen.width, Screen.height);
-                rt.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
-                return rt;
-            }
-
-            public static GameObject Prefab(string name, float w, float h)
-            {
-                var go = GameObject.CreatePrefab(name);
-                go.AddComponent<RectTransform>().sizeDelta = new Vector2(w, h);
-                return go;
-            }
-
             public static void Place(GameObject go, Vector3 position, Quaternion rotation)
             {
                 go.transform.position = position;
                 go.transform.rotation = rotation;
             }
 
-            public static RectTransform Rect(string name, Transform parent, float w, float h, float x, float y)
-            {
-                var rt = (RectTransform)Build.Ui(name, parent).transform;
-                rt.sizeDelta = new Vector2(w, h);
-                rt.anchoredPosition = new Vector2(x, y);
-                return rt;
-            }
-
-            public static TextMeshProUGUI Text(string name, Transform parent, string text, float x = 0, float y = 0)
-            {
-                var t = Rect(name, parent, 300, 50, x, y).gameObject.AddComponent<TextMeshProUGUI>();
-                t.text = text;
-                return t;
-            }
-
             public static Button Button(string name, Transform parent, string label, float x, float y, bool active = true)
             {
-                var rt = Rect(name, parent, 160, 50, x, y);
+                var rt = Build.Rect(name, parent, 160, 50, x, y);
                 rt.gameObject.AddComponent<Image>();
-                Text("Label", rt, label);
+                Build.Text("Label", rt, label);
                 rt.gameObject.SetActive(active);
                 return rt.gameObject.AddComponent<Button>();
             }
 
             public static GaugeController Gauge(Transform parent)
             {
-                var g = Rect("Gauge", parent, 300, 20, 0, -20);
-                return Build.Add<GaugeController>(g.gameObject, ("_backgroundGauge", Rect("Background", g, 300, 20, 0, 0).gameObject),
-                    ("_graceGauge", Rect("Grace", g, 300, 20, 0, 0).gameObject), ("_gauge", Rect("Fill", g, 300, 20, 0, 0).gameObject));
+                var g = Build.Rect("Gauge", parent, 300, 20, 0, -20);
+                return Build.Add<GaugeController>(g.gameObject, ("_backgroundGauge", Build.Rect("Background", g, 300, 20, 0, 0).gameObject),
+                    ("_graceGauge", Build.Rect("Grace", g, 300, 20, 0, 0).gameObject), ("_gauge", Build.Rect("Fill", g, 300, 20, 0, 0).gameObject));
             }
 
             // A scroll list of lines with striped line backgrounds.
             public static ScrollViewHandler ScrollView(string name, Transform parent, WorldListBank bank, PlayerInventory inventory)
             {
-                var root = Rect(name, parent, 500, 300, 0, 0);
-                var viewport = Rect("Viewport", root, 500, 300, 0, 0);
-                var content = Rect("Content", viewport, 500, 600, 0, 0);
+                var root = Build.Rect(name, parent, 500, 300, 0, 0);
+                var viewport = Build.Rect("Viewport", root, 500, 300, 0, 0);
+                var content = Build.Rect("Content", viewport, 500, 600, 0, 0);
                 var scroll = root.gameObject.AddComponent<ScrollRect>();
                 scroll.content = content;
                 scroll.viewport = viewport;
-                var line = Prefab("Line", 500, 30);
+                var line = Build.Prefab("Line", 500, 30).gameObject;
                 line.AddComponent<Image>();
-                return Build.Add<ScrollViewHandler>(root.gameObject, ("scrollRect", scroll), ("titlesText", Text("Titles", content, "")), ("content", content),
-                    ("backgroundContainer", Rect("Lines", root, 500, 300, 0, 0)), ("linePrefab", line), ("worldListBank", bank), ("playerInventory", inventory));
+                return Build.Add<ScrollViewHandler>(root.gameObject, ("scrollRect", scroll), ("titlesText", Build.Text("Titles", content, "")), ("content", content),
+                    ("backgroundContainer", Build.Rect("Lines", root, 500, 300, 0, 0)), ("linePrefab", line), ("worldListBank", bank), ("playerInventory", inventory));
             }
 
             // A flat rectangle facing up, w by h, centred on its object.

@@ -35,11 +35,8 @@ namespace Host
             var overview = Build.Go("OverviewTarget");
             overview.transform.position = ground.transform.position;
 
-            var canvas = Build.Ui("Canvas", null);
-            Build.Add<Canvas>(canvas);
-            var crt = (RectTransform)canvas.transform;
-            crt.sizeDelta = new Vector2(Screen.width, Screen.height);
-            crt.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
+            var crt = Build.Canvas("Canvas");
+            var canvas = crt.gameObject;
             Build.Add<EventSystem>(Build.Go("EventSystem"));
 
             // The enter button's target: fade out, then Nanido.

@@ -247,16 +247,7 @@ namespace Host
             return go.AddComponent<Camera>();
         }
 
-        public static GameObject Canvas(string name)
-        {
-            var go = Build.Ui(name, null);
-            var rt = (RectTransform)go.transform;
-            rt.sizeDelta = new Vector2(Screen.width, Screen.height);
-            rt.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0f);
-            go.AddComponent<Canvas>();
-            go.AddComponent<GraphicRaycaster>();
-            return go;
-        }
+        public static GameObject Canvas(string name) => Build.Canvas(name).gameObject;
 
         public static TextMeshProUGUI Text(string name, Transform parent, string text = "")
         {

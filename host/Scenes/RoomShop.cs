@@ -18,21 +18,21 @@ namespace Host
             Transform Page(string path) => canvas.Find(path) ?? canvas;
 
             // Shop: goods list, confirmation panel (details, owned count, quantity), purchase panel.
-            var shop = K.Rect("Shop", Page("ShopPanel/Buy"), 900, 1000);
+            var shop = Build.Rect("Shop", Page("ShopPanel/Buy"), 900, 1000);
             var (shopList, shopContent) = K.Scroll("List", shop, 800, 600, 0, 150, true);
-            var confirm = K.Rect("Confirm", shop, 800, 500, 0, -200);
+            var confirm = Build.Rect("Confirm", shop, 800, 500, 0, -200);
             var detail = K.Detail(confirm);
-            var qty = K.Rect("Quantity", confirm, 400, 80, 0, -100);
-            var counter = Build.Add<IncrementDecrementController>(qty.gameObject, ("numberText", K.Text("Number", qty, "1")),
+            var qty = Build.Rect("Quantity", confirm, 400, 80, 0, -100);
+            var counter = Build.Add<IncrementDecrementController>(qty.gameObject, ("numberText", Build.Text("Number", qty, "1")),
                 ("incrementButton", K.Btn("Plus", qty, "+")), ("decrementButton", K.Btn("Minus", qty, "-")), ("resetButton", K.Btn("Reset", qty, "1")));
-            var purchase = K.Rect("Purchase", shop, 800, 300, 0, -200);
-            var drop = K.Rect("Drop", shop, 400, 600, 700, 0);
-            var bagIcon = K.Rect("BagIcon", drop, 80, 80, 0, -250);
+            var purchase = Build.Rect("Purchase", shop, 800, 300, 0, -200);
+            var drop = Build.Rect("Drop", shop, 400, 600, 700, 0);
+            var bagIcon = Build.Rect("BagIcon", drop, 80, 80, 0, -250);
             bagIcon.gameObject.AddComponent<Image>();
             bagIcon.gameObject.SetActive(false);
-            var dropRow = K.Prefab("PurchaseDrop", 300, 60);
-            K.Text("ItemText", dropRow);
-            K.Rect("ItemIcon", dropRow, 60, 60).gameObject.AddComponent<Image>();
+            var dropRow = Build.Prefab("PurchaseDrop", 300, 60);
+            Build.Text("ItemText", dropRow);
+            Build.Rect("ItemIcon", dropRow, 60, 60).gameObject.AddComponent<Image>();
             var display = Build.Add<PurchaseItemDisplay>(drop.gameObject, ("slideRangePanel", drop), ("purchaseItemPrefab", dropRow.gameObject), ("bagIcon", bagIcon.gameObject));
             Build.Add<ShopInventoryManager>(shop.gameObject,
                 ("eventManager", Assets.Get<EventManager>()), ("worldProgressData", Assets.Get<WorldProgressData>()), ("playerItemData", items),
@@ -43,39 +43,39 @@ namespace Host
                 }),
                 ("itemEvents", new List<ShopInventoryManager.ItemEvent> { new ShopInventoryManager.ItemEvent { itemId = 4002, eventName = "Event_Key" } }),
                 ("buttonPrefab", K.ShopButton()), ("contentPanel", shopContent), ("scrollRect", shopList),
-                ("confirmationPanel", confirm.gameObject), ("messageText", K.Text("Message", confirm)), ("itemQuantityText", K.Text("Owned", confirm)),
+                ("confirmationPanel", confirm.gameObject), ("messageText", Build.Text("Message", confirm)), ("itemQuantityText", Build.Text("Owned", confirm)),
                 ("confirmButton", K.Btn("OK", confirm, "購入")), ("cancelButton", K.Btn("Cancel", confirm, "やめる")), ("incrementDecrementController", counter),
-                ("purchasePanel", purchase.gameObject), ("purchaseMessageText", K.Text("Message", purchase)),
+                ("purchasePanel", purchase.gameObject), ("purchaseMessageText", Build.Text("Message", purchase)),
                 ("purchaseConfirmButton", K.Btn("OK", purchase, "はい")), ("purchaseCancelButton", K.Btn("Cancel", purchase, "いいえ")),
                 ("goodsInventory", goods), ("playerInventory", player), ("detailScrollView", detail.scroll), ("detailText", detail.text),
                 ("purchaseItemDisplay", display));
 
             // Sale: the sell button, the exchange items in the shop and in the inventory, the dialog; the seller sits at the scene root.
-            var sale = K.Rect("Sale", Page("ShopPanel/Sell"), 900, 1000);
-            var dialog = K.Rect("SaleDialog", sale, 600, 300);
+            var sale = Build.Rect("Sale", Page("ShopPanel/Sell"), 900, 1000);
+            var dialog = Build.Rect("SaleDialog", sale, 600, 300);
             Build.Add<ShopSale>(Build.Go("ShopSale"),
-                ("canvasObject", dialog.gameObject), ("messageText", K.Text("Message", dialog)),
+                ("canvasObject", dialog.gameObject), ("messageText", Build.Text("Message", dialog)),
                 ("confirmButton", K.Btn("OK", dialog, "")), ("cancelButton", K.Btn("Cancel", dialog, "やめる")),
                 ("initialButtons", new List<Button> { K.Btn("SellButton", sale, "売却") }), ("inventory", player),
                 ("shopscrollViewHandler", K.ExchangeList("SaleList", sale, player)),
                 ("invscrollViewHandler", K.ExchangeList("ItemList", Page("InventoryPanel/Items"), player)));
-            var bag = K.Rect("Bag", Page("InventoryPanel/Goods"), 900, 1000);
+            var bag = Build.Rect("Bag", Page("InventoryPanel/Goods"), 900, 1000);
 
             // Bag: usable goods list, HP text and gauge, the special item slots, the use panel.
             var (bagList, bagContent) = K.Scroll("List", bag, 800, 400, 0, 250, true);
-            var gauge = K.Rect("Gauge", bag, 300, 20, 0, 420);
-            var use = K.Rect("Confirm", bag, 800, 400, 0, -300);
+            var gauge = Build.Rect("Gauge", bag, 300, 20, 0, 420);
+            var use = Build.Rect("Confirm", bag, 800, 400, 0, -300);
             var useDetail = K.Detail(use);
             var slots = new List<(string, object)>();
             for (int id = 4001; id <= 4004; id++) slots.Add(("canvas" + id, K.GoodsSlot("Canvas" + id, bag, -300 + (id - 4001) * 200, 0).gameObject));
             var fields = new List<(string, object)>
             {
                 ("goodsInventory", goods), ("buttonPrefab", K.BagButton()), ("contentPanel", bagContent), ("scrollRect", bagList),
-                ("confirmationPanel", use.gameObject), ("messageText", K.Text("Message", use)),
+                ("confirmationPanel", use.gameObject), ("messageText", Build.Text("Message", use)),
                 ("confirmButton", K.Btn("OK", use, "使う")), ("cancelButton", K.Btn("Cancel", use, "やめる")),
-                ("hpDisplayText", K.Text("HP", bag)), ("playerStatusData", Assets.Get<PlayerStatusData>()),
-                ("gaugeController", Build.Add<GaugeController>(gauge.gameObject, ("_backgroundGauge", K.Rect("Background", gauge, 300, 20).gameObject),
-                    ("_graceGauge", K.Rect("Grace", gauge, 300, 20).gameObject), ("_gauge", K.Rect("Fill", gauge, 300, 20).gameObject))),
+                ("hpDisplayText", Build.Text("HP", bag)), ("playerStatusData", Assets.Get<PlayerStatusData>()),
+                ("gaugeController", Build.Add<GaugeController>(gauge.gameObject, ("_backgroundGauge", Build.Rect("Background", gauge, 300, 20).gameObject),
+                    ("_graceGauge", Build.Rect("Grace", gauge, 300, 20).gameObject), ("_gauge", Build.Rect("Fill", gauge, 300, 20).gameObject))),
                 ("detailScrollView", useDetail.scroll), ("detailText", useDetail.text),
             };
             fields.AddRange(slots);
@@ -101,43 +101,20 @@ namespace Host
     // The shapes the shop menus repeat.
     static class ShopKit
     {
-        // A UI rect of the given size at a position in its parent.
-        public static RectTransform Rect(string name, Transform parent, float w, float h, float x = 0, float y = 0)
-        {
-            var rt = (RectTransform)Build.Ui(name, parent).transform;
-            rt.sizeDelta = new Vector2(w, h);
-            rt.anchoredPosition = new Vector2(x, y);
-            return rt;
-        }
-
-        public static RectTransform Prefab(string name, float w, float h)
-        {
-            var rt = GameObject.CreatePrefab(name).AddComponent<RectTransform>();
-            rt.sizeDelta = new Vector2(w, h);
-            return rt;
-        }
-
-        public static TMP_Text Text(string name, Transform parent, string text = "")
-        {
-            var t = Rect(name, parent, 300, 50).gameObject.AddComponent<TextMeshProUGUI>();
-            t.text = text;
-            return t;
-        }
-
         public static Button Btn(string name, Transform parent, string label)
         {
-            var go = Rect(name, parent, 160, 60).gameObject;
+            var go = Build.Rect(name, parent, 160, 60).gameObject;
             go.AddComponent<Image>();
-            Text("Label", go.transform, label);
+            Build.Text("Label", go.transform, label);
             return go.AddComponent<Button>();
         }
 
         // A scroll view: viewport and content (stacked rows sized to fit when vertical).
         public static (ScrollRect, RectTransform) Scroll(string name, Transform parent, float w, float h, float x, float y, bool rows)
         {
-            var view = Rect(name, parent, w, h, x, y);
-            var viewport = Rect("Viewport", view, w, h);
-            var content = Rect("Content", viewport, rows ? 0 : w, h);
+            var view = Build.Rect(name, parent, w, h, x, y);
+            var viewport = Build.Rect("Viewport", view, w, h);
+            var content = Build.Rect("Content", viewport, rows ? 0 : w, h);
             content.anchorMin = new Vector2(0, 1);
             content.anchorMax = new Vector2(rows ? 1 : 0, 1);
             content.pivot = new Vector2(0, 1);
@@ -154,16 +131,16 @@ namespace Host
         public static (ScrollRect scroll, TMP_Text text) Detail(Transform panel)
         {
             var (scroll, content) = Scroll("Detail", panel, 600, 50, 0, 0, false);
-            var text = Text("Text", content);
+            var text = Build.Text("Text", content);
             text.enableWordWrapping = false;
             return (scroll, text);
         }
 
         public static GameObject ShopButton()
         {
-            var p = Prefab("ShopButton", 800, 80);
-            Build.Add<ShopButtonController>(p.gameObject, ("itemNameText", Text("Name", p)), ("itemPriceText", Text("Price", p)),
-                ("value1Text", Text("Value", p)), ("itemImage", Icon(p)), ("itemButton", p.gameObject.AddComponent<Button>()));
+            var p = Build.Prefab("ShopButton", 800, 80);
+            Build.Add<ShopButtonController>(p.gameObject, ("itemNameText", Build.Text("Name", p)), ("itemPriceText", Build.Text("Price", p)),
+                ("value1Text", Build.Text("Value", p)), ("itemImage", Icon(p)), ("itemButton", p.gameObject.AddComponent<Button>()));
             return p.gameObject;
         }
 
@@ -172,22 +149,22 @@ namespace Host
         // A goods entry (bag row or special slot): name, icon, quantity and value.
         public static RectTransform GoodsSlot(string name, Transform parent, float x, float y)
         {
-            var p = parent == null ? Prefab(name, 800, 80) : Rect(name, parent, 180, 180, x, y);
-            Build.Add<GoodsButtonController>(p.gameObject, ("itemNameText", Text("Name", p)), ("quantityText", Text("Quantity", p)),
-                ("value1Text", Text("Value", p)), ("itemImage", Icon(p)), ("itemButton", p.gameObject.AddComponent<Button>()));
+            var p = parent == null ? Build.Prefab(name, 800, 80) : Build.Rect(name, parent, 180, 180, x, y);
+            Build.Add<GoodsButtonController>(p.gameObject, ("itemNameText", Build.Text("Name", p)), ("quantityText", Build.Text("Quantity", p)),
+                ("value1Text", Build.Text("Value", p)), ("itemImage", Icon(p)), ("itemButton", p.gameObject.AddComponent<Button>()));
             return p;
         }
 
-        public static Image Icon(Transform parent) => Rect("Icon", parent, 60, 60).gameObject.AddComponent<Image>();
+        public static Image Icon(Transform parent) => Build.Rect("Icon", parent, 60, 60).gameObject.AddComponent<Image>();
 
         // An exchange-item list (ScrollViewHandler) over the player's inventory.
         public static ScrollViewHandler ExchangeList(string name, Transform parent, PlayerInventory inventory)
         {
             var (scroll, content) = Scroll(name, parent, 800, 400, 0, -100, false);
-            var line = Prefab("Line", 800, 30);
+            var line = Build.Prefab("Line", 800, 30);
             line.gameObject.AddComponent<Image>();
-            return Build.Add<ScrollViewHandler>(scroll.gameObject, ("scrollRect", scroll), ("titlesText", (TextMeshProUGUI)Text("Titles", content)),
-                ("content", content), ("backgroundContainer", Rect("Lines", scroll.viewport, 800, 400)), ("linePrefab", line.gameObject),
+            return Build.Add<ScrollViewHandler>(scroll.gameObject, ("scrollRect", scroll), ("titlesText", (TextMeshProUGUI)Build.Text("Titles", content)),
+                ("content", content), ("backgroundContainer", Build.Rect("Lines", scroll.viewport, 800, 400)), ("linePrefab", line.gameObject),
                 ("worldListBank", Assets.Get<WorldListBank>()), ("playerInventory", inventory));
         }
     }

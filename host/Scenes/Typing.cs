@@ -31,13 +31,7 @@ namespace Host
             }
 
             // The screen: a Canvas the size of the screen, and the EventSystem for clicks.
-            var canvasGo = Build.Ui("Canvas", null);
-            Build.Add<Canvas>(canvasGo);
-            Build.Add<GraphicRaycaster>(canvasGo);
-            var canvasRt = (RectTransform)canvasGo.transform;
-            canvasRt.sizeDelta = new Vector2(Screen.width, Screen.height);
-            canvasRt.position = new Vector3(Screen.width / 2f, Screen.height / 2f, 0);
-            var canvas = canvasGo.transform;
+            var canvas = Build.Canvas("Canvas");
             Build.Add<EventSystem>(Build.Go("EventSystem"));
 
             // Views fade as groups (GameOverView.viewObjects).
