@@ -1,6 +1,5 @@
 // Stand-in for UnityEngine.Application, Screen and SystemInfo: paths, quit and platform as the host sets them.
 using System;
-using System.Collections.Generic;
 using System.IO;
 
 namespace UnityEngine
@@ -27,20 +26,14 @@ namespace UnityEngine
 
         public static bool isPlaying => true;
 
-        public static bool isEditor => false;
-
-        public static int targetFrameRate { get; set; } = -1;
-
         // Set by Quit; the host then runs OnApplicationQuit and ends.
         public static bool quitRequested { get; private set; }
 
-        public static readonly List<string> openedUrls = new List<string>();
-
         public static void Quit() { quitRequested = true; Debug.Log("Application.Quit"); }
 
-        public static void OpenURL(string url) { openedUrls.Add(url); Debug.Log("OpenURL " + url); }
+        public static void OpenURL(string url) => Debug.Log("OpenURL " + url);
 
-        internal static void ResetQuit() { quitRequested = false; openedUrls.Clear(); }
+        internal static void ResetQuit() => quitRequested = false;
 
         private static string FindAssets()
         {
@@ -56,7 +49,6 @@ namespace UnityEngine
     {
         public static int width { get; set; } = 1920;
         public static int height { get; set; } = 1080;
-        public static float dpi => 96f;
     }
 
     public static class SystemInfo

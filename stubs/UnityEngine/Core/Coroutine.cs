@@ -1,4 +1,4 @@
-// Stand-in for Unity's coroutines: yield null, WaitForSeconds, nested IEnumerator and Coroutine, custom yield instructions.
+// Stand-in for Unity's coroutines: yield null, WaitForSeconds, nested IEnumerator, Coroutine and AsyncOperation.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -34,9 +34,7 @@ namespace UnityEngine
             {
                 case null: return true;
                 case WaitForSeconds _: return Time.time >= resumeAt;
-                case WaitForSecondsRealtime _: return Time.realtimeSinceStartup >= resumeAt;
                 case Coroutine c: return c.done;
-                case CustomYieldInstruction y: return !y.keepWaiting;
                 case AsyncOperation op: return op.isDone;
                 default: return true;
             }
@@ -57,7 +55,6 @@ namespace UnityEngine
                 waitingOn = y;
                 yieldedFrame = Engine.FrameCount;
                 if (y is WaitForSeconds w) resumeAt = Time.time + w.seconds;
-                else if (y is WaitForSecondsRealtime r) resumeAt = Time.realtimeSinceStartup + r.seconds;
                 else if (y is Coroutine c && c.done) { waitingOn = null; }
                 return;
             }
@@ -69,35 +66,5 @@ namespace UnityEngine
     {
         internal readonly float seconds;
         public WaitForSeconds(float seconds) { this.seconds = seconds; }
-    }
-
-    public class WaitForSecondsRealtime
-    {
-        internal readonly float seconds;
-        public WaitForSecondsRealtime(float time) { seconds = time; }
-    }
-
-    public sealed class WaitForEndOfFrame : YieldInstruction { }
-
-    public abstract class CustomYieldInstruction : IEnumerator
-    {
-        public abstract bool keepWaiting { get; }
-        public object Current => null;
-        public bool MoveNext() => keepWaiting;
-        public void Reset() { }
-    }
-
-    public sealed class WaitUntil : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-        public WaitUntil(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => !predicate();
-    }
-
-    public sealed class WaitWhile : CustomYieldInstruction
-    {
-        private readonly Func<bool> predicate;
-        public WaitWhile(Func<bool> predicate) { this.predicate = predicate; }
-        public override bool keepWaiting => predicate();
     }
 }

@@ -209,7 +209,7 @@ namespace UnityEngine
                         if (m.isActiveAndEnabled && m.enabledCalled) SendMessage(m, "OnDisable");
                         if (m.awoken) SendMessage(m, "OnDestroy");
                         StopCoroutines(m, null);
-                        CancelInvoke(m, null);
+                        CancelInvoke(m);
                     }
                     c.gameObject.components.Remove(c);
                     c.destroyed = true;
@@ -228,7 +228,7 @@ namespace UnityEngine
             foreach (var c in go.components)
             {
                 c.destroyed = true;
-                if (c is MonoBehaviour mb) { StopCoroutines(mb, null); CancelInvoke(mb, null); }
+                if (c is MonoBehaviour mb) { StopCoroutines(mb, null); CancelInvoke(mb); }
             }
             go.destroyed = true;
             all.Remove(go);
@@ -283,22 +283,19 @@ namespace UnityEngine
         }
 
         // ---- Invoke
-        private class InvokeEntry { public MonoBehaviour owner; public string method; public float at; public float repeat; }
+        private class InvokeEntry { public MonoBehaviour owner; public string method; public float at; }
 
-        internal static void Invoke(MonoBehaviour owner, string method, float time, float repeat)
-            => invokes.Add(new InvokeEntry { owner = owner, method = method, at = Time.time + time, repeat = repeat });
+        internal static void Invoke(MonoBehaviour owner, string method, float time)
+            => invokes.Add(new InvokeEntry { owner = owner, method = method, at = Time.time + time });
 
-        internal static void CancelInvoke(MonoBehaviour owner, string method)
-            => invokes.RemoveAll(i => i.owner == owner && (method == null || i.method == method));
-
-        internal static bool IsInvoking(MonoBehaviour owner, string method) => invokes.Any(i => i.owner == owner && i.method == method);
+        internal static void CancelInvoke(MonoBehaviour owner) => invokes.RemoveAll(i => i.owner == owner);
 
         private static void RunInvokes()
         {
             foreach (var i in invokes.ToArray())
             {
                 if (i.at > Time.time) continue;
-                if (i.repeat > 0f) i.at += i.repeat; else invokes.Remove(i);
+                invokes.Remove(i);
                 if (i.owner) SendMessage(i.owner, i.method);
             }
         }

@@ -8,7 +8,6 @@ namespace UnityEngine
     {
         private static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
         private static readonly List<KeyCode> down = new List<KeyCode>();
-        private static readonly HashSet<KeyCode> up = new HashSet<KeyCode>();
         private static readonly HashSet<KeyCode> releaseAfterFrame = new HashSet<KeyCode>();
         private static readonly Dictionary<string, float> axes = new Dictionary<string, float>();
         private static readonly bool[] mouseHeld = new bool[3], mouseDown = new bool[3], mouseUp = new bool[3];
@@ -16,14 +15,11 @@ namespace UnityEngine
         public static Vector3 mousePosition { get; set; }
         public static Vector2 mouseScrollDelta { get; private set; }
         public static int touchCount => 0;
-        public static bool anyKeyDown => down.Count > 0 || mouseDown.Any(b => b);
-        public static bool anyKey => held.Count > 0 || mouseHeld.Any(b => b);
 
         internal static IEnumerable<KeyCode> PressedThisFrame => down.ToArray();
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
-        public static bool GetKeyUp(KeyCode key) => up.Contains(key);
         public static bool GetMouseButton(int button) => mouseHeld[button];
         public static bool GetMouseButtonDown(int button) => mouseDown[button];
         public static bool GetMouseButtonUp(int button) => mouseUp[button];
@@ -37,12 +33,10 @@ namespace UnityEngine
             return 0f;
         }
 
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-
         // ---- set by the host (stand-in only)
         public static void PressKey(KeyCode key) { Hold(key); releaseAfterFrame.Add(key); }
         public static void Hold(KeyCode key) { if (held.Add(key)) down.Add(key); }
-        public static void Release(KeyCode key) { if (held.Remove(key)) up.Add(key); }
+        public static void Release(KeyCode key) => held.Remove(key);
         public static void SetAxis(string name, float value) { if (value == 0f) axes.Remove(name); else axes[name] = value; }
         public static void MouseDown(int button) { if (!mouseHeld[button]) { mouseHeld[button] = true; mouseDown[button] = true; } }
         public static void MouseUp(int button) { if (mouseHeld[button]) { mouseHeld[button] = false; mouseUp[button] = true; } }
@@ -50,7 +44,7 @@ namespace UnityEngine
 
         internal static void EndFrame()
         {
-            down.Clear(); up.Clear();
+            down.Clear();
             for (int i = 0; i < 3; i++) mouseDown[i] = mouseUp[i] = false;
             mouseScrollDelta = Vector2.zero;
             foreach (var k in releaseAfterFrame.ToArray()) { held.Remove(k); }
@@ -59,7 +53,7 @@ namespace UnityEngine
 
         internal static void Reset()
         {
-            held.Clear(); down.Clear(); up.Clear(); releaseAfterFrame.Clear(); axes.Clear();
+            held.Clear(); down.Clear(); releaseAfterFrame.Clear(); axes.Clear();
             for (int i = 0; i < 3; i++) mouseHeld[i] = mouseDown[i] = mouseUp[i] = false;
             mousePosition = Vector3.zero; mouseScrollDelta = Vector2.zero;
         }
@@ -72,9 +66,6 @@ namespace UnityEngine
         public static Event current { get; set; } = new Event { type = EventType.Layout };
         public EventType type { get; set; }
         public KeyCode keyCode { get; set; }
-        public char character { get; set; }
-        public bool isKey => type == EventType.KeyDown || type == EventType.KeyUp;
-        public void Use() { }
     }
 
     public enum KeyCode

@@ -36,7 +36,5 @@ namespace UnityEngine
             loaded[(path, type)] = result;
             return result;
         }
-
-        public static void UnloadUnusedAssets() { }
     }
 }

@@ -12,7 +12,6 @@ namespace UnityEngine.SceneManagement
         internal Scene(string name) { this.name = name; }
         public string name { get; }
         public bool IsValid() => name != null;
-        public bool isLoaded => name != null;
     }
 
     public static class SceneManager
@@ -85,7 +84,6 @@ namespace UnityEngine
         public bool allowSceneActivation { get; set; } = true;
         public float progress { get; internal set; }
         public bool isDone { get; private set; }
-        public event Action<AsyncOperation> completed;
-        internal void Complete() { progress = 1f; isDone = true; completed?.Invoke(this); }
+        internal void Complete() { progress = 1f; isDone = true; }
     }
 }
