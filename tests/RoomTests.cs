@@ -87,6 +87,10 @@ namespace Tests
             Assert.True(rpm.cameraControl.eventFlag);
             Assert.Equal(new Vector3(1.2f, 1.2f, 1.2f), Player.Find("SayDialog/Portrait").transform.localScale); // EventCheck ran
             Assert.Contains("SayDialog/Story: おかえりなさい！今日はどんな一日だった？", Player.Show());
+            foreach (var key in new[] { "N", "G", "G" }) Player.Do("key " + key);
+            Player.Frames(2);
+            var picture = Player.Find("Picture").GetComponent<Animator>(); // the N and G keys stay toggled on the event room's picture
+            Assert.True(picture.GetBool("isN") && picture.GetBool("isG"));
             Player.Do("down");
             Player.Do("up");
             Player.Wait(5);
@@ -167,9 +171,13 @@ namespace Tests
             Player.Wait(1.5f);
             Assert.Equal("Room", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Contains("Menu/EventProgress/Text: 第1話 はじめての夜", Player.Show());
+            Player.Do("scene Gallery");
+            Player.Frames(2);
+            Assert.Contains("Grid/w1-s01/Label", Player.Show());
+            Assert.DoesNotContain("Grid/w1-s01/ロック", Player.Show()); // the story unlocked its gallery entry
         }
 
-        [Fact]
+[Fact]
         public void ExceptionListEventPlaysInTheRoomAndIsCompletedASecondLater()
         {
             Boot(("EventManager", "{\"eventFlags\":[{\"eventName\":\"w1-s03\",\"isWaiting\":true,\"isCompleted\":false}]}"));

@@ -163,6 +163,12 @@ namespace Tests
             Player.Wait(4.2f);
             Assert.Empty(Player.Find("Drop").GetComponentsInChildren<TMP_Text>());
             Assert.Throws<ArgumentException>(() => Player.Find("Drop/BagIcon"));
+            Player.Do("scene Gallery");
+            Player.Do("key DownArrow");
+            Player.Do("key DownArrow");
+            Assert.DoesNotContain("Grid/Omamori/ロック", Player.Show());
+            Click("Grid/Omamori");
+            Assert.Contains("Stage/TextBox/Caption: Omamori", Player.Show());
         }
 
         [Fact]

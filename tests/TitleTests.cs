@@ -135,14 +135,18 @@ namespace Tests
         public void EachSceneHasItsMusicEffectsPlayAndTheVolumesLastIntoTheNextRun()
         {
             var dir = NewDir();
+            var logs = new List<string>();
+            Application.logMessageReceived += (m, s, t) => logs.Add(m);
             Boot("Title", dir);
             Player.Frames(2);
             Assert.Equal("BGM_Title", AudioManager.Instance.bgmSource.clip.name);
+            Assert.Contains("[sound] BGM_Title 1", logs);
             Do("scene Gallery", "wait 2.2");
             Assert.Equal("BGM_Gallery", AudioManager.Instance.bgmSource.clip.name);
             Assert.True(AudioManager.Instance.bgmSource.isPlaying);
             Player.Do("click NextButton");
             Assert.True(Played("Smartphone-ButtonClick"));
+            Assert.Contains("[sound] Smartphone-ButtonClick 1", logs);
 
             Do("scene Room", "frames 2");
             OpenMenuPanel("OptionButton");

@@ -8,11 +8,12 @@ namespace Host
 {
     public static partial class Scenes
     {
-        // The gallery's books: name, entries (the animation names the story and the room complete), entries per page.
+        // The gallery's books: name, entries (the animation names the story, the room and owned goods complete), entries per page.
         public static readonly (string name, string[] entries, int perPage)[] GalleryBooks =
         {
             ("ストーリー", new[] { "w1-s01", "w1-s02", "w1-s03" }, 2),
             ("ルーム", new[] { "Talk", "Sleep" }, 2),
+            ("グッズ", new[] { "Omamori", "Room3_1", "Room3_2" }, 2),
         };
 
         static void BuildGallery()

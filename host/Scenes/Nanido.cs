@@ -60,7 +60,9 @@ namespace Host
             plane.transform.position = new Vector3(3, 20, 2);
             plane.AddComponent<MeshFilter>().sharedMesh = NanidoUi.Quad(70, 50);
             plane.AddComponent<MeshRenderer>();
-            var miniMap = Build.Rect("MiniMap", canvas, 240, 160, 820, 420);
+            // The minimap stands on the left edge; CameraController slides it out by its width.
+            var miniMap = Build.Rect("MiniMap", canvas, 240, 160, 0, 360);
+            miniMap.anchorMin = miniMap.anchorMax = miniMap.pivot = new Vector2(0, 0.5f);
             var focus = NanidoUi.Button("FocusButton", canvas, "フォーカス", 820, 300);
             Build.Add<CameraController>(Build.Go("CameraController"), ("virtualCamera", vcam), ("focusTarget", player.transform), ("focusButton", focus),
                 ("focusIndicator", Build.Rect("FocusIndicator", canvas, 40, 40, 900, 300).gameObject.AddComponent<Image>()), ("tileMover", mover),
@@ -85,10 +87,11 @@ namespace Host
             Build.Add<TutorialController>(Build.Go("TutorialController"), ("eventManager", Assets.Get<EventManager>()), ("tutorialView", tutorial), ("cutInView", cutIn),
                 ("tutorialEvents", new[] { new TutorialController.TutorialEvent { eventName = "MapTutorial", tutorialPageListIndex = 0 } }));
 
-            // HP on the map: the status gauge, and the recovery gauge with its countdown.
+            // HP on the map: the status gauge, and the recovery gauge with its countdown, hung from the top edge (HPRecoveryManager lifts it out by its height).
             var hpPanel = Build.Rect("HPPanel", canvas, 400, 40, -700, 480);
             Build.Add<MapPlayerStatusView>(hpPanel.gameObject, ("playerStatusData", status), ("gaugeController", NanidoUi.Gauge(hpPanel)), ("hpText", Build.Text("HPText", hpPanel, "")));
-            var recovery = Build.Rect("RecoveryPanel", canvas, 400, 40, -700, 420);
+            var recovery = Build.Rect("RecoveryPanel", canvas, 400, 60, 0, 0);
+            recovery.anchorMin = recovery.anchorMax = recovery.pivot = new Vector2(0.5f, 1f);
             Build.Add<HPRecoveryManager>(recovery.gameObject, ("playerStatusData", status), ("gaugeController", NanidoUi.Gauge(recovery)),
                 ("hpDisplayText", Build.Text("HPDisplay", recovery, "")), ("recoveryTimerText", Build.Text("RecoveryTimer", recovery, "")), ("hpGaugeRect", recovery));
             Build.Add<PlayerStatusInMap>(Build.Go("PlayerStatusInMap"), ("playerStatusData", status), ("actorData", actorData), ("firstMapIn", firstMapIn));

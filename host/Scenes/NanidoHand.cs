@@ -22,7 +22,9 @@ namespace Host
                 ("smallCardEffectImage", Build.Rect("SmallIcon", card.transform, 30, 30, -40, -70).gameObject.AddComponent<Image>()));
             card.AddComponent<CardClickHandler>();
 
+            // The hand panel stands on the bottom edge: HandUI moves it up to 200 and down to -300, out of sight but for its click strip.
             var handPanel = Build.Rect("HandPanel", root, 800, 200, 0, -300);
+            handPanel.anchorMin = handPanel.anchorMax = new Vector2(0.5f, 0f);
             var tip = Build.Rect("Tooltip", root, 500, 80, 0, 0);
             var tooltip = Build.Add<CardTooltip>(tip.gameObject, ("tooltipPanel", tip), ("tooltipText", Build.Text("TooltipText", tip, "")));
             var discard = NanidoUi.Button("DiscardButton", root, "捨てる", 500, 0);
@@ -36,7 +38,7 @@ namespace Host
                 ("confirmMultiCardButton", NanidoUi.Button("ConfirmMultiCardButton", root, "入手", -100, -50)),
                 ("cancelMultiCardButton", NanidoUi.Button("CancelMultiCardButton", root, "キャンセル", 100, -50)),
                 ("phaseText", Build.Text("PhaseText", root, "", -700, -400)), ("discardInfoText", Build.Text("DiscardInfoText", root, "", 500, 60)),
-                ("discardLimitText", Build.Text("DiscardLimitText", root, "", 0, 250)), ("clickPanel", Build.Rect("ClickPanel", handPanel, 800, 40, 0, 120)),
+                ("discardLimitText", Build.Text("DiscardLimitText", root, "", 0, 250)), ("clickPanel", Build.Rect("ClickPanel", handPanel, 800, 240, 0, 220)),
                 ("discardPanel", Build.Rect("DiscardPanel", root, 100, 100, -850, -400)), ("playerController", controller), ("cardTooltip", tooltip));
             Build.Add<HandCountDisplay>(Build.Go("HandCountDisplay", root), ("cardHandManager", manager), ("handCountText", Build.Text("HandCount", root, "", 400, -400)));
             return hand;

@@ -66,14 +66,12 @@ namespace Host
             Build.Add<Billboard>(heroineSprite, ("mainCamera", cam));
             var follower = Build.Add<CharacterFollower>(heroine, ("player", player.transform), ("playerMovement", rpm), ("animator", heroineAnim), ("stopDistance", 1.5f));
             var grouped = new List<EventCharacterManager.GroupedObject>();
-            var animators = new List<Animator> { heroineAnim };
             void Ambient(string name, string group, int room, float x, float z)
             {
                 var go = Build.Go(name, roomObjects[room].transform);
                 go.transform.localPosition = new Vector3(x, 0f, z);
                 var anim = go.AddComponent<Animator>();
                 anim.currentClipName = "idle_loop";
-                animators.Add(anim);
                 RoomKit.Label(go.transform, name);
                 grouped.Add(new EventCharacterManager.GroupedObject { gameObject = go, group = group });
             }
@@ -212,6 +210,8 @@ namespace Host
             rpm.OnEventEnd += pixel.HandleOnEventEnd;
             var picture = Build.Go("Picture", roomObjects[2].transform);
             picture.AddComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("Sprites/Heroine2");
+            var pictureAnim = picture.AddComponent<Animator>();
+            pictureAnim.currentClipName = "event_loop";
             Build.Add<PixelPerfectSprite>(picture, ("mainCamera", cam));
             // The living room's front pillar is see-through so the player behind it stays visible.
             var pillar = Build.Go("Pillar", roomObjects[0].transform);
@@ -220,11 +220,11 @@ namespace Host
             Build.Add<TransparencyController>(pillar, ("objectsToMakeTransparent", new List<TransparencyController.ObjectTransparency>
                 { new TransparencyController.ObjectTransparency { gameObject = pillar, transparency = 0.3f } }));
 
-            // Waiting story events: the loader (kept across scenes), the checker a stage clear calls, the debug T key, the N/G keys.
+            // Waiting story events: the loader (kept across scenes), the checker a stage clear calls, the debug T key, the N/G keys (on the picture; the follower drives the characters' isN).
             Build.Add<EventSceneLoader>(Build.Go("EventSceneLoader"), ("eventManager", events), ("storySceneExceptionList", new List<string>(RoomStoryEvents) { "MapTutorial" }));
             Build.Add<EventStringChecker>(Build.Go("EventStringChecker"), ("eventManager", events), ("predefinedEventNames", new List<string>(StageEvents)));
             Build.Add<EventTestScript>(Build.Go("EventTestScript"), ("roomPlayerMovement", rpm));
-            Build.Add<AnimatorToggleController>(Build.Go("AnimatorToggleController"), ("animators", animators));
+            Build.Add<AnimatorToggleController>(Build.Go("AnimatorToggleController"), ("animators", new List<Animator> { pictureAnim }));
             Build.Add<EventSystem>(Build.Go("EventSystem"));
         }
 
@@ -331,12 +331,13 @@ namespace Host
             return block;
         }
 
-        // A story event: its lines, then the dialog hides.
+        // A story event: its lines, then the dialog hides and the gallery's entry of the same name unlocks.
         public static void StoryBlock(GameObject flowchart, Character heroine, string name)
         {
             var commands = new List<Command>();
             foreach (var line in System.Array.Find(Scenes.Stories, s => s.name == name).lines) commands.Add(Say(flowchart, heroine, line));
             commands.Add(Build.Add<HideSayDialogCommand>(flowchart, ("autoProceed", true), ("waitTime", 0.5f)));
+            commands.Add(Build.Add<AddAnimationToCompletedCommand>(flowchart, ("completedAnimationsData", Assets.Get<CompletedAnimationsData>()), ("animationName", name)));
             Block(flowchart, name, commands.ToArray());
         }
     }

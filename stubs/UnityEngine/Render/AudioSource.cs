@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.AudioSource: play state over Time.time (a clip plays for its length unless looping) and a log of what played; no sound is made.
+// Stand-in for UnityEngine.AudioSource: play state over Time.time (a clip plays for its length unless looping) and a log of what played, each start printed as "[sound] clip volume"; no sound is made.
 using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 
@@ -79,7 +79,7 @@ namespace UnityEngine
             _playing = _clip != null;
             _paused = false;
             _startTime = Time.time;
-            if (_clip != null) playLog.Add(new Played { clip = _clip, volume = _volume, oneShot = false, time = Time.time });
+            if (_clip != null) Log(new Played { clip = _clip, volume = _volume, oneShot = false, time = Time.time });
         }
 
         public void Stop()
@@ -115,7 +115,13 @@ namespace UnityEngine
                 Debug.LogWarning("Can not play a disabled audio source");
                 return;
             }
-            playLog.Add(new Played { clip = clip, volume = _volume * volumeScale, oneShot = true, time = Time.time });
+            Log(new Played { clip = clip, volume = _volume * volumeScale, oneShot = true, time = Time.time });
+        }
+
+        private void Log(Played played)
+        {
+            playLog.Add(played);
+            Debug.Log($"[sound] {played.clip.name} {played.volume.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture)}");
         }
 
         public void PlayOneShot(AudioClip clip) { PlayOneShot(clip, 1f); }
