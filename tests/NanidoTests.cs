@@ -87,6 +87,21 @@ namespace Tests
         }
 
         [Fact]
+        public void StageTwoOneLoadsItsMapAndItsCardTileDealsAfterATreasureToo()
+        {
+            var data = Map.NewData();
+            File.WriteAllText(Path.Combine(data, "SelectedMapData.json"), "{\"selectedMapDataName\":\"w2-s01\"}");
+            Map.Boot(data, first: false);
+            Assert.Equal(9, UnityEngine.Object.FindObjectsOfType<HexTile>().Length);
+            Assets.Get<DifficultyData>().worldDifficulty = WorldDifficulty.NONE; // what choosing the treasure's level leaves
+            Map.Walk(1, 2);
+            Player.Do("click CardEventButton");
+            Player.Wait(1);
+            Player.Do("click ConfirmMultiCardButton");
+            Assert.NotEmpty(UnityEngine.Object.FindObjectOfType<CardHandManager>().handCards);
+        }
+
+        [Fact]
         public void HoverShowsThePathAndAClickWalksTileByTileJumpingUpTheStep()
         {
             Map.Boot();

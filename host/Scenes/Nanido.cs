@@ -120,6 +120,9 @@ namespace Host
             }
             Stage<SceneChangeButton>("BattleEvent1", "突入", DifficultyLevel.W1_101, MapEventType.Battle, "Battle");
             Stage<SceneChangeButton>("BattleEvent2", "突入", DifficultyLevel.W1_102, MapEventType.Battle, "Battle");
+            // Stage 1-2's battles.
+            Stage<SceneChangeButton>("BattleEvent3", "突入", DifficultyLevel.W1_201, MapEventType.Battle, "Battle");
+            Stage<SceneChangeButton>("BattleEvent4", "突入", DifficultyLevel.W1_202, MapEventType.Battle, "Battle");
             Stage<TreasureEvent>("TreasureEvent", "開ける", DifficultyLevel.T_1, MapEventType.Treasure, "Treasure");
             void Simple<T>(string name, string label, string sprite) where T : Component
                 => Build.Add<T>(Build.Go(name), ("eventButton", NanidoUi.Button(name + "Button", canvas, label, 0, -200, false)), ("_eventSprite", Resources.Load<Sprite>("Sprites/" + sprite)));

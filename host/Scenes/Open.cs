@@ -10,8 +10,8 @@ namespace Host
 {
     public static partial class Scenes
     {
-        // Stages per world, as WorldProgressData holds them; world w's map is centred at x = 60(w-1) on the ground (y 0).
-        static readonly int[] OpenStages = { 5, 3 };
+        // Stages per world, as WorldProgressData holds them (those with map data and battles the word lists serve); world w's map is centred at x = 60(w-1) on the ground (y 0).
+        static readonly int[] OpenStages = { 2, 1 };
         const float OpenCameraHeight = 20f, OpenWorldSpacing = 60f;
 
         static void BuildOpen()
@@ -77,7 +77,7 @@ namespace Host
                 for (int j = 0; j < n; j++)
                 {
                     targets[j] = Build.Go($"Stage{j + 1}", world.transform).transform;
-                    targets[j].localPosition = new Vector3(-20f + 40f * j / (n - 1), 0f, j % 2 == 0 ? -6f : 6f);
+                    targets[j].localPosition = new Vector3(n > 1 ? -20f + 40f * j / (n - 1) : 0f, 0f, j % 2 == 0 ? -6f : 6f);
                 }
                 routes.Add(Build.Add<BezierCurve>(Build.Go($"Route{w}", world.transform), ("points", targets), ("lineRendererPrefab", line)));
                 var area = Build.Go($"Area{w}", world.transform);

@@ -16,6 +16,8 @@ namespace Host
             var scoreRecord = Assets.Get<ScoreRecordData>();
             var itemData = Assets.Get<PlayerItemData>();
             var scope = Build.Go("GameLifetimeScope");
+            // The countdown starts first: it sets the battle back to floor 1 before the enemy view draws the floor.
+            Build.Add<GameStarter>(Build.Go("GameStarter"), ("duration", 1f), ("difficultyData", difficulty));
 
             // Camera, the enemy spawn points and the enemy, boss, chest and effect prefabs.
             Build.Add<Camera>(Build.Go("Main Camera")).tag = "MainCamera";
@@ -131,13 +133,12 @@ namespace Host
                 ("scoreRecordData", scoreRecord), ("eventStringChecker", events) })
                 Build.Set(gameOverView, f, v);
 
-            // Managers the scope hands out, the map's HexTileManager (no map is loaded in this scene) and the countdown.
+            // Managers the scope hands out and the map's HexTileManager (no map is loaded in this scene).
             var managers = Build.Go("Managers");
             var inventory = Build.Add<PlayerInventoryManager>(managers, ("playerItemData", itemData),
                 ("MapInventory", Scenes.Asset("MapInventory")), ("playerInventory", Assets.Get<PlayerInventory>()));
             Build.Add<HexEditor.HexTileManager>(Build.Go("HexTileManager"), ("progressData", Assets.Get<HexEditor.HexTileMapData>("ProgressData")),
                 ("firstMapIn", Assets.Get<FirstMapIn>()), ("selectedMapData", Assets.Get<SelectedMapData>()));
-            Build.Add<GameStarter>(Build.Go("GameStarter"), ("duration", 1f), ("difficultyData", difficulty));
             Build.Add<KeyDetector>(Build.Go("KeyDetector"));
             Build.Add<GameLifetimeScope>(scope, ("worldListBank", Assets.Get<WorldListBank>()), ("difficultyData", difficulty),
                 ("actorData", Assets.Get<ActorData>()), ("playerStatusData", Assets.Get<PlayerStatusData>()),
