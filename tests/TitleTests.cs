@@ -135,8 +135,7 @@ namespace Tests
         public void EachSceneHasItsMusicEffectsPlayAndTheVolumesLastIntoTheNextRun()
         {
             var dir = NewDir();
-            var logs = new List<string>();
-            Application.logMessageReceived += (m, s, t) => logs.Add(m);
+            var logs = Map.Logs();
             Boot("Title", dir);
             Player.Frames(2);
             Assert.Equal("BGM_Title", AudioManager.Instance.bgmSource.clip.name);
