@@ -87,7 +87,7 @@ namespace Tests
         }
 
         [Fact]
-        public void StageTwoOneLoadsItsMapAndItsCardTileDealsAfterATreasureToo()
+        public void StageTwoOneLoadsItsMapItsCardTileDealsAfterATreasureAndItsBossClearsIt()
         {
             var data = Map.NewData();
             File.WriteAllText(Path.Combine(data, "SelectedMapData.json"), "{\"selectedMapDataName\":\"w2-s01\"}");
@@ -99,6 +99,19 @@ namespace Tests
             Player.Wait(1);
             Player.Do("click ConfirmMultiCardButton");
             Assert.NotEmpty(UnityEngine.Object.FindObjectOfType<CardHandManager>().handCards);
+
+            // The boss on (2,2) clears the stage and sets its story waiting; its enemy falls to one text here.
+            var boss = Assets.Get<ActorData>().enemy.Find(e => e.id == DifficultyLevel.W1_202);
+            (boss.stagefloor, boss.hp) = (1, 10);
+            Player.Do("click ClickPanel"); // lowers the hand, which covers the tile
+            Player.Wait(1);
+            Map.Walk(2, 2);
+            Player.Do("click BattleEvent4Button");
+            Player.Wait(5.2f);
+            TypingTests.TypeRest();
+            Player.Wait(10);
+            Assert.True(Assets.Get<WorldProgressData>().worlds[1].stages[0].isCompleted);
+            Assert.True(Assets.Get<EventManager>().IsEventWaiting("w2-s01"));
         }
 
         [Fact]

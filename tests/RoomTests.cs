@@ -180,12 +180,12 @@ namespace Tests
 [Fact]
         public void ExceptionListEventPlaysInTheRoomAndIsCompletedASecondLater()
         {
-            Boot(("EventManager", "{\"eventFlags\":[{\"eventName\":\"w1-s03\",\"isWaiting\":true,\"isCompleted\":false}]}"));
+            Boot(("EventManager", "{\"eventFlags\":[{\"eventName\":\"w2-s01\",\"isWaiting\":true,\"isCompleted\":false}]}"));
             Assert.Equal("Room", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Contains("SayDialog/Story: ステージクリアおめでとう！ささやかだけどお祝いしよう。", Player.Show());
-            Assert.True(Assets.Get<EventManager>().IsEventWaiting("w1-s03"));
+            Assert.True(Assets.Get<EventManager>().IsEventWaiting("w2-s01"));
             Player.Wait(1);
-            Assert.True(Assets.Get<EventManager>().IsEventCompleted("w1-s03"));
+            Assert.True(Assets.Get<EventManager>().IsEventCompleted("w2-s01"));
             Assert.Contains("Menu/EventProgress/Text: 第3話 小さなお祝い", Player.Show());
         }
 

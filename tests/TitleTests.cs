@@ -121,7 +121,7 @@ namespace Tests
             Player.Do("key RightArrow");
             Assert.Contains("PageText: 2 / 2", Player.Show());
             Do("key LeftArrow", "click NextButton");
-            Assert.Contains("Grid/w1-s03", Player.Show());
+            Assert.Contains("Grid/w2-s01", Player.Show());
             Do("click PrevButton", "key DownArrow");
             Assert.Contains("BookText: ルーム", Player.Show());
 
@@ -189,7 +189,7 @@ namespace Tests
             Assets.Get<PlayerStatusData>().lv = 3;
             Assets.Get<AffinityData>().currentAffinity = 42;
             Assets.Get<EventManager>().eventFlags.Add(new EventManager.EventFlag("テスト", false, true));
-            ((CompletedAnimationsData)Scenes.Asset("CompletedAnimationsData")).AddAnimation("w1-s03");
+            ((CompletedAnimationsData)Scenes.Asset("CompletedAnimationsData")).AddAnimation("w2-s01");
             Assets.Get<GoodsInventory>().goodsInventory.Add(new GoodsInventory.InventoryGoodsData { id = 5, quantity = 1 });
             Assets.Get<WorldProgressData>().currentWorldIndex = 2;
             Assets.Get<HandData>().hand.Add(new HandData.CardEffectData { Name = "回復" });
@@ -202,7 +202,7 @@ namespace Tests
             Assert.Equal(3, Assets.Get<PlayerStatusData>().lv);
             Assert.Equal(42, Assets.Get<AffinityData>().currentAffinity);
             Assert.True(Assets.Get<EventManager>().IsEventCompleted("テスト"));
-            Assert.Contains("w1-s03", Assets.Get<CompletedAnimationsData>().completedAnimations);
+            Assert.Contains("w2-s01", Assets.Get<CompletedAnimationsData>().completedAnimations);
             Assert.Single(Assets.Get<GoodsInventory>().goodsInventory, g => g.id == 5);
             Assert.Equal(2, Assets.Get<WorldProgressData>().currentWorldIndex);
             Assert.Single(Assets.Get<HandData>().hand, c => c.Name == "回復");

@@ -40,7 +40,7 @@ namespace Tests
         // Types the keys, then lets the views redraw (they apply changes in Update).
         private static void Type(object keys) { Player.Do("type " + keys); Player.Frames(1); }
 
-        private static void TypeRest() => Type(Romaji().rest);
+        internal static void TypeRest() => Type(Romaji().rest);
 
         // Types the rest of the text; the next text shown is never the one now typed.
         private static void Finish()

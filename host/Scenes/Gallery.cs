@@ -11,7 +11,7 @@ namespace Host
         // The gallery's books: name, entries (the animation names the story, the room and owned goods complete), entries per page.
         public static readonly (string name, string[] entries, int perPage)[] GalleryBooks =
         {
-            ("ストーリー", new[] { "w1-s01", "w1-s02", "w1-s03" }, 2),
+            ("ストーリー", new[] { "w1-s01", "w1-s02", "w2-s01" }, 2),
             ("ルーム", new[] { "Talk", "Sleep" }, 2),
             ("グッズ", new[] { "Omamori", "Room3_1", "Room3_2" }, 2),
         };

@@ -13,8 +13,8 @@ namespace Host
     public static partial class Scenes
     {
         // Story events a stage clear sets waiting (by map name); the shop's key sets "Event_Key". Those listed last play in the room.
-        public static readonly List<string> StageEvents = new List<string> { "w1-s01", "w1-s02", "w1-s03" };
-        public static readonly List<string> RoomStoryEvents = new List<string> { "w1-s03" };
+        public static readonly List<string> StageEvents = new List<string> { "w1-s01", "w1-s02", "w2-s01" };
+        public static readonly List<string> RoomStoryEvents = new List<string> { "w2-s01" };
 
         static void BuildRoom()
         {

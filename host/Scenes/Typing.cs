@@ -121,7 +121,7 @@ namespace Host
             var back = Btn("BackButton", gameOver.transform, "戻る");
             FadeInOut Fade(string name) { var f = Build.Ui(name, canvas); Build.Add<CanvasGroup>(f).alpha = 0; return Build.Add<FadeInOut>(f); }
             var events = Build.Add<EventStringChecker>(Build.Go("EventStringChecker"), ("eventManager", Assets.Get<EventManager>()),
-                ("predefinedEventNames", new List<string> { "w1-s01", "w1-s02", "w1-s03", "w1-s04", "w1-s05" }));
+                ("predefinedEventNames", new List<string>(StageEvents)));
             var r = gameOver.transform;
             foreach (var (f, v) in new (string, object)[] {
                 ("gameOverPanel", Build.Ui("GameOverPanel", r)), ("nextFloorPanel", Build.Ui("NextFloorPanel", r)), ("resultPanel", Build.Ui("ResultPanel", r)),
