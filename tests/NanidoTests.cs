@@ -132,6 +132,7 @@ namespace Tests
             Assert.Equal(new Vector3Int(2, 1, 1), Map.Mover.CurrentTileCoordinates);
             Assert.Equal(Map.Above(2, 1), GameObject.FindWithTag("Player").transform.position);
             Assert.Contains("Jump finished to (2, 1, 1)", logs);
+            Assert.True(logs.IndexOf("Step passed: (2, 1, 1)") > logs.IndexOf("Jump finished to (2, 1, 1)"), "the walker waits until the jump lands");
             Assert.Contains("平地: (0, 0, 1) to (1, 0, 0)", logs);
         }
 

@@ -77,9 +77,9 @@ namespace HexEditor
             {
                 List<Vector3> points = new List<Vector3>();
 
-                // Each segment adds both its start and its end, so every inner point appears
-                // twice, and the last point is added once more after the loop. An empty path
-                // throws there; a single-point path gives just that point.
+                // Each segment adds its start (and the arc of a jump); the last point is added once
+                // after the loop. An empty path draws nothing; a single-point path gives just that
+                // point.
                 for (int i = 0; i < path.Length - 1; i++)
                 {
                     Vector3 start = path[i] + new Vector3(0, lineHeightOffset, 0);
@@ -108,11 +108,9 @@ namespace HexEditor
                             points.Add(point);
                         }
                     }
-
-                    points.Add(end);
                 }
 
-                points.Add(path[path.Length - 1] + new Vector3(0, lineHeightOffset, 0));
+                if (path.Length > 0) points.Add(path[path.Length - 1] + new Vector3(0, lineHeightOffset, 0));
                 lineRendererInstance.positionCount = points.Count;
                 lineRendererInstance.SetPositions(points.ToArray());
             }
@@ -179,11 +177,9 @@ namespace HexEditor
                             points.Add(point);
                         }
                     }
-
-                    points.Add(end);
                 }
 
-                points.Add(path[path.Length - 1] + new Vector3(0, lineHeightOffset, 0));
+                if (path.Length > 0) points.Add(path[path.Length - 1] + new Vector3(0, lineHeightOffset, 0));
                 lineRendererInstance.positionCount = points.Count;
                 lineRendererInstance.SetPositions(points.ToArray());
             }

@@ -130,9 +130,9 @@ namespace HexEditor
 
             HandleMouseHover();
 
-            // The press origin is recorded only while Idle; otherwise the drag test measures from
-            // the previous press.
-            if (tileMover.playerState == PlayerState.Idle && Input.GetMouseButtonDown(0))
+            // The press origin is recorded in every state, so the drag test always measures from
+            // the current press.
+            if (Input.GetMouseButtonDown(0))
             {
                 lastMousePosition = Input.mousePosition;
                 isDragging = false;

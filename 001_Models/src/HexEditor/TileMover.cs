@@ -67,8 +67,9 @@ namespace HexEditor
 
         private void Update()
         {
-            // isWaiting is true during the pause before a jump, and the jump coroutine sets the
-            // position itself. This check keeps the per-frame movers from fighting that pause.
+            // isWaiting is true from the pause before a jump until the pause after landing, and the
+            // jump coroutine sets the position itself. This check keeps the per-frame movers from
+            // fighting the jump.
             if (isMoving && pathQueue != null && pathQueue.Count > 0 && !isWaiting)
             {
                 if (useAccelerationMovement)
@@ -99,7 +100,7 @@ namespace HexEditor
         // Start moving to the specified tile
         public void MoveToTile(Vector3Int tileCoordinates)
         {
-            // A command that arrives while walking or before a jump is dropped, not queued.
+            // A command that arrives while walking or around a jump is dropped, not queued.
             if (isMoving || isWaiting)
                 return; // Prevent new move commands during movement
 
@@ -125,11 +126,11 @@ namespace HexEditor
                     // This is a separate list copy, so dequeuing while walking leaves pathList
                     // intact until arrival clears it.
                     pathList = new List<Vector3Int>(pathQueue);
+                    HexTile startTile = FindTileAtCoordinatesIgnoreY(CurrentTileCoordinates.x, CurrentTileCoordinates.z);
                     targetTileCoordinates = tileCoordinates;
                     isMoving = true;
                     playerState = PlayerState.Moving;
                     Debug.Log($"Player State: {playerState}");
-                    HexTile startTile = FindTileAtCoordinatesIgnoreY(CurrentTileCoordinates.x, CurrentTileCoordinates.z);
                     if (startTile != null)
                     {
                         if (startTile.TileCoordinates.y == targetTile.TileCoordinates.y)
@@ -510,12 +511,12 @@ namespace HexEditor
             return totalPath;
         }
 
-        // Heuristic cost estimate function (Manhattan distance)
+        // Heuristic cost estimate function (straight-line distance)
         private float HeuristicCostEstimateIgnoreY(Vector3Int a, Vector3Int b)
         {
-            // Diagonal neighbours count 2 here but cost about 1.414 per step.
-            float distance = Mathf.Abs(a.x - b.x) + Mathf.Abs(a.z - b.z);
-            return distance; // Base cost equals to Manhattan distance
+            // Each step costs its own straight-line length, so this never overestimates.
+            float distance = DistanceIgnoreY(a, b);
+            return distance; // Base cost equals to straight-line distance
         }
 
         // Calculate the distance between two tiles, ignoring the Y coordinate
@@ -644,10 +645,9 @@ namespace HexEditor
         private IEnumerator WaitAndJumpToTile(HexTile startTile, HexTile targetTile)
         {
             isWaiting = true;
-            // The pause is twice the arrival wait, so 0.2 gives 0.4 s. During it, isWaiting blocks
-            // both Update and MoveToTile.
+            // The pause is twice the arrival wait, so 0.2 gives 0.4 s. From here until JumpToTile's
+            // pause after landing ends, isWaiting blocks both Update and MoveToTile.
             yield return new WaitForSeconds(tileArrivalWaitTime * 2f); // Wait for 2 times tileArrivalWaitTime seconds before jumping
-            isWaiting = false;
             StartCoroutine(JumpToTile(startTile, targetTile));
         }
 
@@ -707,6 +707,7 @@ namespace HexEditor
 
             // Wait for the specified time before continuing onward
             yield return new WaitForSeconds(tileArrivalWaitTime);
+            isWaiting = false;
 
             // Proceed to the next step if still moving
             if (pathQueue.Count > 0)
