@@ -293,5 +293,17 @@ namespace Tests
             list[1].probability = 0;
             Assert.Null(UnityEngine.Object.FindObjectOfType<EventProbabilityManager>().GetRandomEventObject("Random"));
         }
+
+        [Fact]
+        public void HoveringATileRebuildsItsMeshesAndDestroysTheOldOnes()
+        {
+            Map.Boot();
+            var tile = Map.Tile(2, 0);
+            var (mesh, collider) = (tile.GetComponent<MeshFilter>().sharedMesh, tile.GetComponent<MeshCollider>().sharedMesh);
+            Map.Point(2, 0);
+            Player.Frames(2);
+            Assert.True(mesh == null && collider == null, "the replaced meshes are destroyed");
+            Assert.True(tile.GetComponent<MeshFilter>().sharedMesh != null && tile.GetComponent<MeshCollider>().sharedMesh != null);
+        }
     }
 }

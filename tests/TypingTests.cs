@@ -289,6 +289,7 @@ namespace Tests
             Player.Do("scene Typing");
             Player.Wait(3.2f);
             Assert.NotEqual("", Romaji().rest);
+            Assert.Empty(Object.FindObjectsOfType<HexEditor.HexTile>()); // no map is built here
 
             for (int i = 0; i < 5; i++) Type(WrongKey());
             Player.Wait(3.5f);

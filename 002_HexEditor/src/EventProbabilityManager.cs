@@ -27,6 +27,7 @@ public class EventProbabilityManager : MonoBehaviour
         // chance. With every weight zero the draw is zero, no entry passes the check, and the
         // result is null.
         float randomValue = Random.value * totalProbability;
+        if (randomValue >= totalProbability) randomValue = 0f; // Random.value can be exactly 1
 
         foreach (var eventData in eventList.eventObjectList)
         {

@@ -47,6 +47,9 @@ namespace HexEditor
         private MeshRenderer meshRenderer;
         private MeshFilter meshFilter;
         private MeshCollider meshCollider;
+        private Mesh mesh; // 作り直すときに破棄するメッシュ
+        private Mesh colliderMesh;
+        private Material defaultMaterial; // マテリアル未設定時に使い回す
 
         private void Start()
         {
@@ -348,21 +351,25 @@ namespace HexEditor
             }
             else
             {
-                // With no material set, a new Standard-shader material is created on every
-                // rebuild.
-                meshRenderer.material = new Material(Shader.Find("Standard")); // デフォルトマテリアルを設定
+                // With no material set, one Standard-shader material is created and reused.
+                if (defaultMaterial == null) defaultMaterial = new Material(Shader.Find("Standard"));
+                meshRenderer.material = defaultMaterial; // デフォルトマテリアルを設定
             }
 
             // A highlighted tile draws 5 % larger, but its collider below keeps the unscaled size
             // so picking does not change.
             float currentScale = highlight ? displayScale * 1.05f : displayScale;
 
+            // 前回作ったメッシュを破棄（エディタではDestroyImmediate）
+            if (mesh != null) { if (Application.isPlaying) Destroy(mesh); else DestroyImmediate(mesh); }
+            if (colliderMesh != null) { if (Application.isPlaying) Destroy(colliderMesh); else DestroyImmediate(colliderMesh); }
+
             // メッシュを作成
-            Mesh mesh = GenerateHexagonMesh(size * currentScale);
+            mesh = GenerateHexagonMesh(size * currentScale);
             meshFilter.mesh = mesh;
 
             // Colliderを作成
-            Mesh colliderMesh = GenerateHexagonMesh(size); // Colliderは元のタイルのサイズ
+            colliderMesh = GenerateHexagonMesh(size); // Colliderは元のタイルのサイズ
             meshCollider.sharedMesh = colliderMesh;
             // Re-pins ground-level tiles to planeHeight after the rebuild.
             transform.position = new Vector3(transform.position.x, tileCoordinates.y == 0 ? planeHeight : transform.position.y, transform.position.z);
@@ -433,9 +440,7 @@ namespace HexEditor
             Vector3[] vertices = GenerateHexagonVertices(size * displayScale);
             for (int i = 0; i < vertices.Length; i++)
             {
-                // Draws at the local-space vertices without the tile's position, so every tile's
-                // outline appears around the world origin.
-                Gizmos.DrawLine(vertices[i], vertices[(i + 1) % vertices.Length]);
+                Gizmos.DrawLine(transform.TransformPoint(vertices[i]), transform.TransformPoint(vertices[(i + 1) % vertices.Length]));
             }
 
             // ランダムイベントがあるタイルの色を変更（デバッグ用）
@@ -551,6 +556,7 @@ namespace HexEditor
 
                 // 他のスクリプトからの変更監視
                 isEventCompleted = true;
+                UpdatePassableState();
                 var hexTileManager = FindObjectOfType<HexTileManager>();
                 if (hexTileManager != null)
                 {

@@ -49,7 +49,7 @@ namespace HexEditor
             }
         }
         /// <summary>
-        /// The layout settings are snapshotted before any load. Whatever branch runs, LoadProgress
+        /// The layout settings are snapshotted before any load. Outside the Typing scene, LoadProgress
         /// runs last, so a non-empty saved file replaces the map built here and moves the player
         /// again.
         /// </summary>
@@ -66,6 +66,7 @@ namespace HexEditor
             if (SceneManager.GetActiveScene().name == "Typing")
             {
                 Debug.Log("タイピングシーンなのでMAPは読まない");
+                return;
             }
             // Decide which data to load
             else if (progressData != null && progressData.hexTileDataList.Count > 0)
@@ -201,7 +202,7 @@ namespace HexEditor
                 }
                 else
                 {
-                    Destroy(transform.GetChild(i).gameObject);
+                    DestroyImmediate(transform.GetChild(i).gameObject);
                 }
             }
 
@@ -378,7 +379,7 @@ namespace HexEditor
                 }
                 else
                 {
-                    Destroy(child.gameObject);
+                    DestroyImmediate(child.gameObject);
                 }
             }
 
@@ -441,9 +442,8 @@ namespace HexEditor
             }
 
             UpdateAllTilePassableStates(); // Ensure passable states are updated
-            // The player always goes to initialTileCoordinates. currentTileCoordinates is not
-            // read, even for progress data.
-            PlacePlayerAtStart(mapData.initialTileCoordinates);
+            // Progress data puts the player back on its saved current tile.
+            PlacePlayerAtStart(mapData == progressData ? mapData.currentTileCoordinates : mapData.initialTileCoordinates);
             Debug.Log("Map loaded from ScriptableObject.");
         }
 

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Object: names, Unity's null for destroyed objects, Instantiate, Destroy and Find*.
+// Stand-in for UnityEngine.Object: names, Unity's null for destroyed objects, Instantiate, Destroy, DestroyImmediate and Find*.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -59,6 +59,13 @@ namespace UnityEngine
         {
             if (IsNull(obj)) return;
             Engine.ScheduleDestroy(obj, t);
+        }
+
+        // Destroys at once instead of at the end of the frame (what the editor uses outside play mode).
+        public static void DestroyImmediate(Object obj)
+        {
+            if (IsNull(obj)) return;
+            Engine.DestroyNow(obj);
         }
 
         public static void DontDestroyOnLoad(Object target)
