@@ -297,5 +297,34 @@ namespace Tests
             Assert.Empty(JsonUtility.FromJson<HexEditor.HexTileManagerData>(File.ReadAllText(file)).hexTileDataList);
             Assert.Empty(exceptions);
         }
+
+        [Fact]
+        public void SkippingTheResultCountStillSavesTheAverageSpeed()
+        {
+            ClearOneFloor(Enums.DifficultyLevel.W1_101);
+            Player.Wait(4.5f);
+            Player.Do("down");
+            Assert.Equal("Miss: <size=150%>0</size>", Text("Canvas/Result/MissCountText"));
+            Assert.Single(Assets.Get<ScoreRecordData>().typingSpeeds);
+        }
+
+        [Fact]
+        public void AShieldBrokenOnOneFloorShowsAgainOnTheNext()
+        {
+            Boot();
+            var shield = ScriptableObject.CreateInstance<CardEffect>();
+            shield.EffectType = CardEffectType.NullifyDamage;
+            shield.Value = 1;
+            Assets.Get<CardData>().SwapCardEffect(shield);
+            Player.Do("scene Typing");
+            Player.Wait(3.2f);
+            for (int i = 0; i < 5; i++) Type(WrongKey());
+            Finish();
+            Finish();
+            Player.Wait(5f);
+            Assert.Equal("F：2/2", Text("Canvas/Enemy/Floor"));
+            Assert.True(Active("Canvas/Player/ShieldIcon"));
+            Assert.Equal(1f, Player.Find("Canvas/Player/ShieldIcon").GetComponent<CanvasGroup>().alpha);
+        }
     }
 }

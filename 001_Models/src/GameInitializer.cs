@@ -240,10 +240,9 @@ public class GameInitializer : IInitializable, IDisposable
 
             _updateTextButton.OnUpdateText.Subscribe(_ => UpdateText()).AddTo(_compositeDisposable);
 
-            // These lambdas are new instances on each call, so the matching -= in Dispose does not
-            // remove them and they accumulate on every floor.
-            _cardManager.OnCardEffectApplied += (effect) => OnCardEffectApplied?.Invoke(effect);
-            _cardManager.OnCardEffectReset += () => OnCardEffectReset?.Invoke();
+            // Named relays, so StopAllProcesses and Dispose can remove them again.
+            _cardManager.OnCardEffectApplied += RelayCardEffectApplied;
+            _cardManager.OnCardEffectReset += RelayCardEffectReset;
             ApplyCardEffectIfAvailable();
             LogCardEffect();
 
@@ -264,8 +263,7 @@ public class GameInitializer : IInitializable, IDisposable
         // not carry over between floors through this model.
         _playerStatusModel.InitializeStatus(_playerStatusData.lv); //ゲーム起動時にアサインされたレベルに基づいてプレイヤーのステータスを初期化
         Debug.Log($"Player initialized: Lv = {_playerStatusModel.Lv}, Hp = {_playerStatusModel.Hp}, Att = {_playerStatusModel.Att}, Deff = {_playerStatusModel.Deff}, Exp = {_playerStatusModel.Exp}, Xp = {_playerStatusModel.Xp}, Hand = {_playerStatusModel.Hand}");
-        // Added on every floor and removed only in Dispose, so the gauge handler is subscribed
-        // once more per floor.
+        // Added on every floor and removed in StopAllProcesses before the next one.
         _playerStatusModel.OnShieldCountChanged += _gaugeController.UpdateShieldCount;
 
         TypingText typingText = _typingTextStoreModel.RandomTypingText;
@@ -501,6 +499,9 @@ public class GameInitializer : IInitializable, IDisposable
         _typingErrorCountModel.ErrorLimitExceeded -= OnLimitExceeded;
         _currentTypingTextModel.TextCompleted -= OnTextCompleted;
         _enemyStatusStoreModel.OnEnemyDefeated -= OnEnemyDefeated;
+        _cardManager.OnCardEffectApplied -= RelayCardEffectApplied;
+        _cardManager.OnCardEffectReset -= RelayCardEffectReset;
+        _playerStatusModel.OnShieldCountChanged -= _gaugeController.UpdateShieldCount;
 
         _gameStateModel.ChangeGameStateName(Enums.GameStateName.None);
 
@@ -519,11 +520,14 @@ public class GameInitializer : IInitializable, IDisposable
         _currentTypingTextModel.TextCompleted -= OnTextCompleted;
         _enemyStatusStoreModel.OnEnemyDefeated -= OnEnemyDefeated;
 
-        // A new lambda never equals the one added, so these two lines remove nothing.
-        _cardManager.OnCardEffectApplied -= (effect) => OnCardEffectApplied?.Invoke(effect);
-        _cardManager.OnCardEffectReset -= () => OnCardEffectReset?.Invoke();
+        _cardManager.OnCardEffectApplied -= RelayCardEffectApplied;
+        _cardManager.OnCardEffectReset -= RelayCardEffectReset;
         _playerStatusModel.OnShieldCountChanged -= _gaugeController.UpdateShieldCount;
     }
+
+    void RelayCardEffectApplied(CardEffect effect) => OnCardEffectApplied?.Invoke(effect);
+
+    void RelayCardEffectReset() => OnCardEffectReset?.Invoke();
 
     void ApplyCardEffectIfAvailable()
     {

@@ -368,7 +368,7 @@ public class GameOverView : MonoBehaviour
         if (isAnimating && Input.GetMouseButtonDown(0))
         {
             // This stops every coroutine on the component, including view fades and the save of
-            // the average speed.
+            // the average speed, so the skip saves the speed itself.
             StopAllCoroutines();
             SkipToEndOfAnimation();
         }
@@ -388,6 +388,7 @@ public class GameOverView : MonoBehaviour
         SetFinalPositionAndAlpha(typingTimeText, typingTimeTextOriginalPosition);
         SetFinalPositionAndAlpha(typingSpeedAverageText, typingSpeedAverageTextOriginalPosition);
         SetFinalPositionAndAlpha(correctCountText, correctCountTextOriginalPosition);
+        scoreRecordData.AddTypingSpeed(CalculateAverageTypingSpeed());
 
         isAnimating = false; // アニメーション終了
         // On a boss clear, skipping starts the delayed buttons here, and OnCutInEnd may start them

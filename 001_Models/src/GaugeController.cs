@@ -16,8 +16,10 @@ public class GaugeController : MonoBehaviour
     [SerializeField] private GameObject _shieldIcon;
     [SerializeField] private TMP_Text _shieldCountText;
     private Vector3 _originalPosition;
+    private Vector3 _shieldOriginalPosition;
     private int _currentHP;
     private Coroutine _currentCoroutine;
+    private Coroutine _breakCoroutine;
 
     private float _waitingTime = 0.5f;
     [SerializeField] private float _graceGaugeSpeed = 0.1f;
@@ -45,6 +47,7 @@ public class GaugeController : MonoBehaviour
         if (_shieldIcon != null)
         {
             _shieldIcon.SetActive(false);  // シールドアイコンを初期状態で非表示にする
+            _shieldOriginalPosition = _shieldIcon.transform.localPosition;
         }
 
         if (_shieldCountText != null)
@@ -212,6 +215,10 @@ public class GaugeController : MonoBehaviour
         {
             // count keeps the last positive value and is not cleared when the shield breaks.
             count = shieldCount;  // 最新のシールドカウントを表示
+            // A break fade still running is stopped and its alpha undone, so the new count shows.
+            if (_breakCoroutine != null) StopCoroutine(_breakCoroutine);
+            CanvasGroup shieldCanvasGroup = _shieldIcon.GetComponent<CanvasGroup>();
+            if (shieldCanvasGroup != null) shieldCanvasGroup.alpha = 1f;
             _shieldIcon.SetActive(true);
             _shieldCountText.gameObject.SetActive(true);
             _shieldCountText.text = shieldCount.ToString();
@@ -225,14 +232,14 @@ public class GaugeController : MonoBehaviour
         else
         {
             // Any count of 0 or less runs the break fade, even when the icon is already hidden.
-            StartCoroutine(BreakShieldIcon()); // シールドが破壊されたときのアニメーション
+            _breakCoroutine = StartCoroutine(BreakShieldIcon()); // シールドが破壊されたときのアニメーション
         }
     }
     public int count;
     private IEnumerator ShakeShieldIcon()
     {
         float elapsed = 0.0f;
-        Vector3 originalPosition = _shieldIcon.transform.localPosition;
+        Vector3 originalPosition = _shieldOriginalPosition;
 
         while (elapsed < _shieldShakeDuration)
         {
@@ -255,7 +262,7 @@ public class GaugeController : MonoBehaviour
         if (shieldCanvasGroup == null)
         {
             // A CanvasGroup is added when missing so the fade has an alpha to drive. The alpha is
-            // not reset to 1 when the icon is shown again.
+            // reset to 1 when a new count shows the icon again.
             shieldCanvasGroup = _shieldIcon.AddComponent<CanvasGroup>();
         }
 

@@ -23,6 +23,13 @@ public class ItemDropView : MonoBehaviour
 
     public float itemSpacing = 50f; // 아이템 간격
 
+    private Vector3 bagIconOriginalPosition; // BagIcon의 원래 위치
+
+    void Awake()
+    {
+        bagIconOriginalPosition = bagIcon.transform.localPosition;
+    }
+
     public void ShowItems(List<ItemDrop> items)
     {
         // Merges entries with the same id so each id gets one row. The first ItemDrop object for
@@ -105,6 +112,7 @@ public class ItemDropView : MonoBehaviour
         // BagIcon 활성화
         bagIcon.SetActive(true);
         RectTransform bagIconRect = bagIcon.GetComponent<RectTransform>();
+        bagIconRect.localPosition = bagIconOriginalPosition;
         StartCoroutine(Bounce(bagIconRect, shakeDuration, shakeMagnitude));
 
         // SlideIn 시작
@@ -170,8 +178,8 @@ public class ItemDropView : MonoBehaviour
 
     /// <summary>
     /// Raises the rect along half a sine wave, peaking at magnitude at the midpoint, then restores
-    /// the start position. Overlapping calls capture a mid-bounce position as their start and
-    /// restore to that.
+    /// the start position. The bag icon is put back at its original position before each call, so
+    /// overlapping calls start from and restore to that.
     /// </summary>
     IEnumerator Bounce(RectTransform rectTransform, float duration, float magnitude)
     {
