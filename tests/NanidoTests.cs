@@ -305,5 +305,17 @@ namespace Tests
             Assert.True(mesh == null && collider == null, "the replaced meshes are destroyed");
             Assert.True(tile.GetComponent<MeshFilter>().sharedMesh != null && tile.GetComponent<MeshCollider>().sharedMesh != null);
         }
+
+        // 30 minutes since the last quit heal 10 HP on the first entry from the world map, not again on the next.
+        [Fact]
+        public void OfflineMinutesHealOnceAndNotAgainOnTheNextEntry()
+        {
+            Map.Boot();
+            var status = Assets.Get<PlayerStatusData>();
+            status.hp = 50;
+            PlayerPrefs.SetString("LastSaveTime", DateTime.Now.AddMinutes(-30).ToString());
+            for (int i = 0; i < 2; i++) { Player.Do("scene Open"); Player.Do("scene Nanido"); Player.Frames(2); }
+            Assert.Equal(60, status.hp);
+        }
     }
 }

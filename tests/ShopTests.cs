@@ -248,5 +248,34 @@ namespace Tests
             Assert.Throws<ArgumentException>(() => Player.Find("Canvas4002/Quantity"));
             Assert.Throws<ArgumentException>(() => Player.Find("Canvas4003"));
         }
+
+        // Six kinds of goods (480 high) overflow the bag's 400-high list; after a use rebuilds it, the wheel still reaches the top.
+        [Fact]
+        public void ALongBagListScrollsBackToItsTopAfterAnItemIsUsed()
+        {
+            Room(() => { for (int id = 1004; id <= 1008; id++) Goods.goodsInventory.Add(new GoodsInventory.InventoryGoodsData { id = id, name = "薬", quantity = 1 }); });
+            Bag();
+            Click("BagButton(Clone)#1", "Bag/Confirm/OK");
+            Player.Do("scroll 10");
+            Assert.Equal(1f, Player.Find("Bag/List").GetComponent<ScrollRect>().verticalNormalizedPosition, 2);
+        }
+
+        // Nine goods (720 high) overflow the shop's 600-high list; a level raised while scrolled down still lets the list back to its top.
+        [Fact]
+        public void AShopListRebuiltWhileScrolledDownScrollsBackToItsTop()
+        {
+            Room(() =>
+            {
+                Assets.Get<WorldProgressData>().worlds[0].stages[1].isCompleted = true;
+                Wallet.money = 5000;
+                for (int id = 1004; id <= 1006; id++) Items.goods.Add(new PlayerItemData.GoodsData { id = id, name = "薬", price = 10 });
+                foreach (var level in Items.shopLevel.Skip(1)) { level.item9 = 1004; level.item10 = 1005; level.item11 = 1006; }
+            });
+            Shop();
+            Player.Do("drag Shop/List 0 500");
+            Click("ShopButton(Clone)#6", "Shop/Confirm/OK", "Shop/Purchase/OK");
+            Player.Do("drag Shop/List 0 -1000");
+            Assert.Equal(1f, Player.Find("Shop/List").GetComponent<ScrollRect>().verticalNormalizedPosition, 2);
+        }
     }
 }

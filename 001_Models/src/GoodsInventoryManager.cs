@@ -313,8 +313,8 @@ public class GoodsInventoryManager : MonoBehaviour
             // スクロールバーが必要かどうかを確認
             scrollRect.vertical = contentHeight > viewportHeight;
 
-            // スクロール位置の上限を計算
-            maxScrollPosition = contentHeight <= viewportHeight ? 1f : (contentHeight - viewportHeight) / contentHeight;
+            // 正規化位置は内容の高さによらず1が最上部なので、上限は1にする
+            maxScrollPosition = 1f;
 
             // 現在のスクロール位置をクランプ
             scrollRect.verticalNormalizedPosition = Mathf.Clamp(scrollRect.verticalNormalizedPosition, minScrollPosition, maxScrollPosition);

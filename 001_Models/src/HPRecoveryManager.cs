@@ -19,6 +19,7 @@ public class HPRecoveryManager : MonoBehaviour
 
     private Coroutine recoveryCoroutine;
     private Coroutine timerCoroutine;
+    private float recoveryStartTime;
 
     private Vector2 hiddenPosition;
     private Vector2 visiblePosition;
@@ -53,6 +54,7 @@ public class HPRecoveryManager : MonoBehaviour
 
         lastHP = playerStatusData.hp;
 
+        recoveryStartTime = Time.time;
         recoveryCoroutine = StartCoroutine(RecoverHPOverTime());
         timerCoroutine = StartCoroutine(UpdateRecoveryTimer());
 
@@ -73,6 +75,9 @@ public class HPRecoveryManager : MonoBehaviour
             // The time is saved with DateTime.ToString and read with DateTime.Parse, both in the
             // current culture, so the saved text must be read under the same culture settings.
             DateTime lastSaveTime = DateTime.Parse(PlayerPrefs.GetString(LastSaveTimeKey));
+            // The saved time is used once, so entering this scene again does not heal the same
+            // offline minutes twice.
+            PlayerPrefs.DeleteKey(LastSaveTimeKey);
             TimeSpan elapsedTime = DateTime.Now - lastSaveTime;
             int minutesPassed = (int)elapsedTime.TotalMinutes;
 
@@ -145,9 +150,9 @@ public class HPRecoveryManager : MonoBehaviour
         {
             if (playerStatusData.hp < playerStatusData.maxhp)
             {
-                // The countdown follows Time.time, not the start of RecoverHPOverTime, so it can
-                // differ from the actual recovery tick by the time before that coroutine began.
-                TimeSpan timeLeft = TimeSpan.FromSeconds(recoveryInterval - (Time.time % recoveryInterval));
+                // The countdown runs from the start of RecoverHPOverTime, so it reaches zero as
+                // that coroutine adds HP.
+                TimeSpan timeLeft = TimeSpan.FromSeconds(recoveryInterval - ((Time.time - recoveryStartTime) % recoveryInterval));
                 recoveryTimerText.text = $"{timeLeft.Minutes:D2}:{timeLeft.Seconds:D2}";
             }
             else

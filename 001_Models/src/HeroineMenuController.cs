@@ -385,5 +385,9 @@ public class HeroineMenuController : MonoBehaviour
         {
             goodsInventory.OnInventoryChanged -= OnGoodsInventoryChanged;
         }
+        if (affinityData != null)
+        {
+            affinityData.OnAffinityChanged -= OnAffinityChanged;
+        }
     }
 }

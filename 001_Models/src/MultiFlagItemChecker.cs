@@ -39,6 +39,8 @@ public class MultiFlagItemChecker : MonoBehaviour
     // インベントリの状態を監視して全フラグを更新
     private void UpdateFlagStatus()
     {
+        if (goodsInventory == null) return;
+
         // Every flag is recomputed on each inventory change, so isActive edited elsewhere is
         // overwritten.
         foreach (var itemFlag in itemFlags)

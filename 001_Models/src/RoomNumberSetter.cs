@@ -32,6 +32,8 @@ public class RoomNumberSetter : MonoBehaviour
     // 部屋番号を更新するメソッド
     private void UpdateRoomNumber()
     {
+        if (goodsInventory == null) return;
+
         // インベントリから、targetItemIds リストに含まれるIDを探す
         var matchedItems = goodsInventory.goodsInventory
             .Where(item => targetItemIds.Contains(item.id) && item.quantity > 0)

@@ -248,9 +248,11 @@ public class ShopInventoryManager : MonoBehaviour
     private void PopulateShop()
     {
         // Old buttons are destroyed and the id map is cleared together, so itemButtons never
-        // points at a button from an earlier level.
+        // points at a button from an earlier level. Destroy waits for the end of the frame, so the
+        // old buttons are deactivated first to keep them out of the layout rebuilt below.
         foreach (Transform child in contentPanel)
         {
+            child.gameObject.SetActive(false);
             Destroy(child.gameObject);
         }
 
@@ -483,16 +485,9 @@ public class ShopInventoryManager : MonoBehaviour
             // Vertical scrolling is turned off when every button fits the viewport.
             scrollRect.vertical = contentHeight > viewportHeight;
 
-            if (contentHeight <= viewportHeight)
-            {
-                maxScrollPosition = 1f;
-            }
-            else
-            {
-                // For example, content 1000 high in a 600 viewport with content at y 100 gives 1 -
-                // 100/400 = 0.75.
-                maxScrollPosition = Mathf.Clamp01(1f - (contentPosY / (contentHeight - viewportHeight)));
-            }
+            // The normalized position is 1 at the top whatever the content height, so the top stays
+            // reachable after a rebuild made while the list was scrolled down.
+            maxScrollPosition = 1f;
 
             scrollRect.verticalNormalizedPosition = Mathf.Clamp(scrollRect.verticalNormalizedPosition, minScrollPosition, maxScrollPosition);
 

@@ -27,6 +27,7 @@ namespace UnityEngine
 
         public static bool HasKey(string key) => Values.ContainsKey(key);
         public static void SetString(string key, string value) => Values[key] = value;
+        public static void DeleteKey(string key) => Values.Remove(key);
         public static void SetFloat(string key, float value) => Values[key] = (double)value;
         public static string GetString(string key, string defaultValue = "") => Values.TryGetValue(key, out var v) && v is string s ? s : defaultValue;
         public static float GetFloat(string key, float defaultValue = 0f) => Values.TryGetValue(key, out var v) && (v is double || v is long) ? System.Convert.ToSingle(v) : defaultValue;
