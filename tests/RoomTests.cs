@@ -180,7 +180,9 @@ namespace Tests
 [Fact]
         public void ExceptionListEventPlaysInTheRoomAndIsCompletedASecondLater()
         {
+            var logs = Map.Logs();
             Boot(("EventManager", "{\"eventFlags\":[{\"eventName\":\"w2-s01\",\"isWaiting\":true,\"isCompleted\":false}]}"));
+            Assert.Single(logs, l => l == "Message sent to Fungus Flowchart: w2-s01"); // sceneLoaded, not Start again
             Assert.Equal("Room", UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
             Assert.Contains("SayDialog/Story: ステージクリアおめでとう！ささやかだけどお祝いしよう。", Player.Show());
             Assert.True(Assets.Get<EventManager>().IsEventWaiting("w2-s01"));
@@ -242,6 +244,24 @@ namespace Tests
             Assert.Equal(3, rpm.groundPlaneIndex);
             Assert.Equal(30, Assets.Get<PlayerStatusData>().hp);
             Assert.Equal(1, Assets.Get<SituationTracker>().situations.Single(s => s.title == "添い寝").count);
+        }
+
+        [Fact]
+        public void HeroineStopsAtHerStopDistanceWhenThePlayerStops()
+        {
+            Boot();
+            Walk("Horizontal", -1, 30); // to the wall; the heroine stays behind and then follows
+            Player.Wait(1.5f);
+            Assert.InRange(Vector3.Distance(Player.Find("Heroine").transform.position, P.position), 1.4f, 1.5f);
+        }
+
+        [Fact]
+        public void ADoorWithoutAPromptCanvasStillLetsTheCameraFollow()
+        {
+            var rpm = Boot();
+            rpm.colliderInfos[0].canvas = null;
+            Walk("Horizontal", -1, 10);
+            Assert.Equal(P.position.x, Camera.main.transform.position.x);
         }
     }
 }

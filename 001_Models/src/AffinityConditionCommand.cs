@@ -56,10 +56,10 @@ public class AffinityConditionCommand : Command
     }
 
     /// <summary>
-    /// Returning true reports every variable as referenced by this command.
+    /// This command references no variable.
     /// </summary>
     public override bool HasReference(Variable variable)
     {
-        return true;
+        return false;
     }
 }

@@ -38,6 +38,7 @@ public class CanvasToggleController : MonoBehaviour
 
         // 初期状態は画面外に隠れた位置
         MoveCanvasOffScreen(false);
+        isCanvasVisible = false;
     }
 
     // Canvasのトグル操作

@@ -3,7 +3,8 @@ using UnityEngine;
 
 /// <summary>
 /// Moves toward the player only after the gap exceeds stopDistance plus the buffer, and re-decides
-/// moving or stopped at most once per switchCooldownTime, so it does not flicker at the edge.
+/// moving or stopped at most once per switchCooldownTime, so it does not flicker at the edge; a move
+/// that comes within stopDistance stops at once.
 /// </summary>
 public class CharacterFollower : MonoBehaviour
 {
@@ -109,8 +110,8 @@ public class CharacterFollower : MonoBehaviour
         // プレイヤーとの距離を計算
         float distanceToPlayer = Vector3.Distance(transform.position, player.position);
 
-        // クールダウンタイマーが0以下の場合に移動状態の切り替えを行う
-        if (switchCooldownTimer <= 0f)
+        // クールダウンタイマーが0以下の場合、または移動中に停止距離内へ入った場合に移動状態の切り替えを行う
+        if (switchCooldownTimer <= 0f || (isMoving && distanceToPlayer <= stopDistance))
         {
             // 停止距離を上回った場合は移動状態に切り替え
             if (distanceToPlayer > (stopDistance + additionalStopDistanceBuffer))

@@ -38,6 +38,7 @@ public class EventSceneLoader : MonoBehaviour
     }
     private void OnSceneLoaded(Scene scene, LoadSceneMode mode)
     {
+        sceneLoadHandled = true;
         if (!validScenes.Contains(scene.name))
         {
             Debug.Log("EventSceneLoader is disabled in this scene: " + scene.name);
@@ -79,12 +80,14 @@ public class EventSceneLoader : MonoBehaviour
         }
     }
     private ShopInventoryManager shopInventoryManager;
+    private bool sceneLoadHandled;
     /// <summary>
-    /// Also covers the first scene, which loads before sceneLoaded is subscribed in Awake.
+    /// Covers the first scene only when sceneLoaded has not already been handled; it is raised after
+    /// Awake and before Start.
     /// </summary>
     private void Start()
     {
-        
+        if (sceneLoadHandled) return;
         if (shopInventoryManager == null)
         {
             shopInventoryManager = FindObjectOfType<ShopInventoryManager>();

@@ -40,14 +40,16 @@ public class HideSayDialogCommand : Command
 
     private IEnumerator WaitForClick()
     {
+        // A touch already held on entry (the tap that advanced the previous dialog) counts only
+        // after it is lifted and a new one begins.
+        bool touchHeld = Input.touchCount > 0;
         while (!isClicked)
         {
-            // Any touch counts, even one that began earlier and is still held, so on touch screens
-            // the wait can end in the very next frame.
-            if (Input.GetMouseButtonDown(0) || Input.touchCount > 0)
+            if (Input.GetMouseButtonDown(0) || (Input.touchCount > 0 && !touchHeld))
             {
                 isClicked = true;
             }
+            touchHeld = Input.touchCount > 0;
             // The frame yield comes after the check, so a click made in the same frame as OnEnter
             // is counted.
             yield return null;

@@ -15,9 +15,9 @@ public class MenuVisibilityController : MonoBehaviour
             return;
         }
 
-        // On start the panel only copies the canvas visibility; the event check applies only when
-        // the canvas is shown later.
-        menuPanel.SetActive(canvasToggleController.IsCanvasVisible());
+        // On start the panel shows only if the canvas is visible and the event is completed, as on
+        // every later show.
+        menuPanel.SetActive(canvasToggleController.IsCanvasVisible() && eventManager.IsEventCompleted(requiredEventName));
 
         canvasToggleController.OnCanvasShow += OnCanvasShow;
         canvasToggleController.OnCanvasHide += HideMenu;

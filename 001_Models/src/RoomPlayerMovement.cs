@@ -541,8 +541,8 @@ public class RoomPlayerMovement : MonoBehaviour
 
     /// <summary>
     /// A canvas shared by several colliders stays visible if any one of them contains the player,
-    /// since the values are OR-ed into one dictionary before any SetActive. A null canvas in any
-    /// list throws as a dictionary key.
+    /// since the values are OR-ed into one dictionary before any SetActive. An entry with no canvas
+    /// is skipped.
     /// </summary>
     void UpdateCanvasVisibility()
     {
@@ -550,6 +550,7 @@ public class RoomPlayerMovement : MonoBehaviour
 
         foreach (var colliderInfo in colliderInfos)
         {
+            if (colliderInfo.canvas == null) continue;
             if (!canvasVisibility.ContainsKey(colliderInfo.canvas))
             {
                 canvasVisibility[colliderInfo.canvas] = false;
@@ -564,6 +565,7 @@ public class RoomPlayerMovement : MonoBehaviour
 
         foreach (var eventColliderInfo in eventColliderInfos)
         {
+            if (eventColliderInfo.canvas == null) continue;
             if (!canvasVisibility.ContainsKey(eventColliderInfo.canvas))
             {
                 canvasVisibility[eventColliderInfo.canvas] = false;
@@ -605,6 +607,7 @@ public class RoomPlayerMovement : MonoBehaviour
         // 特殊コライダーのチェックとキャンバスの更新
         foreach (var specialColliderInfo in specialColliderInfos)
         {
+            if (specialColliderInfo.canvas == null) continue;
             if (!canvasVisibility.ContainsKey(specialColliderInfo.canvas))
             {
                 canvasVisibility[specialColliderInfo.canvas] = false;
