@@ -317,5 +317,19 @@ namespace Tests
             for (int i = 0; i < 2; i++) { Player.Do("scene Open"); Player.Do("scene Nanido"); Player.Frames(2); }
             Assert.Equal(60, status.hp);
         }
+
+        [Fact]
+        public void AFocusOffsetPutsThePlayerAtThatCornerAndTheFogFlagTurnsTheFogOff()
+        {
+            Map.Boot(first: false);
+            UnityEngine.Object.FindObjectOfType<CameraController>().focusOffset = new Vector2(-1f, -1f); // the lower left
+            Player.Do("click FocusButton");
+            Player.Wait(3);
+            var p = Camera.main.WorldToScreenPoint(GameObject.FindWithTag("Player").transform.position);
+            Assert.True(Mathf.Abs(p.x) < 20f && Mathf.Abs(p.y) < 20f, $"player at {p} on the screen");
+            UnityEngine.Object.FindObjectOfType<FogController>().enableFog = false;
+            Player.Frames(1);
+            Assert.False(RenderSettings.fog);
+        }
     }
 }

@@ -108,8 +108,7 @@ public class BezierCurve : MonoBehaviour
     {
         foreach (var lineRenderer in lineRenderers)
         {
-            // DOKill targets the LineRenderer, while the fade tweens target its material.
-            lineRenderer.DOKill(); // 既存のTweenをキャンセル
+            DOTween.Kill(lineRenderer.material); // 既存のTweenをキャンセル
             lineRenderer.gameObject.SetActive(true);
             lineRenderer.material.DOFade(1, fadeDuration);
         }
@@ -119,7 +118,7 @@ public class BezierCurve : MonoBehaviour
     {
         foreach (var lineRenderer in lineRenderers)
         {
-            lineRenderer.DOKill(); // 既存のTweenをキャンセル
+            DOTween.Kill(lineRenderer.material); // 既存のTweenをキャンセル
             lineRenderer.material.DOFade(0, fadeDuration).OnComplete(() =>
             {
                 // The closure captures the loop variable, which is a fresh variable in each

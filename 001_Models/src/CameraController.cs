@@ -493,7 +493,7 @@ public class CameraController : MonoBehaviour
 
     /// <summary>
     /// Casts a ray along the camera's forward vector from the target to the plane's height, then
-    /// adds the viewport offset turned into a world-space distance. A camera looking level
+    /// shifts it by the viewport offset turned into a world-space distance. A camera looking level
     /// (forward.y of 0) makes t infinite.
     /// </summary>
     private Vector3 CalculateFocusPosition(Vector3 focusPosition, Vector2 offset)
@@ -504,9 +504,9 @@ public class CameraController : MonoBehaviour
         Vector3 intersectionPoint = focusPosition + cameraDirection * t;  // 平面上の交点
 
         Vector3 offsetVector = new Vector3(offset.x, offset.y, 0f);  // オフセットをVector3に変換
-        // Subtracting the viewport origin leaves only the distance covered by the offset, so (-1,
-        // -1) shifts the camera by a full screen width and height.
-        Vector3 worldOffset = mainCamera.ViewportToWorldPoint(offsetVector) - mainCamera.ViewportToWorldPoint(Vector3.zero);
+        // The viewport spans 0 to 1, so half the offset is the distance from the centre; the camera
+        // moves the other way, so (-1, -1) puts the target at the lower-left corner.
+        Vector3 worldOffset = mainCamera.ViewportToWorldPoint(Vector3.zero) - mainCamera.ViewportToWorldPoint(offsetVector / 2f);
         return intersectionPoint + worldOffset;
     }
     private void HandleEventFocus()

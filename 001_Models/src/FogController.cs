@@ -168,6 +168,6 @@ public class FogController : MonoBehaviour
             RenderSettings.fogDensity = fogDensity;
         }
 
-        RenderSettings.fog = applyFogToSkybox; // Applying fog to the skybox
+        RenderSettings.fog = enableFog && applyFogToSkybox; // Applying fog to the skybox
     }
 }

@@ -178,7 +178,7 @@ public class Follow3DObjectUI : MonoBehaviour
                                 uiElement.uiButton.gameObject.SetActive(true);
                             }
                         }
-                        else
+                        else if (uiElement.smallScaleUIElement != null)
                         {
                             SmoothTransitionFromLargeToSmall(uiElement.uiElement, uiElement.smallScaleUIElement, minScale);
                         }
@@ -223,7 +223,10 @@ public class Follow3DObjectUI : MonoBehaviour
                     // stages.
                     if (Mathf.Abs(scale - minScale) >= (maxScale - minScale) / 2 && uiElement.isUnlocked)
                     {
-                        SmoothTransitionFromSmallToLarge(uiElement.smallScaleUIElement, uiElement.uiElement, scale);
+                        if (uiElement.smallScaleUIElement != null)
+                        {
+                            SmoothTransitionFromSmallToLarge(uiElement.smallScaleUIElement, uiElement.uiElement, scale);
+                        }
                     }
                     else
                     {
@@ -348,7 +351,10 @@ public class Follow3DObjectUI : MonoBehaviour
                 }
                 else
                 {
-                    SmoothTransitionFromLargeToSmall(uiElement.uiElement, uiElement.smallScaleUIElement, minScale);
+                    if (uiElement.smallScaleUIElement != null)
+                    {
+                        SmoothTransitionFromLargeToSmall(uiElement.uiElement, uiElement.smallScaleUIElement, minScale);
+                    }
                     if (uiElement.uiButton != null)
                     {
                         uiElement.uiButton.gameObject.SetActive(false);

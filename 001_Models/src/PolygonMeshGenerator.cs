@@ -95,9 +95,9 @@ public class PolygonMeshGenerator : MonoBehaviour
         .SetLoops(-1, LoopType.Yoyo)
         .OnStepComplete(() =>
         {
-            // A step ending at alpha 0 or below stops the blink and leaves the mesh invisible, so
-            // alphaValue 0 with a start alpha of 0 ends after one step.
-            if (meshRenderer.material.color.a <= 0f)
+            // A blink to alpha 0 or below shows nothing, so it stops after its first step and
+            // leaves the mesh invisible; any other blink runs until StopBlinking.
+            if (alphaValue <= 0f)
             {
                 StopBlinking();
             }

@@ -93,7 +93,7 @@ public class ScrollViewHandler : MonoBehaviour, IPointerEnterHandler, IPointerEx
         // WorldListBankから指定された難易度のタイトルを取得
         List<WorldListBank.Difficulty> difficultyList = worldListBank.GetDifficultyList(difficultyLevel);
         // An empty difficulty list leaves titlesList empty, and then the text and strips from the
-        // previous load stay on screen.
+        // previous load are cleared.
         titlesList.Clear();
         foreach (var difficulty in difficultyList)
         {
@@ -101,10 +101,15 @@ public class ScrollViewHandler : MonoBehaviour, IPointerEnterHandler, IPointerEx
         }
 
         // タイトルテキストを表示
+        titlesText.text = string.Empty;
         if (titlesList.Count > 0)
         {
             UpdateTitlesText(addNumbers: true);
             UpdateLinePrefabs();
+        }
+        else
+        {
+            ClearLinePrefabs();
         }
     }
 
