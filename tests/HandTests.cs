@@ -63,6 +63,9 @@ namespace Tests
             Player.Wait(1);
             Assert.Equal(HandUI.PanelState.Down, Ui.CurrentPanelState);
             Assert.Equal(-300f, panel.anchoredPosition.y, 1);
+            Player.Do("click HandPanel/Card(Clone)");
+            Player.Wait(1);
+            Assert.Single(Hand.handCards);
         }
 
         [Fact]
@@ -100,6 +103,8 @@ namespace Tests
             Player.Wait(1);
             Assert.Equal(HandUI.Phase.ListCard, Ui.CurrentPhase);
             Assert.Equal("キャンセル", Map.Text("DiscardButton/Label"));
+            Player.Do("click DiscardPanel");
+            Assert.Equal(HandUI.Phase.ListCard, Ui.CurrentPhase);
             Player.Do("click HandPanel/Card(Clone)#1");
             Player.Wait(1);
             Assert.Equal(1, Count("Hand/ListCardPanel"));
@@ -132,6 +137,8 @@ namespace Tests
             Player.Do("click MultiCardButton");
             Player.Wait(1);
             Assert.Equal(3, Count("Hand/MultiCardPanel"));
+            Player.Do("click PhaseSwitchButton");
+            Assert.Equal(HandUI.Phase.MultiCardAcquisition, Ui.CurrentPhase);
             Player.Do("click CancelMultiCardButton");
             Player.Wait(1);
             Assert.Empty(Hand.handCards);
@@ -143,6 +150,7 @@ namespace Tests
             Assert.InRange(offered, 1, 3);
             Assert.Equal(PlayerState.EventWait, Map.Mover.playerState);
             Assert.True(Map.Controller.isEventActive);
+            Player.Do("click ConfirmMultiCardButton");
             Player.Do("click ConfirmMultiCardButton");
             Player.Wait(1);
             Assert.Equal(offered, Hand.handCards.Count);
@@ -185,6 +193,22 @@ namespace Tests
             Player.Do("type " + romaji.Groups[1].Value + romaji.Groups[2].Value);
             Player.Wait(1);
             Assert.Null(Assets.Get<CardData>().activeCard);
+        }
+
+        [Fact]
+        public void TwoCardsUsedInQuickSuccessionAreUsedInTurn()
+        {
+            Map.Boot();
+            AddCards(2);
+            Hand.handCards[1].Name = "2";
+            var (first, second) = (Hand.handCards[0].Name, Hand.handCards[1].Name);
+            Player.Do("click ClickPanel");
+            Player.Wait(1);
+            Player.Do("click HandPanel/Card(Clone)#1");
+            Player.Do("click HandPanel/Card(Clone)#2");
+            Player.Wait(1);
+            Assert.Equal(second, Assets.Get<CardData>().activeCard.Name);
+            Assert.Equal(new[] { first }, Names);
         }
     }
 }

@@ -64,7 +64,12 @@ public class CardClickHandler : MonoBehaviour, IPointerClickHandler, IPointerEnt
     
     public void OnPointerClick(PointerEventData eventData)
     {
-        
+        // A card that is not interactable ignores the click and plays no sound.
+        if (!interactable)
+        {
+            return;
+        }
+
         // カードクリック時の処理
         if (handUI != null)
         {
@@ -97,8 +102,9 @@ public class CardClickHandler : MonoBehaviour, IPointerClickHandler, IPointerEnt
                 }
             }
         }
-        // Played outside the handUI check, so every click sounds, even one that changes nothing,
-        // such as a list card in the DrawCard phase or a card not yet initialized.
+        // Played outside the handUI check, so every click on an interactable card sounds, even
+        // one that changes nothing, such as a list card in the DrawCard phase or a card not yet
+        // initialized.
         AudioManager.Instance.PlaySFX("カード");
     }
 

@@ -159,7 +159,7 @@ public class CardEffect : ScriptableObject
     {
         // 難易度のフォーマットに基づいてワールドとステージを抽出
         int worldNumber = ((int)difficulty / 100) % 10; // 百の位（ワールド番号）
-        // e.g. World2Stage3 = 23 gives stage 3.
+        // e.g. World_0203 = 203 gives stage 3.
         int stageNumber = (int)difficulty % 10;         // 一の位（ステージ番号）
 
         // 効果の種類に基づいて対象のリストを選択

@@ -12,7 +12,7 @@ public class CardEffectDisplay : MonoBehaviour
         // cardData が設定されているかを確認
         if (cardData == null)
         {
-            // Missing references are only logged; nothing here writes the text.
+            // Missing references are only logged; the text is then never written.
             Debug.LogError("CardData is not set.");
             return;
         }
@@ -23,10 +23,18 @@ public class CardEffectDisplay : MonoBehaviour
             Debug.LogError("CardEffectText (TMP_Text) is not set.");
             return;
         }
+
+        // アクティブなカードの変更を購読して表示
+        cardData.OnCardEffectChanged += UpdateCardEffectText;
+        UpdateCardEffectText();
     }
 
     void OnDestroy()
     {
+        if (cardData != null)
+        {
+            cardData.OnCardEffectChanged -= UpdateCardEffectText;
+        }
     }
 
     // テキスト更新処理

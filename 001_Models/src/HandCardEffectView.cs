@@ -45,6 +45,7 @@ public class HandCardEffectView : MonoBehaviour
         {
             Debug.LogWarning("Image for " + cardEffectName + " not found in Resources/Sprites.");
             cardEffectImage.sprite = null;
+            smallCardEffectImage.sprite = null;
         }
     }
 }

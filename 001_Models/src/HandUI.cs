@@ -266,16 +266,16 @@ public class HandUI : MonoBehaviour
     {
         if (discardPanelButton != null && playerController != null)
         {
-            // The discard panel cannot be clicked while a player event runs.
-            discardPanelButton.interactable = !playerController.isEventActive;
+            // The discard panel can be clicked only in the use-card phase and while no player event runs.
+            discardPanelButton.interactable = !playerController.isEventActive && currentPhase == Phase.UseCard;
         }
     }
 
     private void HandlePhaseSwitchButtonClicked()
     {
         // During a forced discard for an over-full hand the player cannot leave the list phase
-        // this way.
-        if (!isOverhandDiscardEventActive)
+        // this way, nor leave the offered cards while new cards are being acquired.
+        if (!isOverhandDiscardEventActive && currentPhase != Phase.MultiCardAcquisition)
         {
             if (currentPhase == Phase.ListCard)
             {
@@ -501,6 +501,14 @@ public class HandUI : MonoBehaviour
             cardObject.transform.DOLocalMoveY(-Screen.height, animationDuration).SetEase(Ease.InOutQuad)
                 .OnComplete(() =>
                 {
+                    // The card is found again by its object, because cards removed meanwhile shift
+                    // the indexes; a card that an earlier click already removed is skipped.
+                    cardIndex = cardObjects.IndexOf(cardObject);
+                    if (cardIndex < 0)
+                    {
+                        return;
+                    }
+
                     if (isUsed)
                     {
                         // HandleUsedCard reads handCards[cardIndex], so it must run before
@@ -512,8 +520,7 @@ public class HandUI : MonoBehaviour
                         Destroy(cardObject);
                     }
                     // The view list and the hand data are shortened at the same index inside
-                    // OnComplete, so they stay aligned; an index taken before the tween ends may
-                    // point at a different card if the hand changes meanwhile.
+                    // OnComplete, so they stay aligned.
                     cardObjects.RemoveAt(cardIndex);
                     cardHandManager.RemoveCardFromHand(cardIndex);
                     UpdateHandPositions();
@@ -1171,6 +1178,12 @@ public class HandUI : MonoBehaviour
 
     private void OnConfirmMultiCardButtonClick()
     {
+        // A second click while the offered cards are leaving finds the list already taken.
+        if (multiCardList.Count == 0)
+        {
+            return;
+        }
+
         Sequence sequence = DOTween.Sequence();
         // Cards are added to the hand data at once, before the offered cards finish leaving; the
         // hand view is refreshed in OnComplete.
@@ -1178,6 +1191,7 @@ public class HandUI : MonoBehaviour
         {
             cardHandManager.AddCardToHand(cardEffect);
         }
+        multiCardList.Clear();
 
         foreach (var cardObject in multiCardObjects)
         {
