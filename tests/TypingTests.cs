@@ -53,6 +53,18 @@ namespace Tests
 
         private static PlayerInventory MapInventory => (PlayerInventory)Scenes.Asset("MapInventory");
 
+        // A one-hit shield card is active when the battle starts.
+        private static void BootWithAShieldCard()
+        {
+            Boot();
+            var shield = ScriptableObject.CreateInstance<CardEffect>();
+            shield.EffectType = CardEffectType.NullifyDamage;
+            shield.Value = 1;
+            Assets.Get<CardData>().SwapCardEffect(shield);
+            Player.Do("scene Typing");
+            Player.Wait(3.2f);
+        }
+
         [Fact]
         public void CountdownEndsAndTheFirstTextShows()
         {
@@ -252,13 +264,7 @@ namespace Tests
         [Fact]
         public void MissesCountPerTextAndAShieldCardTakesOneAttack()
         {
-            Boot();
-            var shield = ScriptableObject.CreateInstance<CardEffect>();
-            shield.EffectType = CardEffectType.NullifyDamage;
-            shield.Value = 1;
-            Assets.Get<CardData>().SwapCardEffect(shield);
-            Player.Do("scene Typing");
-            Player.Wait(3.2f);
+            BootWithAShieldCard();
             Assert.Equal("1", Text("Canvas/Player/ShieldCount"));
             Assert.True(Active("Canvas/Card/CardIcon"));
             Assert.Equal("1", Text("Canvas/Card/CardValue"));
@@ -311,13 +317,7 @@ namespace Tests
         [Fact]
         public void AShieldBrokenOnOneFloorShowsAgainOnTheNext()
         {
-            Boot();
-            var shield = ScriptableObject.CreateInstance<CardEffect>();
-            shield.EffectType = CardEffectType.NullifyDamage;
-            shield.Value = 1;
-            Assets.Get<CardData>().SwapCardEffect(shield);
-            Player.Do("scene Typing");
-            Player.Wait(3.2f);
+            BootWithAShieldCard();
             for (int i = 0; i < 5; i++) Type(WrongKey());
             Finish();
             Finish();
