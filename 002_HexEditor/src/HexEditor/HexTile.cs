@@ -451,7 +451,7 @@ namespace HexEditor
             }
         }
 
-        //ここから通行不可機能の追加
+        //通行不可機能
         List<HexTile> GetNeighborsIgnoreY()
         {
             List<HexTile> neighbors = new List<HexTile>();
