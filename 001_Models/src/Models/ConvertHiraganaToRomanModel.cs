@@ -14,7 +14,7 @@ namespace Models
         {
             // Output is built eagerly into a list and returned whole; input characters with no
             // case below add nothing.
-            var listHiragana = new List<char>();
+            var listRoman = new List<char>();
 
             // Each input character is handled once, and only the immediately following character
             // is looked at, so a small kana following a base kana is consumed by that base's case
@@ -130,27 +130,27 @@ namespace Models
                         {
                             // 例外「う＋ぁ->wha」等と変換されるべき
                             case 'ぁ':
-                                listHiragana.Add('w');
-                                listHiragana.Add('h');
-                                listHiragana.Add('a');
+                                listRoman.Add('w');
+                                listRoman.Add('h');
+                                listRoman.Add('a');
                                 break;
                             case 'ぃ':
-                                listHiragana.Add('w');
-                                listHiragana.Add('h');
-                                listHiragana.Add('i');
+                                listRoman.Add('w');
+                                listRoman.Add('h');
+                                listRoman.Add('i');
                                 break;
                             case 'ぇ':
-                                listHiragana.Add('w');
-                                listHiragana.Add('h');
-                                listHiragana.Add('e');
+                                listRoman.Add('w');
+                                listRoman.Add('h');
+                                listRoman.Add('e');
                                 break;
                             case 'ぉ':
-                                listHiragana.Add('w');
-                                listHiragana.Add('h');
-                                listHiragana.Add('o');
+                                listRoman.Add('w');
+                                listRoman.Add('h');
+                                listRoman.Add('o');
                                 break;
                             default:
-                                listHiragana.Add('u');
+                                listRoman.Add('u');
                                 break;
                         }
 
@@ -164,33 +164,33 @@ namespace Models
                         {
                             // 例外「と＋ぁ->twa」等と変換されるべき
                             case 'ぁ':
-                                listHiragana.Add('t');
-                                listHiragana.Add('w');
-                                listHiragana.Add('a');
+                                listRoman.Add('t');
+                                listRoman.Add('w');
+                                listRoman.Add('a');
                                 break;
                             case 'ぃ':
-                                listHiragana.Add('t');
-                                listHiragana.Add('w');
-                                listHiragana.Add('i');
+                                listRoman.Add('t');
+                                listRoman.Add('w');
+                                listRoman.Add('i');
                                 break;
                             case 'ぅ':
-                                listHiragana.Add('t');
-                                listHiragana.Add('w');
-                                listHiragana.Add('u');
+                                listRoman.Add('t');
+                                listRoman.Add('w');
+                                listRoman.Add('u');
                                 break;
                             case 'ぇ':
-                                listHiragana.Add('t');
-                                listHiragana.Add('w');
-                                listHiragana.Add('e');
+                                listRoman.Add('t');
+                                listRoman.Add('w');
+                                listRoman.Add('e');
                                 break;
                             case 'ぉ':
-                                listHiragana.Add('t');
-                                listHiragana.Add('w');
-                                listHiragana.Add('o');
+                                listRoman.Add('t');
+                                listRoman.Add('w');
+                                listRoman.Add('o');
                                 break;
                             default:
-                                listHiragana.Add('t');
-                                listHiragana.Add('o');
+                                listRoman.Add('t');
+                                listRoman.Add('o');
                                 break;
                         }
 
@@ -204,28 +204,28 @@ namespace Models
                         {
                             // 例外「き＋ぃ」等
                             case 'ゃ':
-                                listHiragana.Add('k');
-                                listHiragana.Add('y');
-                                listHiragana.Add('a');
+                                listRoman.Add('k');
+                                listRoman.Add('y');
+                                listRoman.Add('a');
                                 break;
                             case 'ゅ':
-                                listHiragana.Add('k');
-                                listHiragana.Add('y');
-                                listHiragana.Add('u');
+                                listRoman.Add('k');
+                                listRoman.Add('y');
+                                listRoman.Add('u');
                                 break;
                             case 'ぇ':
-                                listHiragana.Add('k');
-                                listHiragana.Add('y');
-                                listHiragana.Add('e');
+                                listRoman.Add('k');
+                                listRoman.Add('y');
+                                listRoman.Add('e');
                                 break;
                             case 'ょ':
-                                listHiragana.Add('k');
-                                listHiragana.Add('y');
-                                listHiragana.Add('o');
+                                listRoman.Add('k');
+                                listRoman.Add('y');
+                                listRoman.Add('o');
                                 break;
                             default:
-                                listHiragana.Add('k');
-                                listHiragana.Add('i');
+                                listRoman.Add('k');
+                                listRoman.Add('i');
                                 break;
                         }
 
@@ -235,28 +235,28 @@ namespace Models
                         {
                             // 例外「し＋ぃ」
                             case 'ゃ':
-                                listHiragana.Add('s');
-                                listHiragana.Add('y');
-                                listHiragana.Add('a');
+                                listRoman.Add('s');
+                                listRoman.Add('y');
+                                listRoman.Add('a');
                                 break;
                             case 'ゅ':
-                                listHiragana.Add('s');
-                                listHiragana.Add('y');
-                                listHiragana.Add('u');
+                                listRoman.Add('s');
+                                listRoman.Add('y');
+                                listRoman.Add('u');
                                 break;
                             case 'ぇ':
-                                listHiragana.Add('s');
-                                listHiragana.Add('y');
-                                listHiragana.Add('e');
+                                listRoman.Add('s');
+                                listRoman.Add('y');
+                                listRoman.Add('e');
                                 break;
                             case 'ょ':
-                                listHiragana.Add('s');
-                                listHiragana.Add('y');
-                                listHiragana.Add('o');
+                                listRoman.Add('s');
+                                listRoman.Add('y');
+                                listRoman.Add('o');
                                 break;
                             default:
-                                listHiragana.Add('s');
-                                listHiragana.Add('i');
+                                listRoman.Add('s');
+                                listRoman.Add('i');
                                 break;
                         }
 
@@ -266,28 +266,28 @@ namespace Models
                         {
                             // 例外「ち＋ぃ」
                             case 'ゃ':
-                                listHiragana.Add('t');
-                                listHiragana.Add('y');
-                                listHiragana.Add('a');
+                                listRoman.Add('t');
+                                listRoman.Add('y');
+                                listRoman.Add('a');
                                 break;
                             case 'ゅ':
-                                listHiragana.Add('t');
-                                listHiragana.Add('y');
-                                listHiragana.Add('u');
+                                listRoman.Add('t');
+                                listRoman.Add('y');
+                                listRoman.Add('u');
                                 break;
                             case 'ぇ':
-                                listHiragana.Add('t');
-                                listHiragana.Add('y');
-                                listHiragana.Add('e');
+                                listRoman.Add('t');
+                                listRoman.Add('y');
+                                listRoman.Add('e');
                                 break;
                             case 'ょ':
-                                listHiragana.Add('t');
-                                listHiragana.Add('y');
-                                listHiragana.Add('o');
+                                listRoman.Add('t');
+                                listRoman.Add('y');
+                                listRoman.Add('o');
                                 break;
                             default:
-                                listHiragana.Add('t');
-                                listHiragana.Add('i');
+                                listRoman.Add('t');
+                                listRoman.Add('i');
                                 break;
                         }
 
@@ -298,33 +298,33 @@ namespace Models
                         switch (hiraganaNext)
                         {
                             case 'ゃ':
-                                listHiragana.Add('t');
-                                listHiragana.Add('h');
-                                listHiragana.Add('a');
+                                listRoman.Add('t');
+                                listRoman.Add('h');
+                                listRoman.Add('a');
                                 break;
                             case 'ぃ':
-                                listHiragana.Add('t');
-                                listHiragana.Add('h');
-                                listHiragana.Add('i');
+                                listRoman.Add('t');
+                                listRoman.Add('h');
+                                listRoman.Add('i');
                                 break;
                             case 'ゅ':
-                                listHiragana.Add('t');
-                                listHiragana.Add('h');
-                                listHiragana.Add('u');
+                                listRoman.Add('t');
+                                listRoman.Add('h');
+                                listRoman.Add('u');
                                 break;
                             case 'ぇ':
-                                listHiragana.Add('t');
-                                listHiragana.Add('h');
-                                listHiragana.Add('e');
+                                listRoman.Add('t');
+                                listRoman.Add('h');
+                                listRoman.Add('e');
                                 break;
                             case 'ょ':
-                                listHiragana.Add('t');
-                                listHiragana.Add('h');
-                                listHiragana.Add('o');
+                                listRoman.Add('t');
+                                listRoman.Add('h');
+                                listRoman.Add('o');
                                 break;
                             default:
-                                listHiragana.Add('t');
-                                listHiragana.Add('e');
+                                listRoman.Add('t');
+                                listRoman.Add('e');
                                 break;
                         }
 
@@ -336,29 +336,29 @@ namespace Models
                         {
                             // 例外「つ＋ぁ」等
                             case 'ぁ':
-                                listHiragana.Add('t');
-                                listHiragana.Add('s');
-                                listHiragana.Add('a');
+                                listRoman.Add('t');
+                                listRoman.Add('s');
+                                listRoman.Add('a');
                                 break;
                             case 'ぃ':
-                                listHiragana.Add('t');
-                                listHiragana.Add('s');
-                                listHiragana.Add('i');
+                                listRoman.Add('t');
+                                listRoman.Add('s');
+                                listRoman.Add('i');
                                 break;
                             case 'ぇ':
-                                listHiragana.Add('t');
-                                listHiragana.Add('s');
-                                listHiragana.Add('e');
+                                listRoman.Add('t');
+                                listRoman.Add('s');
+                                listRoman.Add('e');
                                 break;
                             case 'ぉ':
-                                listHiragana.Add('t');
-                                listHiragana.Add('s');
-                                listHiragana.Add('o');
+                                listRoman.Add('t');
+                                listRoman.Add('s');
+                                listRoman.Add('o');
                                 break;
                             // つ＋う等
                             default:
-                                listHiragana.Add('t');
-                                listHiragana.Add('u');
+                                listRoman.Add('t');
+                                listRoman.Add('u');
                                 break;
                         }
 
@@ -368,29 +368,29 @@ namespace Models
                         {
                             // 例外「に＋ぃ」等
                             case 'ゃ':
-                                listHiragana.Add('n');
-                                listHiragana.Add('y');
-                                listHiragana.Add('a');
+                                listRoman.Add('n');
+                                listRoman.Add('y');
+                                listRoman.Add('a');
                                 break;
                             case 'ゅ':
-                                listHiragana.Add('n');
-                                listHiragana.Add('y');
-                                listHiragana.Add('u');
+                                listRoman.Add('n');
+                                listRoman.Add('y');
+                                listRoman.Add('u');
                                 break;
                             case 'ぇ':
-                                listHiragana.Add('n');
-                                listHiragana.Add('y');
-                                listHiragana.Add('e');
+                                listRoman.Add('n');
+                                listRoman.Add('y');
+                                listRoman.Add('e');
                                 break;
                             case 'ょ':
-                                listHiragana.Add('n');
-                                listHiragana.Add('y');
-                                listHiragana.Add('o');
+                                listRoman.Add('n');
+                                listRoman.Add('y');
+                                listRoman.Add('o');
                                 break;
                             // に＋あ等
                             default:
-                                listHiragana.Add('n');
-                                listHiragana.Add('i');
+                                listRoman.Add('n');
+                                listRoman.Add('i');
                                 break;
                         }
 
@@ -400,29 +400,29 @@ namespace Models
                         {
                             // 例外「ひ＋ぃ」等
                             case 'ゃ':
-                                listHiragana.Add('h');
-                                listHiragana.Add('y');
-                                listHiragana.Add('a');
+                                listRoman.Add('h');
+                                listRoman.Add('y');
+                                listRoman.Add('a');
                                 break;
                             case 'ゅ':
-                                listHiragana.Add('h');
-                                listHiragana.Add('y');
-                                listHiragana.Add('u');
+                                listRoman.Add('h');
+                                listRoman.Add('y');
+                                listRoman.Add('u');
                                 break;
                             case 'ぇ':
-                                listHiragana.Add('h');
-                                listHiragana.Add('y');
-                                listHiragana.Add('e');
+                                listRoman.Add('h');
+                                listRoman.Add('y');
+                                listRoman.Add('e');
                                 break;
                             case 'ょ':
-                                listHiragana.Add('h');
-                                listHiragana.Add('y');
-                                listHiragana.Add('o');
+                                listRoman.Add('h');
+                                listRoman.Add('y');
+                                listRoman.Add('o');
                                 break;
                             // ひ＋ら等
                             default:
-                                listHiragana.Add('h');
-                                listHiragana.Add('i');
+                                listRoman.Add('h');
+                                listRoman.Add('i');
                                 break;
                         }
 
@@ -435,25 +435,25 @@ namespace Models
                         {
                             // 例外「ふ＋ぁ」等
                             case 'ぁ':
-                                listHiragana.Add('f');
-                                listHiragana.Add('a');
+                                listRoman.Add('f');
+                                listRoman.Add('a');
                                 break;
                             case 'ぃ':
-                                listHiragana.Add('f');
-                                listHiragana.Add('i');
+                                listRoman.Add('f');
+                                listRoman.Add('i');
                                 break;
                             case 'ぇ':
-                                listHiragana.Add('f');
-                                listHiragana.Add('e');
+                                listRoman.Add('f');
+                                listRoman.Add('e');
                                 break;
                             case 'ぉ':
-                                listHiragana.Add('f');
-                                listHiragana.Add('o');
+                                listRoman.Add('f');
+                                listRoman.Add('o');
                                 break;
                             // ふ＋う等
                             default:
-                                listHiragana.Add('h');
-                                listHiragana.Add('u');
+                                listRoman.Add('h');
+                                listRoman.Add('u');
                                 break;
                         }
 
@@ -463,28 +463,28 @@ namespace Models
                         {
                             // 例外「み＋ぃ」等
                             case 'ゃ':
-                                listHiragana.Add('m');
-                                listHiragana.Add('y');
-                                listHiragana.Add('a');
+                                listRoman.Add('m');
+                                listRoman.Add('y');
+                                listRoman.Add('a');
                                 break;
                             case 'ゅ':
-                                listHiragana.Add('m');
-                                listHiragana.Add('y');
-                                listHiragana.Add('u');
+                                listRoman.Add('m');
+                                listRoman.Add('y');
+                                listRoman.Add('u');
                                 break;
                             case 'ぇ':
-                                listHiragana.Add('m');
-                                listHiragana.Add('y');
-                                listHiragana.Add('e');
+                                listRoman.Add('m');
+                                listRoman.Add('y');
+                                listRoman.Add('e');
                                 break;
                             case 'ょ':
-                                listHiragana.Add('m');
-                                listHiragana.Add('y');
-                                listHiragana.Add('o');
+                                listRoman.Add('m');
+                                listRoman.Add('y');
+                                listRoman.Add('o');
                                 break;
                             default:
-                                listHiragana.Add('m');
-                                listHiragana.Add('i');
+                                listRoman.Add('m');
+                                listRoman.Add('i');
                                 break;
                         }
 
@@ -494,28 +494,28 @@ namespace Models
                         {
                             // 例外「り＋ぃ」等
                             case 'ゃ':
-                                listHiragana.Add('r');
-                                listHiragana.Add('y');
-                                listHiragana.Add('a');
+                                listRoman.Add('r');
+                                listRoman.Add('y');
+                                listRoman.Add('a');
                                 break;
                             case 'ゅ':
-                                listHiragana.Add('r');
-                                listHiragana.Add('y');
-                                listHiragana.Add('u');
+                                listRoman.Add('r');
+                                listRoman.Add('y');
+                                listRoman.Add('u');
                                 break;
                             case 'ぇ':
-                                listHiragana.Add('r');
-                                listHiragana.Add('y');
-                                listHiragana.Add('e');
+                                listRoman.Add('r');
+                                listRoman.Add('y');
+                                listRoman.Add('e');
                                 break;
                             case 'ょ':
-                                listHiragana.Add('r');
-                                listHiragana.Add('y');
-                                listHiragana.Add('o');
+                                listRoman.Add('r');
+                                listRoman.Add('y');
+                                listRoman.Add('o');
                                 break;
                             default:
-                                listHiragana.Add('r');
-                                listHiragana.Add('i');
+                                listRoman.Add('r');
+                                listRoman.Add('i');
                                 break;
                         }
 
@@ -525,28 +525,28 @@ namespace Models
                         {
                             // 例外「ぎ＋ぃ」等
                             case 'ゃ':
-                                listHiragana.Add('g');
-                                listHiragana.Add('y');
-                                listHiragana.Add('a');
+                                listRoman.Add('g');
+                                listRoman.Add('y');
+                                listRoman.Add('a');
                                 break;
                             case 'ゅ':
-                                listHiragana.Add('g');
-                                listHiragana.Add('y');
-                                listHiragana.Add('u');
+                                listRoman.Add('g');
+                                listRoman.Add('y');
+                                listRoman.Add('u');
                                 break;
                             case 'ぇ':
-                                listHiragana.Add('g');
-                                listHiragana.Add('y');
-                                listHiragana.Add('e');
+                                listRoman.Add('g');
+                                listRoman.Add('y');
+                                listRoman.Add('e');
                                 break;
                             case 'ょ':
-                                listHiragana.Add('g');
-                                listHiragana.Add('y');
-                                listHiragana.Add('o');
+                                listRoman.Add('g');
+                                listRoman.Add('y');
+                                listRoman.Add('o');
                                 break;
                             default:
-                                listHiragana.Add('g');
-                                listHiragana.Add('i');
+                                listRoman.Add('g');
+                                listRoman.Add('i');
                                 break;
                         }
 
@@ -558,28 +558,28 @@ namespace Models
                             case 'ゃ':
                                 // じ is written with "z", so "じゃ" gives "zya" and plain じ gives
                                 // "zi".
-                                listHiragana.Add('z');
-                                listHiragana.Add('y');
-                                listHiragana.Add('a');
+                                listRoman.Add('z');
+                                listRoman.Add('y');
+                                listRoman.Add('a');
                                 break;
                             case 'ゅ':
-                                listHiragana.Add('z');
-                                listHiragana.Add('y');
-                                listHiragana.Add('u');
+                                listRoman.Add('z');
+                                listRoman.Add('y');
+                                listRoman.Add('u');
                                 break;
                             case 'ぇ':
-                                listHiragana.Add('z');
-                                listHiragana.Add('y');
-                                listHiragana.Add('e');
+                                listRoman.Add('z');
+                                listRoman.Add('y');
+                                listRoman.Add('e');
                                 break;
                             case 'ょ':
-                                listHiragana.Add('z');
-                                listHiragana.Add('y');
-                                listHiragana.Add('o');
+                                listRoman.Add('z');
+                                listRoman.Add('y');
+                                listRoman.Add('o');
                                 break;
                             default:
-                                listHiragana.Add('z');
-                                listHiragana.Add('i');
+                                listRoman.Add('z');
+                                listRoman.Add('i');
                                 break;
                         }
 
@@ -589,36 +589,36 @@ namespace Models
                         {
                             // 例外「ぢ＋ぃ」等
                             case 'ゃ':
-                                listHiragana.Add('d');
-                                listHiragana.Add('y');
-                                listHiragana.Add('a');
+                                listRoman.Add('d');
+                                listRoman.Add('y');
+                                listRoman.Add('a');
                                 break;
                             case 'ゅ':
-                                listHiragana.Add('d');
-                                listHiragana.Add('y');
-                                listHiragana.Add('u');
+                                listRoman.Add('d');
+                                listRoman.Add('y');
+                                listRoman.Add('u');
                                 break;
                             case 'ぇ':
-                                listHiragana.Add('d');
-                                listHiragana.Add('y');
-                                listHiragana.Add('e');
+                                listRoman.Add('d');
+                                listRoman.Add('y');
+                                listRoman.Add('e');
                                 break;
                             case 'ょ':
-                                listHiragana.Add('d');
-                                listHiragana.Add('y');
-                                listHiragana.Add('o');
+                                listRoman.Add('d');
+                                listRoman.Add('y');
+                                listRoman.Add('o');
                                 break;
                             default:
-                                listHiragana.Add('d');
-                                listHiragana.Add('i');
+                                listRoman.Add('d');
+                                listRoman.Add('i');
                                 break;
                         }
 
                         break;
                     case 'づ':
                         // づ has no contracted forms here, so a following small kana is dropped.
-                        listHiragana.Add('d');
-                        listHiragana.Add('u');
+                        listRoman.Add('d');
+                        listRoman.Add('u');
                         break;
                     case 'で':
                         // で follows the same pattern as て, using "dh": "でぃ" gives "dhi".
@@ -626,33 +626,33 @@ namespace Models
                         {
                             // 例外「で＋ぁ」等
                             case 'ゃ':
-                                listHiragana.Add('d');
-                                listHiragana.Add('h');
-                                listHiragana.Add('a');
+                                listRoman.Add('d');
+                                listRoman.Add('h');
+                                listRoman.Add('a');
                                 break;
                             case 'ぃ':
-                                listHiragana.Add('d');
-                                listHiragana.Add('h');
-                                listHiragana.Add('i');
+                                listRoman.Add('d');
+                                listRoman.Add('h');
+                                listRoman.Add('i');
                                 break;
                             case 'ゅ':
-                                listHiragana.Add('d');
-                                listHiragana.Add('h');
-                                listHiragana.Add('u');
+                                listRoman.Add('d');
+                                listRoman.Add('h');
+                                listRoman.Add('u');
                                 break;
                             case 'ぇ':
-                                listHiragana.Add('d');
-                                listHiragana.Add('h');
-                                listHiragana.Add('e');
+                                listRoman.Add('d');
+                                listRoman.Add('h');
+                                listRoman.Add('e');
                                 break;
                             case 'ょ':
-                                listHiragana.Add('d');
-                                listHiragana.Add('h');
-                                listHiragana.Add('o');
+                                listRoman.Add('d');
+                                listRoman.Add('h');
+                                listRoman.Add('o');
                                 break;
                             default:
-                                listHiragana.Add('d');
-                                listHiragana.Add('e');
+                                listRoman.Add('d');
+                                listRoman.Add('e');
                                 break;
                         }
 
@@ -662,33 +662,33 @@ namespace Models
                         {
                             // 例外「ど＋ぁ」等
                             case 'ぁ':
-                                listHiragana.Add('d');
-                                listHiragana.Add('w');
-                                listHiragana.Add('a');
+                                listRoman.Add('d');
+                                listRoman.Add('w');
+                                listRoman.Add('a');
                                 break;
                             case 'ぃ':
-                                listHiragana.Add('d');
-                                listHiragana.Add('w');
-                                listHiragana.Add('i');
+                                listRoman.Add('d');
+                                listRoman.Add('w');
+                                listRoman.Add('i');
                                 break;
                             case 'ぅ':
-                                listHiragana.Add('d');
-                                listHiragana.Add('w');
-                                listHiragana.Add('u');
+                                listRoman.Add('d');
+                                listRoman.Add('w');
+                                listRoman.Add('u');
                                 break;
                             case 'ぇ':
-                                listHiragana.Add('d');
-                                listHiragana.Add('w');
-                                listHiragana.Add('e');
+                                listRoman.Add('d');
+                                listRoman.Add('w');
+                                listRoman.Add('e');
                                 break;
                             case 'ぉ':
-                                listHiragana.Add('d');
-                                listHiragana.Add('w');
-                                listHiragana.Add('o');
+                                listRoman.Add('d');
+                                listRoman.Add('w');
+                                listRoman.Add('o');
                                 break;
                             default:
-                                listHiragana.Add('d');
-                                listHiragana.Add('o');
+                                listRoman.Add('d');
+                                listRoman.Add('o');
                                 break;
                         }
 
@@ -698,28 +698,28 @@ namespace Models
                         {
                             // 例外「び＋ぃ」等
                             case 'ゃ':
-                                listHiragana.Add('b');
-                                listHiragana.Add('y');
-                                listHiragana.Add('a');
+                                listRoman.Add('b');
+                                listRoman.Add('y');
+                                listRoman.Add('a');
                                 break;
                             case 'ゅ':
-                                listHiragana.Add('b');
-                                listHiragana.Add('y');
-                                listHiragana.Add('u');
+                                listRoman.Add('b');
+                                listRoman.Add('y');
+                                listRoman.Add('u');
                                 break;
                             case 'ぇ':
-                                listHiragana.Add('b');
-                                listHiragana.Add('y');
-                                listHiragana.Add('e');
+                                listRoman.Add('b');
+                                listRoman.Add('y');
+                                listRoman.Add('e');
                                 break;
                             case 'ょ':
-                                listHiragana.Add('b');
-                                listHiragana.Add('y');
-                                listHiragana.Add('o');
+                                listRoman.Add('b');
+                                listRoman.Add('y');
+                                listRoman.Add('o');
                                 break;
                             default:
-                                listHiragana.Add('b');
-                                listHiragana.Add('i');
+                                listRoman.Add('b');
+                                listRoman.Add('i');
                                 break;
                         }
 
@@ -729,28 +729,28 @@ namespace Models
                         {
                             // 例外「ぴ＋ぃ」等
                             case 'ゃ':
-                                listHiragana.Add('p');
-                                listHiragana.Add('y');
-                                listHiragana.Add('a');
+                                listRoman.Add('p');
+                                listRoman.Add('y');
+                                listRoman.Add('a');
                                 break;
                             case 'ゅ':
-                                listHiragana.Add('p');
-                                listHiragana.Add('y');
-                                listHiragana.Add('u');
+                                listRoman.Add('p');
+                                listRoman.Add('y');
+                                listRoman.Add('u');
                                 break;
                             case 'ぇ':
-                                listHiragana.Add('p');
-                                listHiragana.Add('y');
-                                listHiragana.Add('e');
+                                listRoman.Add('p');
+                                listRoman.Add('y');
+                                listRoman.Add('e');
                                 break;
                             case 'ょ':
-                                listHiragana.Add('p');
-                                listHiragana.Add('y');
-                                listHiragana.Add('o');
+                                listRoman.Add('p');
+                                listRoman.Add('y');
+                                listRoman.Add('o');
                                 break;
                             default:
-                                listHiragana.Add('p');
-                                listHiragana.Add('i');
+                                listRoman.Add('p');
+                                listRoman.Add('i');
                                 break;
                         }
 
@@ -769,42 +769,42 @@ namespace Models
                             case 'く':
                             case 'け':
                             case 'こ':
-                                listHiragana.Add('k');
+                                listRoman.Add('k');
                                 break;
                             case 'さ':
                             case 'し':
                             case 'す':
                             case 'せ':
                             case 'そ':
-                                listHiragana.Add('s');
+                                listRoman.Add('s');
                                 break;
                             case 'た':
                             case 'ち':
                             case 'つ':
                             case 'て':
                             case 'と':
-                                listHiragana.Add('t');
+                                listRoman.Add('t');
                                 break;
                             case 'は':
                             case 'ひ':
                             case 'ふ':
                             case 'へ':
                             case 'ほ':
-                                listHiragana.Add(hiraganaNext == 'ふ' && indexHiragana + 2 < hiragana.Count && "ぁぃぇぉ".IndexOf(hiragana[indexHiragana + 2]) >= 0 ? 'f' : 'h');
+                                listRoman.Add(hiraganaNext == 'ふ' && indexHiragana + 2 < hiragana.Count && "ぁぃぇぉ".IndexOf(hiragana[indexHiragana + 2]) >= 0 ? 'f' : 'h');
                                 break;
                             case 'ま':
                             case 'み':
                             case 'む':
                             case 'め':
                             case 'も':
-                                listHiragana.Add('m');
+                                listRoman.Add('m');
                                 break;
                             // Only や, ゆ and よ are listed among the y-row kana, so other following
                             // kana such as ら, わ or な fall to default.
                             case 'や':
                             case 'ゆ':
                             case 'よ':
-                                listHiragana.Add('y');
+                                listRoman.Add('y');
                                 break;
                             // 「っ＋が」等
                             case 'が':
@@ -812,43 +812,43 @@ namespace Models
                             case 'ぐ':
                             case 'げ':
                             case 'ご':
-                                listHiragana.Add('g');
+                                listRoman.Add('g');
                                 break;
                             case 'ざ':
                             case 'じ':
                             case 'ず':
                             case 'ぜ':
                             case 'ぞ':
-                                listHiragana.Add('z');
+                                listRoman.Add('z');
                                 break;
                             case 'だ':
                             case 'ぢ':
                             case 'づ':
                             case 'で':
                             case 'ど':
-                                listHiragana.Add('d');
+                                listRoman.Add('d');
                                 break;
                             case 'ば':
                             case 'び':
                             case 'ぶ':
                             case 'べ':
                             case 'ぼ':
-                                listHiragana.Add('b');
+                                listRoman.Add('b');
                                 break;
                             case 'ぱ':
                             case 'ぴ':
                             case 'ぷ':
                             case 'ぺ':
                             case 'ぽ':
-                                listHiragana.Add('p');
+                                listRoman.Add('p');
                                 break;
                             // With no consonant to double, such as at the end of the input (the
                             // '@' placeholder), before a vowel, or before ら, わ or な, the small tsu
                             // is spelled out on its own as "xtu".
                             default:
-                                listHiragana.Add('x');
-                                listHiragana.Add('t');
-                                listHiragana.Add('u');
+                                listRoman.Add('x');
+                                listRoman.Add('t');
+                                listRoman.Add('u');
                                 break;
                         }
 
@@ -858,164 +858,164 @@ namespace Models
                     // ////
                     // 「あ」
                     case 'あ':
-                        listHiragana.Add('a');
+                        listRoman.Add('a');
                         break;
                     // 「い」
                     case 'い':
-                        listHiragana.Add('i');
+                        listRoman.Add('i');
                         break;
                     // 「え」
                     case 'え':
-                        listHiragana.Add('e');
+                        listRoman.Add('e');
                         break;
                     // 「お」
                     case 'お':
-                        listHiragana.Add('o');
+                        listRoman.Add('o');
                         break;
                     // 「か」
                     case 'か':
-                        listHiragana.Add('k');
-                        listHiragana.Add('a');
+                        listRoman.Add('k');
+                        listRoman.Add('a');
                         break;
                     // 「く」
                     case 'く':
-                        listHiragana.Add('k');
-                        listHiragana.Add('u');
+                        listRoman.Add('k');
+                        listRoman.Add('u');
                         break;
                     // 「け」
                     case 'け':
-                        listHiragana.Add('k');
-                        listHiragana.Add('e');
+                        listRoman.Add('k');
+                        listRoman.Add('e');
                         break;
                     // 「こ」
                     case 'こ':
-                        listHiragana.Add('k');
-                        listHiragana.Add('o');
+                        listRoman.Add('k');
+                        listRoman.Add('o');
                         break;
                     // 「さ」
                     case 'さ':
-                        listHiragana.Add('s');
-                        listHiragana.Add('a');
+                        listRoman.Add('s');
+                        listRoman.Add('a');
                         break;
                     // 「す」
                     case 'す':
-                        listHiragana.Add('s');
-                        listHiragana.Add('u');
+                        listRoman.Add('s');
+                        listRoman.Add('u');
                         break;
                     // 「せ」
                     case 'せ':
-                        listHiragana.Add('s');
-                        listHiragana.Add('e');
+                        listRoman.Add('s');
+                        listRoman.Add('e');
                         break;
                     // 「そ」
                     case 'そ':
-                        listHiragana.Add('s');
-                        listHiragana.Add('o');
+                        listRoman.Add('s');
+                        listRoman.Add('o');
                         break;
                     // 「た」
                     case 'た':
-                        listHiragana.Add('t');
-                        listHiragana.Add('a');
+                        listRoman.Add('t');
+                        listRoman.Add('a');
                         break;
                     // 「な」
                     case 'な':
-                        listHiragana.Add('n');
-                        listHiragana.Add('a');
+                        listRoman.Add('n');
+                        listRoman.Add('a');
                         break;
                     // 「ぬ」
                     case 'ぬ':
-                        listHiragana.Add('n');
-                        listHiragana.Add('u');
+                        listRoman.Add('n');
+                        listRoman.Add('u');
                         break;
                     // 「ね」
                     case 'ね':
-                        listHiragana.Add('n');
-                        listHiragana.Add('e');
+                        listRoman.Add('n');
+                        listRoman.Add('e');
                         break;
                     // 「の」
                     case 'の':
-                        listHiragana.Add('n');
-                        listHiragana.Add('o');
+                        listRoman.Add('n');
+                        listRoman.Add('o');
                         break;
                     // 「は」
                     case 'は':
-                        listHiragana.Add('h');
-                        listHiragana.Add('a');
+                        listRoman.Add('h');
+                        listRoman.Add('a');
                         break;
                     // 「へ」
                     case 'へ':
-                        listHiragana.Add('h');
-                        listHiragana.Add('e');
+                        listRoman.Add('h');
+                        listRoman.Add('e');
                         break;
                     // 「ほ」
                     case 'ほ':
-                        listHiragana.Add('h');
-                        listHiragana.Add('o');
+                        listRoman.Add('h');
+                        listRoman.Add('o');
                         break;
                     // 「ま」
                     case 'ま':
-                        listHiragana.Add('m');
-                        listHiragana.Add('a');
+                        listRoman.Add('m');
+                        listRoman.Add('a');
                         break;
                     // 「む」
                     case 'む':
-                        listHiragana.Add('m');
-                        listHiragana.Add('u');
+                        listRoman.Add('m');
+                        listRoman.Add('u');
                         break;
                     // 「め」
                     case 'め':
-                        listHiragana.Add('m');
-                        listHiragana.Add('e');
+                        listRoman.Add('m');
+                        listRoman.Add('e');
                         break;
                     // 「も」
                     case 'も':
-                        listHiragana.Add('m');
-                        listHiragana.Add('o');
+                        listRoman.Add('m');
+                        listRoman.Add('o');
                         break;
                     // 「や」
                     case 'や':
-                        listHiragana.Add('y');
-                        listHiragana.Add('a');
+                        listRoman.Add('y');
+                        listRoman.Add('a');
                         break;
                     // 「ゆ」
                     case 'ゆ':
-                        listHiragana.Add('y');
-                        listHiragana.Add('u');
+                        listRoman.Add('y');
+                        listRoman.Add('u');
                         break;
                     // 「よ」
                     case 'よ':
-                        listHiragana.Add('y');
-                        listHiragana.Add('o');
+                        listRoman.Add('y');
+                        listRoman.Add('o');
                         break;
                     // 「ら」
                     case 'ら':
-                        listHiragana.Add('r');
-                        listHiragana.Add('a');
+                        listRoman.Add('r');
+                        listRoman.Add('a');
                         break;
                     // 「る」
                     case 'る':
-                        listHiragana.Add('r');
-                        listHiragana.Add('u');
+                        listRoman.Add('r');
+                        listRoman.Add('u');
                         break;
                     // 「れ」
                     case 'れ':
-                        listHiragana.Add('r');
-                        listHiragana.Add('e');
+                        listRoman.Add('r');
+                        listRoman.Add('e');
                         break;
                     // 「ろ」
                     case 'ろ':
-                        listHiragana.Add('r');
-                        listHiragana.Add('o');
+                        listRoman.Add('r');
+                        listRoman.Add('o');
                         break;
                     // 「わ」
                     case 'わ':
-                        listHiragana.Add('w');
-                        listHiragana.Add('a');
+                        listRoman.Add('w');
+                        listRoman.Add('a');
                         break;
                     // 「を」
                     case 'を':
-                        listHiragana.Add('w');
-                        listHiragana.Add('o');
+                        listRoman.Add('w');
+                        listRoman.Add('o');
                         break;
                     // 「ん」
                     case 'ん':
@@ -1044,115 +1044,115 @@ namespace Models
                         // as "かんじ", a single "n" is enough, giving "kanzi".
                         if (setHiragana.Contains(hiraganaNext))
                         {
-                            listHiragana.Add('n');
-                            listHiragana.Add('n');
+                            listRoman.Add('n');
+                            listRoman.Add('n');
                             break;
                         }
 
-                        listHiragana.Add('n');
+                        listRoman.Add('n');
                         break;
                     // 「が」
                     case 'が':
-                        listHiragana.Add('g');
-                        listHiragana.Add('a');
+                        listRoman.Add('g');
+                        listRoman.Add('a');
                         break;
                     // 「ぐ」
                     case 'ぐ':
-                        listHiragana.Add('g');
-                        listHiragana.Add('u');
+                        listRoman.Add('g');
+                        listRoman.Add('u');
                         break;
                     // 「げ」
                     case 'げ':
-                        listHiragana.Add('g');
-                        listHiragana.Add('e');
+                        listRoman.Add('g');
+                        listRoman.Add('e');
                         break;
                     // 「ご」
                     case 'ご':
-                        listHiragana.Add('g');
-                        listHiragana.Add('o');
+                        listRoman.Add('g');
+                        listRoman.Add('o');
                         break;
                     // 「ざ」
                     case 'ざ':
-                        listHiragana.Add('z');
-                        listHiragana.Add('a');
+                        listRoman.Add('z');
+                        listRoman.Add('a');
                         break;
                     // 「ず」
                     case 'ず':
-                        listHiragana.Add('z');
-                        listHiragana.Add('u');
+                        listRoman.Add('z');
+                        listRoman.Add('u');
                         break;
                     // 「ぜ」
                     case 'ぜ':
-                        listHiragana.Add('z');
-                        listHiragana.Add('e');
+                        listRoman.Add('z');
+                        listRoman.Add('e');
                         break;
                     // 「ぞ」
                     case 'ぞ':
-                        listHiragana.Add('z');
-                        listHiragana.Add('o');
+                        listRoman.Add('z');
+                        listRoman.Add('o');
                         break;
                     // 「だ」
                     case 'だ':
-                        listHiragana.Add('d');
-                        listHiragana.Add('a');
+                        listRoman.Add('d');
+                        listRoman.Add('a');
                         break;
                     // 「ば」
                     case 'ば':
-                        listHiragana.Add('b');
-                        listHiragana.Add('a');
+                        listRoman.Add('b');
+                        listRoman.Add('a');
                         break;
                     // 「ぶ」
                     case 'ぶ':
-                        listHiragana.Add('b');
-                        listHiragana.Add('u');
+                        listRoman.Add('b');
+                        listRoman.Add('u');
                         break;
                     // 「べ」
                     case 'べ':
-                        listHiragana.Add('b');
-                        listHiragana.Add('e');
+                        listRoman.Add('b');
+                        listRoman.Add('e');
                         break;
                     // 「ぼ」
                     case 'ぼ':
-                        listHiragana.Add('b');
-                        listHiragana.Add('o');
+                        listRoman.Add('b');
+                        listRoman.Add('o');
                         break;
                     // 「ぱ」
                     case 'ぱ':
-                        listHiragana.Add('p');
-                        listHiragana.Add('a');
+                        listRoman.Add('p');
+                        listRoman.Add('a');
                         break;
                     // 「ぷ」
                     case 'ぷ':
-                        listHiragana.Add('p');
-                        listHiragana.Add('u');
+                        listRoman.Add('p');
+                        listRoman.Add('u');
                         break;
                     // 「ぺ」
                     case 'ぺ':
-                        listHiragana.Add('p');
-                        listHiragana.Add('e');
+                        listRoman.Add('p');
+                        listRoman.Add('e');
                         break;
                     // 「ぽ」
                     case 'ぽ':
-                        listHiragana.Add('p');
-                        listHiragana.Add('o');
+                        listRoman.Add('p');
+                        listRoman.Add('o');
                         break;
                     // 「〜ー」は「-」と配置
                     case 'ー':
                         // The long-vowel mark is kept as a hyphen, so it must be typed as such.
-                        listHiragana.Add('-');
+                        listRoman.Add('-');
                         break;
                     // 「、」は「,」と配置
                     case '、':
-                        listHiragana.Add(',');
+                        listRoman.Add(',');
                         break;
                     // 「。」は「.」と配置
                     case '。':
-                        listHiragana.Add('.');
+                        listRoman.Add('.');
                         break;
                 }
             }
 
-            return listHiragana;
+            return listRoman;
         }
     }
 }
