@@ -150,7 +150,7 @@ public class PaginatedGridController : MonoBehaviour
             // message, so prefab names must match the completed animation ids and the flowchart's
             // message names.
             uiElement.name = uiElement.name.Replace("(Clone)", "");
-            Transform rockImage = uiElement.transform.Find("ロック");
+            Transform lockImage = uiElement.transform.Find("ロック");
             // ボタンを探して、クリック時に名前を送信する設定
             var button = uiElement.GetComponentInChildren<Button>();
             if (button != null)
@@ -166,15 +166,15 @@ public class PaginatedGridController : MonoBehaviour
                 if (completedAnimations.Contains(uiElement.name))
                 {
                     // ロック画像を非表示にする
-                    if (rockImage != null)
-                        rockImage.gameObject.SetActive(false);
+                    if (lockImage != null)
+                        lockImage.gameObject.SetActive(false);
                     button.interactable = true; // ボタンをインタラクティブにする
                 }
                 else
                 {
                     // ロック画像を表示する
-                    if (rockImage != null)
-                        rockImage.gameObject.SetActive(true);
+                    if (lockImage != null)
+                        lockImage.gameObject.SetActive(true);
                     // Locked elements still get the click listener below; the non-interactable
                     // button is what blocks the click.
                     button.interactable = false; // ボタンをインタラクティブにしない

@@ -43,13 +43,13 @@ public class PixelPerfectCameraAdjuster : MonoBehaviour
         }
 
         // スプライトのピクセルパーフェクトサイズを取得
-        float pixelPerfectScale = spriteRenderer.sprite.pixelsPerUnit;
+        float pixelsPerUnit = spriteRenderer.sprite.pixelsPerUnit;
 
         // スプライトのスケール (キャラクターの倍率)
         Vector3 scale = spriteRenderer.transform.localScale;
 
         // ピクセルパーフェクトに基づいてオルソグラフィックサイズを計算
-        float pixelPerfectOrthographicSize = (Screen.height / (pixelPerfectScale * scale.y * 2)) * zoomMultiplier;
+        float pixelPerfectOrthographicSize = (Screen.height / (pixelsPerUnit * scale.y * 2)) * zoomMultiplier;
 
         // Orthographic size is half the visible height. Example: a 1080 px screen, 100 pixels per
         // unit, y scale 1 and zoom 1 give 5.4, so 10.8 units fill 1080 pixels, 100 screen pixels

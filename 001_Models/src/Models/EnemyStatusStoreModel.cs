@@ -50,7 +50,7 @@ namespace Models
             var enemyData = _enemyDataList.Find(e => e.id == difficultyLevel);
             if (enemyData != null)
             {
-                var newStatuses = new EnemyStatus
+                var newStatus = new EnemyStatus
                 {
                     id = enemyData.id,
                     maxhp = enemyData.maxhp,
@@ -63,8 +63,8 @@ namespace Models
                     stagefloor = enemyData.stagefloor,
                     isBoss = enemyData.isBoss
                 };
-                _currentEnemyStatuses[difficultyLevel] = newStatuses;
-                return newStatuses;
+                _currentEnemyStatuses[difficultyLevel] = newStatus;
+                return newStatus;
             }
             else
             {
