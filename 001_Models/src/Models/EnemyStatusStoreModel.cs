@@ -20,7 +20,7 @@ namespace Models
         private Dictionary<DifficultyLevel, EnemyStatus> _currentEnemyStatuses = new Dictionary<DifficultyLevel, EnemyStatus>();
 
         public event Action<EnemyStatus> OnEnemyStatusChanged;
-        public event Action<int, DifficultyLevel> OnEnemyDefeated; // 敵が倒された時のイベントを追加
+        public event Action<int, DifficultyLevel> OnEnemyDefeated; // 敵が倒された時のイベント
 
         public EnemyStatusStoreModel(ActorData actorData)
         {
