@@ -51,7 +51,7 @@ public class RoomPlayerMovement : MonoBehaviour
 
     public List<ColliderInfo> colliderInfos = new List<ColliderInfo>(); // 複数のコライダー情報
     public List<EventColliderInfo> eventColliderInfos = new List<EventColliderInfo>(); // イベントコライダー情報
-    public List<SpecialColliderInfo> specialColliderInfos = new List<SpecialColliderInfo>(); // 新しく追加した特殊コライダー情報
+    public List<SpecialColliderInfo> specialColliderInfos = new List<SpecialColliderInfo>(); // 特殊コライダー情報
     public List<PolygonMeshColliderGenerator> meshGenerators; // メッシュコライダージェネレーターのリスト
     public List<Transform> startPositions; // スタートポジションのリスト
     public List<GameObject> roomObjects; // ルームオブジェクトのリスト
@@ -94,7 +94,7 @@ public class RoomPlayerMovement : MonoBehaviour
     private int previousGroundPlaneIndex = -1; // 前回のgroundPlaneIndex
     private Vector3 cameraVelocity = Vector3.zero; // カメラの速度
 
-    public static event Action<int> OnGroundPlaneIndexChanged;  // イベント追加
+    public static event Action<int> OnGroundPlaneIndexChanged;  // ground plane の変更通知
     public event Action OnEventStart; // イベント開始時
     public event Action OnEventEnd;   // イベント終了時
     public event Action<string> OnEventStartWithName; // イベント名付きで通知
@@ -667,7 +667,7 @@ public class RoomPlayerMovement : MonoBehaviour
         // yet freezes the player instead of letting it walk unbounded.
         movementBoundaryCollider = generator.firstMeshCollider;
 
-        // 追加: mesh collider が null の場合は処理を中止
+        // mesh collider が null の場合は処理を中止
         if (movementBoundaryCollider == null)
         {
             Debug.LogError("メッシュコライダーが生成されていません。groundPlaneIndex: " + groundPlaneIndex);

@@ -27,7 +27,7 @@ public class SceneChangeButton : MonoBehaviour, IHexTileEvent
 
     public TextMeshProUGUI difficultyText; // TextMeshProを使用
 
-    private EventTypeReceiver eventTypeReceiver; // EventTypeReceiverの参照を追加
+    private EventTypeReceiver eventTypeReceiver; // EventTypeReceiverの参照
 
     /// <summary>
     /// The label text is the enum's underlying integer, so reordering or renumbering
