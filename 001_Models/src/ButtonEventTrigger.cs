@@ -19,7 +19,7 @@ public class ButtonEventTrigger : MonoBehaviour
         // later-created buttons get no sound.
         yield return null; // 1フレーム待機（ボタン生成後に実行される）
 
-        // ✅ 非アクティブなボタンも取得
+        // 非アクティブなボタンも取得
         Button[] buttons = GetComponentsInChildren<Button>(true);
 
         foreach (Button button in buttons)

@@ -44,7 +44,7 @@ public class CameraController : MonoBehaviour
     private bool returnToOriginalPosition = false; // 元の位置に戻る操作中かどうか
     public TileMover tileMover; // プレイヤーの移動を管理するスクリプト
 
-    // TweenやAlpha関連のフィールドを追加
+    // TweenやAlpha関連のフィールド
     public RectTransform dragPanel; // 表示・非表示するUIパネル
     public RectTransform cameraPositionPanel; // 運転席パネルの画像
     public float normalAlpha = 0.5f;
@@ -55,7 +55,7 @@ public class CameraController : MonoBehaviour
     private Vector2 offScreenPosition;
     private Vector2 onScreenPosition;
 
-    public PlayerController playerController; // PlayerControllerの参照を追加
+    public PlayerController playerController; // PlayerControllerの参照
     private void Start()
     {
         // 初期設定

@@ -6,7 +6,7 @@ using Models;
 [CreateAssetMenu(fileName = "CardEffect", menuName = "ScriptableObjects/CardEffect", order = 1)]
 public class CardEffect : ScriptableObject
 {
-    // カード名を追加
+    // カード名
     public string Name;
     public CardEffectType EffectType; // 効果の種類
     public int Value; // 効果の値

@@ -10,10 +10,10 @@ using UnityEngine.UI;
 public class CardEffectCutInView : MonoBehaviour
 {
     [SerializeField] private GameObject blackBarPrefab;
-    [SerializeField] private Transform canvasTransform; // Canvasへの参照を追加
+    [SerializeField] private Transform canvasTransform; // Canvasへの参照
     [SerializeField] private Vector2 blackBarTargetPosition;
 
-    // アニメーション時間を調整可能にする
+    // 調整可能なアニメーション時間
     [SerializeField] private float slideInDuration = 0.5f;
     [SerializeField] private float stayDuration = 1.5f;
     [SerializeField] private float slideOutDuration = 0.5f;
