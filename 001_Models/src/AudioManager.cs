@@ -244,14 +244,14 @@ public class AudioManager : MonoBehaviour
         bgmSource.Play();
         currentBGMClip = newClip;
 
-        float t2 = 0f;
-        while (t2 < fadeDuration)
+        float fadeInTime = 0f;
+        while (fadeInTime < fadeDuration)
         {
-            bgmSource.volume = Mathf.Lerp(0f, bgmVolume, t2 / fadeDuration);
+            bgmSource.volume = Mathf.Lerp(0f, bgmVolume, fadeInTime / fadeDuration);
             yield return null;
-            t2 += Time.deltaTime;
+            fadeInTime += Time.deltaTime;
         }
-        // The loop exits before t reaches fadeDuration, so the exact target is set here.
+        // The loop exits before fadeInTime reaches fadeDuration, so the exact target is set here.
         bgmSource.volume = bgmVolume;
     }
 

@@ -327,14 +327,14 @@ public class CameraController : MonoBehaviour
                     focusIndicator.gameObject.SetActive(false);
                 }
 
-                Vector3 forward = virtualCamera.transform.right;
+                Vector3 right = virtualCamera.transform.right;
                 // Drag moves along the camera's right vector and a ground-plane axis perpendicular
                 // to it, so screen-space mouse deltas map onto the x/z plane whatever the camera's
                 // tilt.
-                Vector3 upward = Vector3.Cross(forward, Vector3.up);
+                Vector3 upward = Vector3.Cross(right, Vector3.up);
                 // The deltas are negated so that the map follows the cursor, as if it were
                 // grabbed.
-                Vector3 movement = (-forward * difference.x + -upward * difference.y) * dragSpeed;
+                Vector3 movement = (-right * difference.x + -upward * difference.y) * dragSpeed;
 
                 targetPosition += movement;
                 targetPosition = ClampCameraPosition(targetPosition);
@@ -371,9 +371,9 @@ public class CameraController : MonoBehaviour
 
             if (difference != Vector3.zero)
             {
-                Vector3 forward = virtualCamera.transform.right;
-                Vector3 upward = Vector3.Cross(forward, Vector3.up);
-                Vector3 movement = (-forward * difference.x + -upward * difference.y) * dragSpeed;
+                Vector3 right = virtualCamera.transform.right;
+                Vector3 upward = Vector3.Cross(right, Vector3.up);
+                Vector3 movement = (-right * difference.x + -upward * difference.y) * dragSpeed;
 
                 targetPosition += movement;
                 targetPosition = ClampCameraPosition(targetPosition);
