@@ -13,8 +13,7 @@ public class CardTooltip : MonoBehaviour
 
     public void ShowTooltip(CardEffect cardEffect, Vector3 position)
     {
-        string effectDescription = GetEffectDescription(cardEffect);
-        tooltipText.text = effectDescription;
+        tooltipText.text = GetEffectDescription(cardEffect);
         tooltipPanel.gameObject.SetActive(true);
 
         // マウスカーソルの位置から450上にツールチップを表示
