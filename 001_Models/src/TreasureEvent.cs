@@ -29,7 +29,7 @@ public class TreasureEvent : MonoBehaviour, IHexTileEvent
 
     public TextMeshProUGUI difficultyText; // TextMeshProを使用
 
-    private EventTypeReceiver eventTypeReceiver; // EventTypeReceiverの参照を追加
+    private EventTypeReceiver eventTypeReceiver; // EventTypeReceiverの参照
 
     public string EventText => null;
     public Sprite eventSprite { get { return _eventSprite; } }

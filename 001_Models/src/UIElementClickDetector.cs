@@ -24,7 +24,7 @@ public class UIElementClickDetector : MonoBehaviour
     public Camera mainCamera;
     public GameObject raycastPlane;  // レイキャストを発射する平面
     public WorldMapCameraController worldMapCameraController;
-    public WorldMapUIManager uiManager; // WorldMapUIManager のインスタンスを追加
+    public WorldMapUIManager uiManager; // WorldMapUIManager のインスタンス
 
     public ClickableUIElement activeElement;
 
