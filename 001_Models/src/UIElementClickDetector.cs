@@ -213,8 +213,7 @@ public class UIElementClickDetector : MonoBehaviour
         );
 
         // UIエレメントの中心位置を計算
-        Vector3 center = uiElement.position + Vector3.Scale(offset, uiElement.lossyScale);
-        return center;
+        return uiElement.position + Vector3.Scale(offset, uiElement.lossyScale);
     }
 
     IEnumerator FollowCenter()

@@ -520,8 +520,7 @@ public class WorldMapCameraController : MonoBehaviour
             virtualCamera.m_Lens.OrthographicSize = Mathf.Clamp(virtualCamera.m_Lens.OrthographicSize, minZoom, maxZoom); // 렷랬뗍깊렀鍋
         }
 
-        Vector3 targetCenter = GetTargetPlaneCenter(index);
-        targetPosition = targetCenter;
+        targetPosition = GetTargetPlaneCenter(index);
         // The coroutine is started again on every switch, so quick presses can run several at once
         // over the same lens.
         StartCoroutine(SmoothZoomToMax());
@@ -555,9 +554,7 @@ public class WorldMapCameraController : MonoBehaviour
             return Vector3.zero;
         }
 
-        Bounds bounds = renderer.bounds;
-        Vector3 center = bounds.center;
-        return center;
+        return renderer.bounds.center;
     }
 
     private Vector3 CalculateFocusPosition(Vector3 focusPosition, Vector2 offset)

@@ -30,9 +30,7 @@ namespace Views
                     // Intermediate titles are skipped, but the queue cannot grow unbounded.
                     while (_queueTitle.Count > 0)
                     {
-                        var title = _queueTitle.Dequeue();
-
-                        _title = title;
+                        _title = _queueTitle.Dequeue();
 
                         updateView = true;
                     }

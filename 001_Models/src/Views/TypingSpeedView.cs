@@ -28,9 +28,7 @@ namespace Views
 
                     while (_queueTypingSpeed.Count > 0)
                     {
-                        var typingSpeed = _queueTypingSpeed.Dequeue();
-
-                        _typingSpeed = typingSpeed;
+                        _typingSpeed = _queueTypingSpeed.Dequeue();
 
                         updateView = true;
                     }
