@@ -160,24 +160,24 @@ public class UIElementClickDetector : MonoBehaviour
         StartCoroutine(FollowCenter());
 
         // 他のUIエレメントを非表示/表示に設定
-        foreach (var uiElement in uiElements)
+        foreach (var clickableElement in uiElements)
         {
-            if (uiElement != activeElement)
+            if (clickableElement != activeElement)
             {
-                uiElement.uiElement.gameObject.SetActive(false);
-                if (uiElement.smallScaleUIElement != null)
+                clickableElement.uiElement.gameObject.SetActive(false);
+                if (clickableElement.smallScaleUIElement != null)
                 {
-                    uiElement.smallScaleUIElement.gameObject.SetActive(true);
+                    clickableElement.smallScaleUIElement.gameObject.SetActive(true);
                 }
             }
             else
             {
-                uiElement.uiElement.gameObject.SetActive(true);
-                if (uiElement.smallScaleUIElement != null)
+                clickableElement.uiElement.gameObject.SetActive(true);
+                if (clickableElement.smallScaleUIElement != null)
                 {
-                    uiElement.smallScaleUIElement.gameObject.SetActive(false);
+                    clickableElement.smallScaleUIElement.gameObject.SetActive(false);
                 }
-                uiElement.uiElement.SetAsLastSibling(); // 最前面に移動
+                clickableElement.uiElement.SetAsLastSibling(); // 最前面に移動
             }
         }
 
@@ -238,13 +238,13 @@ public class UIElementClickDetector : MonoBehaviour
     // イベントフォーカスが終了した時にUIエレメントをリセットするメソッド
     public void OnEventFocusEnd()
     {
-        foreach (var uiElement in uiElements)
+        foreach (var clickableElement in uiElements)
         {
-            uiElement.uiElement.gameObject.SetActive(true);
+            clickableElement.uiElement.gameObject.SetActive(true);
 
-            if (uiElement.smallScaleUIElement != null)
+            if (clickableElement.smallScaleUIElement != null)
             {
-                uiElement.smallScaleUIElement.gameObject.SetActive(false);
+                clickableElement.smallScaleUIElement.gameObject.SetActive(false);
             }
         }
         StopAllCoroutines();

@@ -561,10 +561,10 @@ public class WorldMapCameraController : MonoBehaviour
     {
         // Slides the focus point along the camera's forward ray to the height of the current
         // plane, so a tilted camera looks at the object, not past it.
-        float yDifference = targetPlanes[currentTargetPlaneIndex].position.y;
+        float planeY = targetPlanes[currentTargetPlaneIndex].position.y;
         Vector3 cameraForward = virtualCamera.transform.forward;
         // The camera's forward y must not be zero, or this divides by zero.
-        float scale = (yDifference - focusPosition.y) / cameraForward.y;
+        float scale = (planeY - focusPosition.y) / cameraForward.y;
 
         Vector3 focusPositionOnPlane = focusPosition + cameraForward * scale;
 
