@@ -14,7 +14,7 @@ public class CutInView : MonoBehaviour
 {
     [SerializeField] private GameObject blackBarPrefab;
     [SerializeField] private GameObject textBoxPrefab;
-    [SerializeField] private Transform canvasTransform; // Canvasへの参照を追加
+    [SerializeField] private Transform canvasTransform; // Canvasへの参照
     [SerializeField] private Vector2 blackBarTargetPosition;
     [SerializeField] private Vector2 textBoxTargetPosition;
     public FirstMapIn firstMapIn;

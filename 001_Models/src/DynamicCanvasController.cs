@@ -194,7 +194,7 @@ public class DynamicCanvasController : MonoBehaviour
     }
 
 
-    // 各アクションに応じた処理の追加
+    // 各アクションに応じた処理
     private void PerformAction1()
     {
         // menuのcanvasを非表示にする

@@ -1,5 +1,5 @@
 using Structs;
-using TMPro; // TextMeshProを使用するために追加
+using TMPro; // TextMeshProを使用するため
 using UnityEngine;
 using VContainer;
 

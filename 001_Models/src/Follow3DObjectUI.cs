@@ -27,11 +27,11 @@ public class Follow3DObjectUI : MonoBehaviour
         public RectTransform centerCanvasObject;
         public RectTransform uiElement;
         public RectTransform smallScaleUIElement;
-        public RectTransform lockUIElement; // 鍵UIエレメントを追加
+        public RectTransform lockUIElement; // 鍵UIエレメント
         public TMP_Text uiText;
         public TMP_Text smallScaleText;
         public Button uiButton;
-        public bool isUnlocked; // 鍵UIエレメントの制御を追加
+        public bool isUnlocked; // 鍵UIエレメントの制御
     }
 
     /// <summary>
