@@ -123,7 +123,7 @@ public class DynamicCanvasController : MonoBehaviour
                 {
                     messageText.text = "ワールドマップを\n開きます";
                     confirmButton.GetComponentInChildren<TMP_Text>().text = "確認"; // ボタンのテキストを「確認」に変更
-                    confirmButton.onClick.AddListener(() => PerformAction1()); // アクションを追加
+                    confirmButton.onClick.AddListener(() => SendToMapMessage()); // アクションを追加
                 }
                 else
                 {
@@ -131,7 +131,7 @@ public class DynamicCanvasController : MonoBehaviour
                     {
                         messageText.text = "自宅へ戻ります";
                         confirmButton.GetComponentInChildren<TMP_Text>().text = "確認"; // ボタンのテキストを「確認」に変更
-                        confirmButton.onClick.AddListener(() => PerformAction8()); // アクションを追加
+                        confirmButton.onClick.AddListener(() => SendToRoomMessage()); // アクションを追加
                     }
                 }
                 break;
@@ -139,37 +139,37 @@ public class DynamicCanvasController : MonoBehaviour
             case "Action2":
                 messageText.text = "ショップを開きます";
                 confirmButton.GetComponentInChildren<TMP_Text>().text = "確認"; // ボタンのテキストを「確認」に変更
-                confirmButton.onClick.AddListener(() => PerformAction2()); // アクションを追加
+                confirmButton.onClick.AddListener(() => OpenShop()); // アクションを追加
                 break;
 
             case "Action3":
                 messageText.text = "所持品を確認します";
                 confirmButton.GetComponentInChildren<TMP_Text>().text = "確認"; // ボタンのテキストを「確認」に変更
-                confirmButton.onClick.AddListener(() => PerformAction3()); // アクションを追加
+                confirmButton.onClick.AddListener(() => OpenInventory()); // アクションを追加
                 break;
 
             case "Action4":
                 messageText.text = "ギャラリーを開きます";
                 confirmButton.GetComponentInChildren<TMP_Text>().text = "確認"; // ボタンのテキストを「確認」に変更
-                confirmButton.onClick.AddListener(() => PerformAction4()); // アクションを追加
+                confirmButton.onClick.AddListener(() => OpenGallery()); // アクションを追加
                 break;
 
             case "Action5":
                 messageText.text = "スコアボードを\n開きます";
                 confirmButton.GetComponentInChildren<TMP_Text>().text = "確認"; // ボタンのテキストを「確認」に変更
-                confirmButton.onClick.AddListener(() => PerformAction5()); // アクションを追加
+                confirmButton.onClick.AddListener(() => OpenScoreboard()); // アクションを追加
                 break;
 
             case "Action6":
                 messageText.text = "ゲームを終了し\nタイトルに戻ります";
                 confirmButton.GetComponentInChildren<TMP_Text>().text = "確認"; // ボタンのテキストを「確認」に変更
-                confirmButton.onClick.AddListener(() => PerformAction6()); // アクションを追加
+                confirmButton.onClick.AddListener(() => SaveAndQuit()); // アクションを追加
                 break;
 
             case "Action7":
                 messageText.text = "オプションを開きます";
                 confirmButton.GetComponentInChildren<TMP_Text>().text = "確認"; // ボタンのテキストを「確認」に変更
-                confirmButton.onClick.AddListener(() => PerformAction7()); // アクションを追加
+                confirmButton.onClick.AddListener(() => OpenOptions()); // アクションを追加
                 break;
 
             default:
@@ -195,7 +195,7 @@ public class DynamicCanvasController : MonoBehaviour
 
 
     // 各アクションに応じた処理
-    private void PerformAction1()
+    private void SendToMapMessage()
     {
         // menuのcanvasを非表示にする
         menuToggleController.ToggleCanvas();
@@ -213,7 +213,7 @@ public class DynamicCanvasController : MonoBehaviour
         Debug.Log("Action 1 confirmed!");
     }
 
-    private void PerformAction8()
+    private void SendToRoomMessage()
     {
         // menuのcanvasを非表示にする
         menuToggleController.ToggleCanvas();
@@ -229,7 +229,7 @@ public class DynamicCanvasController : MonoBehaviour
         Debug.Log("Action 8 confirmed!");
     }
 
-    private void PerformAction2()
+    private void OpenShop()
     {
         // ショップを開く
         shopToggleController.ToggleCanvas();
@@ -240,7 +240,7 @@ public class DynamicCanvasController : MonoBehaviour
         Debug.Log("Action 2 confirmed!");
     }
 
-    private void PerformAction3()
+    private void OpenInventory()
     {
         // 所持品を開く
         inventoryToggleController.ToggleCanvas();
@@ -250,7 +250,7 @@ public class DynamicCanvasController : MonoBehaviour
         Debug.Log("Action 3 confirmed!");
     }
 
-    private void PerformAction4()
+    private void OpenGallery()
     {
         // menuのcanvasを非表示にする
         menuToggleController.ToggleCanvas();
@@ -269,7 +269,7 @@ public class DynamicCanvasController : MonoBehaviour
         Debug.Log("Action 1 confirmed!");
     }
 
-    private void PerformAction5()
+    private void OpenScoreboard()
     {
         // スコアボードを開く
         recordToggleController.ToggleCanvas();
@@ -282,7 +282,7 @@ public class DynamicCanvasController : MonoBehaviour
     /// <summary>
     /// Saving happens before Quit; in the editor Quit does nothing, so the menu stays closed.
     /// </summary>
-    private void PerformAction6()
+    private void SaveAndQuit()
     {
         // menuのcanvasを非表示にする
         menuToggleController.ToggleCanvas();
@@ -294,7 +294,7 @@ public class DynamicCanvasController : MonoBehaviour
         Debug.Log("Action 6 confirmed! Game saved and application quitting.");
     }
 
-    private void PerformAction7()
+    private void OpenOptions()
     {
         // オプションを開く
         optionToggleController.ToggleCanvas();
