@@ -138,14 +138,14 @@ public class EventCharacterManager : MonoBehaviour
         activeObjectIndices.Clear(); // 記録をリセット
 
         // 処理済みのグループ名
-        List<string> allGroups = new List<string>();
+        List<string> processedGroups = new List<string>();
 
         // 各グループからランダムに1つのオブジェクトを抽選
         foreach (var groupObject in groupedObjects)
         {
             // Groups are drawn in the order their first member appears in groupedObjects; later
             // members of a group already handled are skipped.
-            if (allGroups.Contains(groupObject.group)) continue;
+            if (processedGroups.Contains(groupObject.group)) continue;
 
             // グループ内のオブジェクトを抽出
             List<GroupedObject> groupObjects = groupedObjects.FindAll(g => g.group == groupObject.group);
@@ -169,7 +169,7 @@ public class EventCharacterManager : MonoBehaviour
             }
 
             // 処理済みグループとして記録
-            allGroups.Add(groupObject.group);
+            processedGroups.Add(groupObject.group);
         }
 
         // ランダム抽選を実行したことをログに記録（デバッグ用）
