@@ -176,11 +176,11 @@ public class GameInitializer : IInitializable, IDisposable
         else
         {
             var enemyStatus = _enemyStatusStoreModel.GetEnemyStatus(_difficultyData.selectedDifficulty);
-            int selecteststagefloor = _difficultyData.stagefloor;
+            int currentStageFloor = _difficultyData.stagefloor;
             int stagefloor = enemyStatus.stagefloor;
             // Uses the stage floor after OnEnemyDefeated has already incremented it, so reaching
             // the enemy's floor count shows the last-floor cut-in.
-            if (selecteststagefloor >= stagefloor)
+            if (currentStageFloor >= stagefloor)
             {
                 yield return new WaitForSeconds(duration);
                 _cutInView.PlayCutIn("ラストフロア");
@@ -432,7 +432,7 @@ public class GameInitializer : IInitializable, IDisposable
     {
         var enemyStatus = _enemyStatusStoreModel.GetEnemyStatus(_difficultyData.selectedDifficulty);
 
-        int selecteststagefloor = _difficultyData.stagefloor;
+        int currentStageFloor = _difficultyData.stagefloor;
         int stagefloor = enemyStatus.stagefloor;
         bool isBoss = enemyStatus.isBoss;
         // プレイヤーの経験値を増やす
@@ -448,7 +448,7 @@ public class GameInitializer : IInitializable, IDisposable
         // A drop-count card adds its value to the normal drops; with no such card the extra is 0.
         _itemDropManager.OnEnemyDefeated(_difficultyData.selectedDifficulty, additionalDropCount);
         _scoreRecordData.destroyedEnemyCount++;
-        if (selecteststagefloor < stagefloor)
+        if (currentStageFloor < stagefloor)
         {
             _difficultyData.IncrementStageFloor();
 
@@ -456,7 +456,7 @@ public class GameInitializer : IInitializable, IDisposable
 
             return;
         }
-        if (selecteststagefloor >= stagefloor)
+        if (currentStageFloor >= stagefloor)
         {
             _scoreRecordData.battleTile++;
             Debug.Log($"battleTile incremented. New value: {_scoreRecordData.battleTile}");

@@ -284,15 +284,15 @@ public class GoodsInventoryManager : MonoBehaviour
             {
                 // Canvasをアクティブにしてアイテムの値を表示
                 specialItemCanvases[itemId].SetActive(true);
-                GoodsButtonController itemButton = specialItemCanvases[itemId].GetComponent<GoodsButtonController>();
-                itemButton.SetupButton(itemData);
+                GoodsButtonController buttonController = specialItemCanvases[itemId].GetComponent<GoodsButtonController>();
+                buttonController.SetupButton(itemData);
 
                 // ボタンを押せないようにする
-                itemButton.itemButton.interactable = false;
+                buttonController.itemButton.interactable = false;
 
                 // Quantityを4001のみ表示、その他は非表示にする
-                itemButton.quantityText.gameObject.SetActive(itemId == 4001);
-                itemButton.value1Text.gameObject.SetActive(false);
+                buttonController.quantityText.gameObject.SetActive(itemId == 4001);
+                buttonController.value1Text.gameObject.SetActive(false);
             }
             else if (specialItemCanvases.ContainsKey(itemId))
             {

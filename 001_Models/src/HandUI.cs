@@ -1264,11 +1264,11 @@ public class HandUI : MonoBehaviour
                 Debug.LogError("HandCardEffectView is not found in the cardPrefab.");
             }
             // Each offered card starts one screen height below its slot and slides up to it.
-            Vector3 targetPosition = new Vector3(startX + i * spacing, -Screen.height, 0);
-            cardObject.transform.localPosition = targetPosition;
+            Vector3 startPosition = new Vector3(startX + i * spacing, -Screen.height, 0);
+            cardObject.transform.localPosition = startPosition;
             cardObject.transform.localScale = Vector3.one; // スケールを1に設定
-            Vector3 newPosition = new Vector3(startX + i * spacing, 0, 0);
-            cardObject.transform.DOLocalMove(newPosition, animationDuration).SetEase(Ease.OutBack); // 画面内にスライドして登場
+            Vector3 targetPosition = new Vector3(startX + i * spacing, 0, 0);
+            cardObject.transform.DOLocalMove(targetPosition, animationDuration).SetEase(Ease.OutBack); // 画面内にスライドして登場
             multiCardObjects.Add(cardObject);
         }
     }
