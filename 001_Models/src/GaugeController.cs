@@ -12,7 +12,7 @@ public class GaugeController : MonoBehaviour
     [SerializeField] private GameObject _graceGauge;
     [SerializeField] private GameObject _backgroundGauge;
     private int _maxHP;
-    private float _HP1;
+    private float _widthPerHP;
     [SerializeField] private GameObject _shieldIcon;
     [SerializeField] private TMP_Text _shieldCountText;
     private Vector3 _originalPosition;
@@ -62,7 +62,7 @@ public class GaugeController : MonoBehaviour
         float gaugeWidth = _backgroundGauge.GetComponent<RectTransform>().sizeDelta.x;
         // Width per HP point. For example, a 300-wide background with 10 max HP gives 30 per
         // point. A max HP of 0 divides by zero.
-        _HP1 = gaugeWidth / _maxHP;
+        _widthPerHP = gaugeWidth / _maxHP;
 
         // 両方のゲージのサイズを設定
         Vector2 fullSize = new Vector2(gaugeWidth, _gauge.GetComponent<RectTransform>().sizeDelta.y);
@@ -79,7 +79,7 @@ public class GaugeController : MonoBehaviour
         _currentHP = Mathf.Min(currentHP, _maxHP); // 最大HPを超えないように制限
 
         // 現在のHP幅を計算して設定
-        float hpWidth = _HP1 * _currentHP;
+        float hpWidth = _widthPerHP * _currentHP;
         Vector2 newHPSize = new Vector2(hpWidth, _gauge.GetComponent<RectTransform>().sizeDelta.y);
 
         // gaugeとgraceGaugeの両方を即座に更新
@@ -117,7 +117,7 @@ public class GaugeController : MonoBehaviour
     {
         // 回復後のHP幅を計算
         _currentHP = Mathf.Min(_currentHP + healAmount, _maxHP);
-        float hpWidth = _HP1 * _currentHP;
+        float hpWidth = _widthPerHP * _currentHP;
         Vector2 newHPSize = new Vector2(hpWidth, _graceGauge.GetComponent<RectTransform>().sizeDelta.y);
 
         // graceGaugeを新しいサイズに即座に変更（赤く見えないように）
@@ -153,8 +153,8 @@ public class GaugeController : MonoBehaviour
         // ダメージを受けた後にHP幅を計算
         int oldHP = _currentHP;  // 現在のHPを保存
         _currentHP = Mathf.Max(_currentHP - damageAmount, 0);
-        float newHPWidth = _HP1 * _currentHP;
-        float oldHPWidth = _HP1 * oldHP;
+        float newHPWidth = _widthPerHP * _currentHP;
+        float oldHPWidth = _widthPerHP * oldHP;
 
         Vector2 oldHPSize = new Vector2(oldHPWidth, _graceGauge.GetComponent<RectTransform>().sizeDelta.y);
         _graceGauge.GetComponent<RectTransform>().sizeDelta = oldHPSize;  // 古い幅に設定
