@@ -13,8 +13,7 @@ public class GameProgressManager : MonoBehaviour
 
     public void UpdateGameProgress()
     {
-        int totalProgress = CalculateTotalProgress();
-        gameProgressData.totalProgress = totalProgress;
+        gameProgressData.totalProgress = CalculateTotalProgress();
         Debug.Log($"Game Progress Updated: {gameProgressData.totalProgress}");
     }
 
