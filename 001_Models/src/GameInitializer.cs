@@ -306,7 +306,7 @@ public class GameInitializer : IInitializable, IDisposable
 
     }
 
-    // カード効果を適用する新しいメソッド
+    // カード効果を適用する
     public void ApplyCardEffect(CardEffect cardEffect)
     {
         // Card effects never apply on treasure stages.
@@ -379,7 +379,7 @@ public class GameInitializer : IInitializable, IDisposable
         else
         {
             var status = _enemyStatusStoreModel.GetEnemyStatus(_difficultyData.selectedDifficulty);
-            int enemyatt = status.att; // 敵の攻撃力を取得する方法に応じて適切に取得
+            int enemyatt = status.att; // 敵の攻撃力を取得
             _playerStatusModel.ReduceHp(enemyatt); // プレイヤーのHPを減らす
             // Failing a text skips it, so the player is not stuck retyping the same one.
             UpdateText();

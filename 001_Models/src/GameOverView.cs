@@ -83,7 +83,7 @@ public class GameOverView : MonoBehaviour
         resultPanel.SetActive(false);
         retryButton.gameObject.SetActive(false);
         backButton.gameObject.SetActive(false);
-        // typingSpeedListの初期化を追加
+        // typingSpeedListの初期化
         typingSpeedList.Clear();
         // The text positions are captured here, before any slide runs, so a skip can put each text
         // back where it belongs.

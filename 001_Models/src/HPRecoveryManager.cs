@@ -128,7 +128,7 @@ public class HPRecoveryManager : MonoBehaviour
         SlideHPGauge(false);
     }
 
-    // スライドのアニメーションにはDOTweenを導入・使用する
+    // スライドのアニメーションにはDOTweenを使用する
     private void SlideHPGauge(bool slideIn)
     {
         Vector2 targetPosition = slideIn ? visiblePosition : hiddenPosition;

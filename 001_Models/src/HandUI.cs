@@ -33,7 +33,7 @@ public class HandUI : MonoBehaviour
     public RectTransform clickPanel;
     public RectTransform discardPanel;
     public PlayerController playerController;
-    public CardTooltip cardTooltip; // CardTooltipへの参照を追加
+    public CardTooltip cardTooltip; // CardTooltipへの参照
 
     public enum Phase
     {
