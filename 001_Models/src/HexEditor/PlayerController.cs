@@ -18,7 +18,7 @@ namespace HexEditor
         private HexTile previousHighlightedTile;
         // パスを視覚化する PathVisualizer コンポーネント。
         private PathVisualizer pathVisualizer;
-        public TutorialView tutorialView; // TutorialView の参照を追加する
+        public TutorialView tutorialView; // TutorialView の参照
 
         // プレイヤー用カメラ
         public Camera mainCamera;
@@ -207,7 +207,7 @@ namespace HexEditor
                 tileMover.playerState = PlayerState.Idle;
                 Debug.Log($"Player State: {tileMover.playerState}");
 
-                // 到達したタイルのイベントを実行する処理を追加する
+                // 到達したタイルのイベントを実行する
                 HexTile currentTile = tileMover.GetCurrentTile();
                 // Tiles whose event is completed, or that have no event object, leave the player
                 // Idle.
