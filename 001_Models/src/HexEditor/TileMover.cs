@@ -211,8 +211,7 @@ namespace HexEditor
             float moveStep = moveSpeed * Time.deltaTime; // Adjust moveSpeed to control the mover speed
             // MoveTowards never overshoots and returns the exact target once it is within one
             // step. That is what makes the exact equality check below reliable.
-            Vector3 newPosition = Vector3.MoveTowards(transform.position, targetPosition, moveStep);
-            transform.position = newPosition;
+            transform.position = Vector3.MoveTowards(transform.position, targetPosition, moveStep);
 
             // Detect if the player is on a step
             DetectStepDuringMove(targetTile);
@@ -316,8 +315,7 @@ namespace HexEditor
             }
 
             float moveStep = currentSpeed * Time.deltaTime;
-            Vector3 newPosition = Vector3.MoveTowards(transform.position, targetPosition, moveStep);
-            transform.position = newPosition;
+            transform.position = Vector3.MoveTowards(transform.position, targetPosition, moveStep);
 
             // Detect if the player is on a step
             DetectStepDuringMove(targetTile);
@@ -515,8 +513,7 @@ namespace HexEditor
         private float HeuristicCostEstimateIgnoreY(Vector3Int a, Vector3Int b)
         {
             // Each step costs its own straight-line length, so this never overestimates.
-            float distance = DistanceIgnoreY(a, b);
-            return distance; // Base cost equals to straight-line distance
+            return DistanceIgnoreY(a, b); // Base cost equals to straight-line distance
         }
 
         // Calculate the distance between two tiles, ignoring the Y coordinate
