@@ -288,9 +288,8 @@ namespace HexEditor
             }
 
             float distance = Vector3.Distance(startPosition, targetPosition);
-            // This local shadows the field and holds seconds at full speed, not a length. For
-            // example, a distance of 2 at speed 5 gives 0.4 s.
-            float journeyLength = distance / moveSpeed;
+            // Seconds at full speed. For example, a distance of 2 at speed 5 gives 0.4 s.
+            float journeyDuration = distance / moveSpeed;
 
             // Calculate speed based on acceleration/deceleration
             float accelerationDistance = moveSpeed * accelerationTime / 2f; // Distance covered during acceleration
@@ -306,7 +305,7 @@ namespace HexEditor
             else if (distance - Vector3.Distance(transform.position, targetPosition) >= accelerationDistance)
             {
                 // Constant speed or deceleration phase
-                currentSpeed = Mathf.Lerp(moveSpeed, 0, (Time.time - startTime - journeyLength + decelerationTime) / decelerationTime);
+                currentSpeed = Mathf.Lerp(moveSpeed, 0, (Time.time - startTime - journeyDuration + decelerationTime) / decelerationTime);
             }
             else
             {
