@@ -181,33 +181,33 @@ public class HeroineMenuController : MonoBehaviour
         else
         {
             // Search in PlayerItemData
-            var statusData = playerItemData.goods.Find(g => g.id == itemId);
-            if (statusData != null)
+            var goodsData = playerItemData.goods.Find(g => g.id == itemId);
+            if (goodsData != null)
             {
                 if (goodsButtonController.itemNameText != null)
-                    goodsButtonController.itemNameText.text = statusData.name;
+                    goodsButtonController.itemNameText.text = goodsData.name;
                 if (goodsButtonController.quantityText != null)
                     goodsButtonController.quantityText.text = "0";
 
                 // Item sprites load from Resources/Sprites by the sprite name stored in the item
                 // data.
-                Sprite itemSprite = Resources.Load<Sprite>($"Sprites/{statusData.sprite}");
+                Sprite itemSprite = Resources.Load<Sprite>($"Sprites/{goodsData.sprite}");
                 if (itemSprite != null)
                 {
                     goodsButtonController.itemImage.sprite = itemSprite;
                 }
                 else
                 {
-                    Debug.LogWarning($"スプライト {statusData.sprite} が見つかりません。Resources/Sprites フォルダに存在しない可能性があります。");
+                    Debug.LogWarning($"スプライト {goodsData.sprite} が見つかりません。Resources/Sprites フォルダに存在しない可能性があります。");
                 }
 
                 if (goodsButtonController.value1Text != null)
                 {
                     // A value of 0 hides the value1 label.
-                    goodsButtonController.value1Text.gameObject.SetActive(statusData.value1 != 0);
-                    if (statusData.value1 != 0)
+                    goodsButtonController.value1Text.gameObject.SetActive(goodsData.value1 != 0);
+                    if (goodsData.value1 != 0)
                     {
-                        goodsButtonController.value1Text.text = $"{statusData.value1}";
+                        goodsButtonController.value1Text.text = $"{goodsData.value1}";
                     }
                 }
             }

@@ -188,8 +188,8 @@ public class ItemDropView : MonoBehaviour
 
         while (elapsedTime < duration)
         {
-            float x = Mathf.Sin((elapsedTime / duration) * Mathf.PI) * magnitude;
-            rectTransform.localPosition = originalPosition + new Vector3(0f, x, 0f);
+            float height = Mathf.Sin((elapsedTime / duration) * Mathf.PI) * magnitude;
+            rectTransform.localPosition = originalPosition + new Vector3(0f, height, 0f);
             elapsedTime += Time.deltaTime;
             yield return null;
         }

@@ -13,7 +13,7 @@ public class LoadingScreenManager : MonoBehaviour
     public TMP_Text loadingText;
 
     private string baseLoadingText = "Loading";
-    private float textAnimationSpeed = 0.1f;
+    private float textAnimationInterval = 0.1f;
 
     private Vector3[] initialPositions;
 
@@ -104,7 +104,7 @@ public class LoadingScreenManager : MonoBehaviour
 
             // Positions change every 0.1 seconds rather than every frame, so the motion moves in
             // steps.
-            yield return new WaitForSeconds(textAnimationSpeed);
+            yield return new WaitForSeconds(textAnimationInterval);
         }
     }
 }
