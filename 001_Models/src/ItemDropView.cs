@@ -96,7 +96,6 @@ public class ItemDropView : MonoBehaviour
     IEnumerator SlideInAndOut(RectTransform itemDropRectTransform, Image itemIconImage, float yOffset)
     {
         RectTransform panelRect = slideRangePanel.GetComponentInParent<RectTransform>();
-        Vector2 panelStartPosition = new Vector2(panelRect.rect.width / 2, yOffset);
         Vector2 panelEndPosition = new Vector2(panelRect.rect.width / 2, panelRect.rect.height);
         Vector2 pausePosition = new Vector2(panelRect.rect.width / 2, yOffset);
         // The out position sits half a row below the panel's lower edge, measured from the panel's
